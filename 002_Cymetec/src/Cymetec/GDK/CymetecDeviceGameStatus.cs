@@ -1,0 +1,21 @@
+namespace Cymetec.GDK
+{
+    public enum CymetecDeviceGameStatus
+    {
+        /// <summary>
+        /// Empty is 0, the default. Request is 1, and Playing through OpponentResigned run from 2
+        /// to 9.
+        /// </summary>
+        DeviceGameStatusEmpty = 0,
+        DeviceGameStatusRequest,
+        DeviceGameStatusPlaying,
+        DeviceGameStatusDeviceRejected,
+        DeviceGameStatusOpponentRejected,
+        DeviceGameStatusDeviceWon,
+        DeviceGameStatusDeviceLost,
+        DeviceGameStatusTied,
+        DeviceGameStatusDeviceResigned,
+        DeviceGameStatusOpponentResigned,
+    }
+    
+}

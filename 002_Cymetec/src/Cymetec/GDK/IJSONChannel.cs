@@ -1,0 +1,18 @@
+namespace Cymetec.GDK
+{
+	/// <summary>
+	/// OnOnApplicationPause below uses this signature.
+	/// </summary>
+	public delegate void BoolCallback (bool foo);
+	
+public interface IJSONChannel
+{
+	void SendErrorString(string s);
+	void SendScriptString(string s);
+	void PassString(string s);
+	
+	event SimpleCallback OnUpdate;
+	event BoolCallback OnOnApplicationPause;
+	event CompleteMessageCallback OnMessageReceived;
+}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker with no behaviour; UIActivate finds it and activates its object on Awake.
+/// </summary>
+public class UIAutoEnablePanel : MonoBehaviour {
+
+}
