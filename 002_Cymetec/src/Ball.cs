@@ -420,7 +420,7 @@ public class Ball : MonoBehaviour
             StartTrail(ballTrailPrefab);
         }
 
-        if (type == BallType.PlayerBall)
+        if (type == BallType.Ball)
         {
             // The start point is moved back along the swipe direction by its distance from the
             // table origin, with x and y taken from the swipe.
@@ -746,7 +746,7 @@ public class Ball : MonoBehaviour
 
     private void OnCollisionStay()
     {
-        if (ballType == BallType.PlayerBall && GameManager.IsSoundEnabled())
+        if (ballType == BallType.Ball && GameManager.IsSoundEnabled())
         {
             if (isRolling || isFinishing)
             {

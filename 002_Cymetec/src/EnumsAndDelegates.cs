@@ -23,6 +23,7 @@ public enum BonusFlags
 	BonusLane2x = 1 << 7,
 	BonusLane3x = 1 << 8,
 	BonusLane4x = 1 << 9,
+	ShowTextPopus = 1 << 10,
 	/// <summary>
 	/// AnyBonus includes BonusBall but leaves out the lane multipliers and BonusCoins.
 	/// </summary>
@@ -41,6 +42,7 @@ public enum BonusFlags
 /// </summary>
 public enum BonusItems
 {
+	None = 0,
 	BonusHoles = 1 << 0,
 	BonusBalls = 1 << 1,
 	BonusCoins = 1 << 2,

@@ -107,7 +107,7 @@ public class FXBottle : MonoBehaviour
 		
 		if( shakeCameraOnRespawn )
 		{
-			GameManager.TriggerCameraShake( 0.005f, 0.75f );
+			GameManager.TriggerCameraShake( 0.005f, 0.75f, 75, 2, 1, null );
 		}
 	}
 	

@@ -3,7 +3,7 @@ public static class FlagsExtensions
     /// <summary>
     /// The casts throw InvalidCastException unless T is an int-backed enum.
     /// </summary>
-    public static bool IsSet<T>(T flags, T flag) where T : struct
+    public static bool IsSet<T>(this T flags, T flag) where T : struct
     {
         int flagsValue = (int)(object)flags;
         int flagValue = (int)(object)flag;

@@ -672,7 +672,7 @@ public class GameManager : MonoBehaviour {
 		set { State.missedFreeBallCount = value; }
 	}
 	
-	public static string GetMachineCommodityKey( Cymetec.GDK.Schema.MachineId machineId )
+	public static string GetMachineCommodityKey( MachineId machineId )
 	{
 		switch(machineId)
 		{
@@ -725,28 +725,28 @@ public class GameManager : MonoBehaviour {
 	{
 		switch(commodityKey)
 		{
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.TripleBall:
+			case SBSchema.CommodityKeys.TripleBall:
 				return PowerUpType.TripleBall;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.ClusterBall:
+			case SBSchema.CommodityKeys.ClusterBall:
 				return PowerUpType.ClusterBalls;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.SlowTime:
+			case SBSchema.CommodityKeys.SlowTime:
 				return PowerUpType.SlowMoBall;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.ExtraBall:
+			case SBSchema.CommodityKeys.ExtraBall:
 				return PowerUpType.ThreeMoreBalls;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.LaneCharger:
+			case SBSchema.CommodityKeys.LaneCharger:
 				return PowerUpType.LaneChargers;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.SweetShot:
+			case SBSchema.CommodityKeys.SweetShot:
 				return PowerUpType.SweetShot;
 		
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.StraightShot:
+			case SBSchema.CommodityKeys.StraightShot:
 				return PowerUpType.StraightShot;
 			
-			case Cymetec.GDK.Schema.SBSchema.CommodityKeys.MultiBall:
+			case SBSchema.CommodityKeys.MultiBall:
 				return PowerUpType.MultiBall;
 		}
 		
@@ -1582,7 +1582,7 @@ public class GameManager : MonoBehaviour {
 		SBTurnConfig localConfig = new SBTurnConfig();
 		localConfig.IsLocalGame = true;
 		
-		string localConfigString = ( Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, localConfig) );
+		string localConfigString = ( Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, localConfig, null, null) );
 		GDK.ReceiveHarnessJSON(localConfigString);
 	}
 	

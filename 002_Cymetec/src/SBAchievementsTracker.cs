@@ -62,27 +62,27 @@ public class SBAchievementsTracker
         Achievement testAch1 = new Achievement();
         testAch1.RewardType = (int)RewardTypeEnum.Diamond;
         testAch1.MetricProgress = 0;
-        testAch1.Status = (int)AchievementStatus.ACTIVE;
+        testAch1.Status = (int)AchievementStatus.Incomplete;
         testAch1.Title = "Enter a bonus board";
         testAch1.RewardQuantity = 2;
         testAch1.RewardType = (int)RewardTypeEnum.Diamond;
         testAch1.MetricQuantity = 1;
         testAch1.RewardCommodityId = 14;
         testAch1.Metric = "EnterBonusBoard";
-        testAch1.Scope = (int)AchievementScope.DAILY;
+        testAch1.Scope = (int)AchievementScope.Daily;
         testAch1.InternalMetric = "daily.EnterBonusBoard";
 
         Achievement testAch2 = new Achievement();
         testAch2.RewardType = (int)RewardTypeEnum.Diamond;
         testAch2.MetricProgress = 0;
-        testAch2.Status = (int)AchievementStatus.ACTIVE;
+        testAch2.Status = (int)AchievementStatus.Incomplete;
         testAch2.Title = "Sink 5 100 point buckets in a round";
         testAch2.RewardQuantity = 2;
         testAch2.RewardType = (int)RewardTypeEnum.Diamond;
         testAch2.MetricQuantity = 5;
         testAch2.RewardCommodityId = 14;
         testAch2.Metric = "ScoreHundredBuckets";
-        testAch2.Scope = (int)AchievementScope.PERSISTENT;
+        testAch2.Scope = (int)AchievementScope.Default;
         testAch2.InternalMetric = "stats.ScoreHundredBuckets";
 
         TrackedAchievement dailyAch1 = new TrackedAchievement(testAch1, 0);
@@ -145,7 +145,7 @@ public class SBAchievementsTracker
         TrackedAchievement completedAch = displayAchs.Find(ta => ta.TrackedAchievementObj.Metric == ach.Metric && ta.TrackedAchievementObj.MetricQuantity == ach.MetricQuantity);
         if (completedAch != null)
         {
-            completedAch.TrackedAchievementObj.Status = (int)AchievementStatus.COMPLETED;
+            completedAch.TrackedAchievementObj.Status = (int)AchievementStatus.Complete;
         }
         else
         {
@@ -169,7 +169,7 @@ public class SBAchievementsTracker
         {
             // A failure during the search, such as a null entry, is caught below and reported as
             // false.
-            TrackedAchievement ach = displayAchs.Find(a => a.TrackedAchievementObj.Metric == achievementMetric && a.TrackedAchievementObj.Status == (int)AchievementStatus.ACTIVE);
+            TrackedAchievement ach = displayAchs.Find(a => a.TrackedAchievementObj.Metric == achievementMetric && a.TrackedAchievementObj.Status == (int)AchievementStatus.Incomplete);
             if (ach == null) { Logger.LogWarning("DAILY NOT ACTIVE or COMPLETED: " + achievementMetric, Logger.Channel.ACHIEVEMENTS); }
             return ach != null;
         }
@@ -190,7 +190,7 @@ public class SBAchievementsTracker
         try
         {
             TrackedAchievement summaryAch = displayAchs.Find(a => a.TrackedAchievementObj.Metric == achievementMetric);
-            if (summaryAch != null && summaryAch.TrackedAchievementObj.Status == (int)AchievementStatus.COMPLETED)
+            if (summaryAch != null && summaryAch.TrackedAchievementObj.Status == (int)AchievementStatus.Complete)
             {
                 return true;
             }

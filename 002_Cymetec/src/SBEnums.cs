@@ -59,6 +59,7 @@ public enum TutorialState
 	/// Starting is -1 so it comes before the first real step. FlickAFew is 0, and the steps count
 	/// up by one to Last at 9.
 	/// </summary>
+	Null			= -2,
 	Starting		= -1,
 	FlickAFew		= 0,
 	HitCups,
@@ -77,6 +78,7 @@ public enum ScrollMode
     None            = 0,
     Centering,
     EnsureVisible,
+    Beginning,
 }
 
 public enum ScrollDir

@@ -509,7 +509,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                 break;
             case CymetecDeviceGameStatus.DeviceGameStatusDeviceWon:
             case CymetecDeviceGameStatus.DeviceGameStatusDeviceLost:
-            case CymetecDeviceGameStatus.DeviceGameStatusDeviceTied:
+            case CymetecDeviceGameStatus.DeviceGameStatusTied:
 
                 ComputeGameResults results = ComputeResults();
 
@@ -532,9 +532,9 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
                 break;
 
-            case CymetecDeviceGameStatus.DeviceGameStatusPlayOK:
+            case CymetecDeviceGameStatus.DeviceGameStatusPlaying:
                 return true;
-            case CymetecDeviceGameStatus.DeviceGameStatusUnknown:
+            case CymetecDeviceGameStatus.DeviceGameStatusEmpty:
             case CymetecDeviceGameStatus.DeviceGameStatusOpponentWon:
                 return true;
         }

@@ -76,7 +76,7 @@ public class SBSchema
         public const int BallsPerRound = 9;
 
         //B, BB, SL, CL
-        public static MachineId[] MachineToPlayByRound = new MachineId[]{MachineId.ClassicMachine, MachineId.BasketballMachine, MachineId.SpaceMachine, MachineId.CandyLandMachine };
+        public static MachineId[] MachineToPlayByRound = new MachineId[]{MachineId.Classic, MachineId.Basketball, MachineId.Galaxy, MachineId.CandyLand };
     }
 
     public class MachineContentManifest

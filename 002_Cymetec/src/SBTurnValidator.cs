@@ -163,7 +163,7 @@ public class SBTurnValidator
 
         // Only NORMAL balls count against the throw limit; balls of other types are not limited
         // here. Limit example: 9 at start + 2 free + 3 purchased = 14.
-        var numOfScoredThrows = boardData.BoardBalls.FindAll(a => a.Type == (int)BallType.NORMAL).Count;
+        var numOfScoredThrows = boardData.BoardBalls.FindAll(a => a.Type == (int)BallType.Ball).Count;
         var maxNumOfThrows = boardData.NumThrowsStart + boardData.NumFreeThrowsEarned + boardData.NumThrowsPurchased;
         if (numOfScoredThrows > maxNumOfThrows)
         {
@@ -192,7 +192,7 @@ public class SBTurnValidator
 
         // Do bonus throws as well
         int maxNumOfBonusBalls = bonusData.NumBonusThrowsStart + bonusData.NumBonusThrowsEarned;
-        int countedBonusBalls = bonusData.BonusBalls.FindAll(a => a.Type == (int)BallType.NORMAL && a.GutterBall == false).Count; // Don't count gutter balls from this count - it's OK to have more of those
+        int countedBonusBalls = bonusData.BonusBalls.FindAll(a => a.Type == (int)BallType.Ball && a.GutterBall == false).Count; // Don't count gutter balls from this count - it's OK to have more of those
 
         if (countedBonusBalls > maxNumOfBonusBalls)
         {

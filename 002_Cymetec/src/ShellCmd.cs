@@ -29,8 +29,8 @@ public class ShellCmd
         string errstr = proc.StandardError.ReadToEnd();
         if (errstr != null && errstr != string.Empty)
         {
-            Debug.Log("ShellCommand " + filename + " error: " + errstr);
-            Debug.Log("ShellCommand arguments: " + arguments);
+            UnityEngine.Debug.Log("ShellCommand " + filename + " error: " + errstr);
+            UnityEngine.Debug.Log("ShellCommand arguments: " + arguments);
         }
         // Stdout is returned even when stderr had output; errors are only logged.
         string outstr = proc.StandardOutput.ReadToEnd();

@@ -1,6 +1,6 @@
 using JsonFx.Json;
 using Cymetec.GDK;
-using SBSchema;
+using static SBSchema;
 using Cymetec.GDK.Extensions;
 using System;
 using System.Collections.Generic;
@@ -192,7 +192,7 @@ public class SkeeballGameSettings : GameSettingsBase
 		// Turn index is taken as 1-based here: turns 1 and 2 map to round 0, turn 8 to round 3,
 		// and turn 0 gives -1/2 = 0 through truncation.
 		int roundIndex = (turnIndex-1) / 2;
-		if (roundIndex < 0 || roundIndex >= TournamentConstants.TournamentTurnLimit) // tournaments have 4 rounds
+		if (roundIndex < 0 || roundIndex >= SBConstants.TournamentRounds) // tournaments have 4 rounds
 		{
 			Logger.LogError(string.Format("GetBallPromptChanceForTurnIndex: round index out of range"), Logger.Channel.DEBUG);
 			return defaultChance;

@@ -52,7 +52,7 @@ public class SkeeballTournamentMeta
 		// Each round is two turns, so turn indexes 0 and 1 map to round 0, and 6 and 7 map to
 		// round 3.
 		int round = currentTurnIndex / 2;
-		if (round < 0 || round >= SBSchema.TournamentConstants.TournamentTurnLimit)
+		if (round < 0 || round >= SBSchema.SBConstants.TournamentRounds)
 		{
 			Logger.LogError("SkeeballTournamentMeta: GetMachineForTurnIndex: turnIndex must be between 1 and 4 inclusive", Logger.Channel.DEBUG);
 			// An out-of-range turn falls back to Classic instead of throwing.
@@ -60,9 +60,9 @@ public class SkeeballTournamentMeta
 		}
 
 		// A list of the wrong length is rejected as a whole rather than indexed partly.
-		if (MachineToPlayByRound == null || MachineToPlayByRound.Length != SBSchema.TournamentConstants.TournamentTurnLimit)
+		if (MachineToPlayByRound == null || MachineToPlayByRound.Length != SBSchema.SBConstants.TournamentRounds)
 		{
-			Logger.LogError("SkeeballTournamentMeta: GetMachineForTurnIndex: MachineToPlayByRound is not length " + SBSchema.TournamentConstants.TournamentTurnLimit, Logger.Channel.DEBUG);
+			Logger.LogError("SkeeballTournamentMeta: GetMachineForTurnIndex: MachineToPlayByRound is not length " + SBSchema.SBConstants.TournamentRounds, Logger.Channel.DEBUG);
 			return MachineId.Classic;
 		}
 		

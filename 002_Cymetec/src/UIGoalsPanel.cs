@@ -92,7 +92,7 @@ public class UIGoalsPanel : UIBasePanel
 									  goalsToShow[i].TrackedAchievementObj.RewardQuantity,
 									  awardDelayTime);
 
-				if (goalsToShow[i].TrackedAchievementObj.Status == (int) AchievementStatus.Completed)
+				if (goalsToShow[i].TrackedAchievementObj.Status == (int) AchievementStatus.Complete)
 				{
 					awardDelayTime += goalItems[i].GetAwardDelayTime(goalsToShow[i].TrackedAchievementObj.RewardQuantity) + 0.1f;
 				}

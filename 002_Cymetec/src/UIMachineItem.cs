@@ -1,5 +1,5 @@
 using UnityEngine;
-using SBSchema;
+using static SBSchema;
 
 public class UIMachineItem : MonoBehaviour
 {

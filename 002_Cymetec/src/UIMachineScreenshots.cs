@@ -142,7 +142,7 @@ public class UIMachineScreenshots : MonoBehaviour {
 
         if (!skipAnim)
         {
-            if (dir == ScrollDir.Left)
+            if (dir == ScrollDir.Forward)
             {
                 // The wait is the clip length divided by the playback speed, for example a 1 s
                 // clip at speed 2 gives 0.5 s before clicks are allowed.

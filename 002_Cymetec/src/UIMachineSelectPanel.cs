@@ -224,7 +224,7 @@ public class UIMachineSelectPanel : UIBasePanel
             
             // The first machine scrolls to the start of the grid, so it is not centred with empty
             // space on its left.
-            ScrollMode scrollMode = (selected.machineId == MachineId.NewMachine1) ? ScrollMode.Beginning : ScrollMode.Centering;
+            ScrollMode scrollMode = (selected.machineId == MachineId.Classic) ? ScrollMode.Beginning : ScrollMode.Centering;
             // force=true loads the screenshot and runs AllowPlayAgain even if the same machine was
             // selected before.
             OnPreviewMachine(selected.machineId, scrollMode, true);

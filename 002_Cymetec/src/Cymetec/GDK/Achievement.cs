@@ -29,27 +29,6 @@ namespace Cymetec.GDK
     };
     
     /// <summary>
-    /// Enum containing possible aggregation methods
-    /// </summary>
-    public enum AggregationMethodEnum 
-    {        
-        Min = 0,        
-        Max = 1,        
-        Sum = 2
-    }
-    
-    /// <summary>
-    /// Enum containing possible conditions
-    /// </summary>
-    public enum ConditionEnum 
-    {        
-        WinOnly             = 0,        
-        LossOnly            = 1,        
-        TieOnly             = 2,        
-        Always              = 3
-    }
-    
-    /// <summary>
     /// Enum containing possible achievement reward values
     /// </summary>
     public enum AchievementRewardEnum 

@@ -100,8 +100,8 @@ namespace Cymetec.GDK
         {
 			// += on the indexer reads the existing entry first, so the router must already hold a
 			// key for each message or this throws.
-			messageRouter[BridgeMessage.CLIENT_ACHIEVEMENT_COMPLETE] += HandleAchievementCompleteMessage;
-			messageRouter[BridgeMessage.CLIENT_ACHIEVEMENT_SUMMARY] += HandleAchievementSummaryMessage;
+			messageRouter[BridgeMessage.CommandUnityAchievementComplete] += HandleAchievementCompleteMessage;
+			messageRouter[BridgeMessage.CommandUnityAchievementSummary] += HandleAchievementSummaryMessage;
         }
 
         /// <summary>
@@ -114,8 +114,8 @@ namespace Cymetec.GDK
         {
 			// Must remove the same handler methods that Initialize added, or the handlers stay
 			// attached after shutdown.
-			messageRouter[BridgeMessage.CLIENT_ACHIEVEMENT_COMPLETE] -= HandleAchievementCompleteMessage;
-			messageRouter[BridgeMessage.CLIENT_ACHIEVEMENT_SUMMARY] -= HandleAchievementSummaryMessage;
+			messageRouter[BridgeMessage.CommandUnityAchievementComplete] -= HandleAchievementCompleteMessage;
+			messageRouter[BridgeMessage.CommandUnityAchievementSummary] -= HandleAchievementSummaryMessage;
         }
 
         /// <summary>
@@ -205,14 +205,14 @@ namespace Cymetec.GDK
 			
 			// Accepts 0 through Sum (2) only; an enum cast from an out-of-range int is caught
 			// here.
-			if(customStat.AggregationMethod <= -1 || customStat.AggregationMethod >= (int)AggregationMethodEnum.Sum + 1)
+			if(customStat.AggregationMethod <= -1 || customStat.AggregationMethod >= (int)AggregationMethodEnum.MAX_AGGREGATION_METHOD)
 			{
 				Logger.LogError("AchievementManager.ValidateCustomStatistic: Unknown Aggregation Method", Logger.Channel.ACHIEVEMENTS);
 				valid = false;
 			}
 			
 			// Accepts 0 through Always (3) only.
-			if(customStat.Condition <= -1 || customStat.Condition >= (int)ConditionEnum.Always + 1)
+			if(customStat.Condition <= -1 || customStat.Condition >= (int)ConditionEnum.MAX_CONDITION)
 			{
 				Logger.LogError("AchievementManager.ValidateCustomStatistic: Unknown Condition", Logger.Channel.ACHIEVEMENTS);
 				valid = false;

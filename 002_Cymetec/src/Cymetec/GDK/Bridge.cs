@@ -374,7 +374,7 @@ namespace Cymetec.GDK
         public void OnMessageReceived(CoreEventArgs e)
         {
             // if we receive this message, it means the core is ready to be talked to
-            if (e.Packet.Message == (int)BridgeMessage.CommandCoreReady)
+            if (e.Packet.Message == (int)BridgeMessage.CommandUnityCoreReady)
             {
                 CoreReady = true;
                 ConfigType config = e.Packet.DeserializeConfig();

@@ -2,7 +2,7 @@ namespace Cymetec.GDK
 {
 /// <summary>
 /// Each value is written explicitly, so both ends of the bridge must agree on every number. Client
-/// messages use 1 to 38 and Unity messages use 1000 to 1029.
+/// messages use 1 to 38 and Unity messages use 1000 to 1033.
 /// </summary>
 public enum BridgeMessage
 {
@@ -114,9 +114,15 @@ public enum BridgeMessage
 
 	CommandUnitySecretMachineInfo				= 1029, // fire and forget
 
+	SyncInformation								= 1030, // notification
+	SyncPlayers									= 1031, // notification
+	UpdatePlayer								= 1032, // notification
+
+	MSG_DEBUG_PAUSE_SWITCHER					= 1033, // harness ledger marker
+
 	/// <summary>
-	/// This is one past the last Unity message, 1029. Raise it when adding a new one.
+	/// This is one past the last Unity message, 1033. Raise it when adding a new one.
 	/// </summary>
-	BRIDGE_MESSAGE_UNITY_BOUND_MAX				= 1030
+	BRIDGE_MESSAGE_UNITY_BOUND_MAX				= 1034
 }
 }

@@ -3,8 +3,8 @@ namespace Cymetec.GDK
     public enum CymetecDeviceGameStatus
     {
         /// <summary>
-        /// Empty is 0, the default. Request is 1, and Playing through OpponentResigned run from 2
-        /// to 9.
+        /// Empty is 0, the default. Request is 1, and Playing through OpponentWon run from 2
+        /// to 10.
         /// </summary>
         DeviceGameStatusEmpty = 0,
         DeviceGameStatusRequest,
@@ -16,6 +16,7 @@ namespace Cymetec.GDK
         DeviceGameStatusTied,
         DeviceGameStatusDeviceResigned,
         DeviceGameStatusOpponentResigned,
+        DeviceGameStatusOpponentWon,
     }
     
 }

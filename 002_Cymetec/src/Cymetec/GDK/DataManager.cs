@@ -153,12 +153,12 @@ public abstract class DataManager<DataType, IndexType> : MonoSingleton<DataManag
 			}
 			// Pass on and set the cache
 			else {
-				// Later loads keep existing objects. Known Ids call ShallowUpdate on the incoming
-				// item, and new Ids are appended and indexed. If _cache is still null here,
+				// Later loads keep existing objects. Known Ids have the incoming item's fields
+				// copied onto them, and new Ids are appended and indexed. If _cache is still null here,
 				// _cache.data throws.
 				for(int i = 0; i < value.data.Count; i++) {
 					if(_internalDictionary.ContainsKey(value.data[i].Id))
-						value.data[i].ShallowUpdate(_internalDictionary[value.data[i].Id]);
+						Serialization.ShallowCopy(value.data[i], _internalDictionary[value.data[i].Id]);
 					else {
 						// Add it to the data *and* the dictionary
 						_cache.data.Add(value.data[i]);

@@ -1037,7 +1037,7 @@ namespace Cymetec.GDK
         {   
             messageRouter = new Dictionary<BridgeMessage, MessageHandler>();
 
-            for (BridgeMessage message = BridgeMessage.CommandUnityNewTurn; message < BridgeMessage.REQUEST_ENUM_DEL; ++message)
+            for (BridgeMessage message = BridgeMessage.CommandUnityNewTurn; message < BridgeMessage.BRIDGE_MESSAGE_UNITY_BOUND_MAX; ++message)
             {
                 messageRouter[message] = (handledMessage, data) => { return; };
             }
@@ -1063,7 +1063,7 @@ namespace Cymetec.GDK
 
         public void RefreshHarnessJSON()
         {
-            if (harness != null && (GameController.Configuration.EnableHarness) == true)
+            if (harness != null && (Configuration.EnableHarness) == true)
             {
                 harness.RefreshHarnessJSON(Config, State, Results);
             }
@@ -1177,12 +1177,12 @@ namespace Cymetec.GDK
         
         private void ShowHarness()
         {
-            GameController.Configuration.EnableHarness = true;
+            Configuration.EnableHarness = true;
         }
         
         private void DismissHarness()
         {
-            GameController.Configuration.EnableHarness = false;
+            Configuration.EnableHarness = false;
         }
 
         #endregion Game Life Cycle 
@@ -1625,7 +1625,7 @@ namespace Cymetec.GDK
             ResultsType results = new ResultsType();
             results.TrimData();
 
-            results.StartGameContext = (int)TurnConfig<Player>.TurnContextType.ImmediateSingleplayer;
+            results.StartGameContext = (int)StartContextEnum.SinglePlayer;
 
             results.StartLevelRequest = new StartLevelRequest();
             results.StartLevelRequest.Status = (int)requestedLevelStatus;
@@ -1641,7 +1641,7 @@ namespace Cymetec.GDK
             ResultsType results = new ResultsType();
             results.TrimData();
 
-            results.StartGameContext = (int)TurnConfig<Player>.TurnContextType.ImmediateFriend;
+            results.StartGameContext = (int)StartContextEnum.Friend;
             results.PlayerId = (int)opponent.PlayerId;
             results.PlayerName = opponent.PlayerName;
 
@@ -1653,7 +1653,7 @@ namespace Cymetec.GDK
             ResultsType results = new ResultsType();
             results.TrimData();
 
-            results.StartGameContext = (int)TurnConfig<Player>.TurnContextType.ImmediateRandom;
+            results.StartGameContext = (int)StartContextEnum.Random;
             results.TutorialType = -1;
             results.IsFembotLust = false;
 
@@ -1802,8 +1802,8 @@ namespace Cymetec.GDK
         public virtual void ConfigureForFirstTurnSinglePlayer()
         {
             // status
-            Config.DeviceGameStatus = (Config.DeviceGameStatus == (int)TurnConfig<PlayerType>.GameStatusType.INVALID) 
-                ? (int)TurnConfig<PlayerType>.GameStatusType.PLAYING 
+            Config.DeviceGameStatus = (Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusEmpty) 
+                ? (int)CymetecDeviceGameStatus.DeviceGameStatusPlaying 
                 : Config.DeviceGameStatus;
             Config.WinningPlayerId = -1;
 
@@ -1830,7 +1830,7 @@ namespace Cymetec.GDK
             }
             if (Config.Players.Count == 1)
             {
-                bool isOpponentADevice = (Config.StartGameContext != (int)TurnConfig<PlayerType>.TurnContextType.ImmediateSingleplayer);
+                bool isOpponentADevice = (Config.StartGameContext != (int)StartContextEnum.SinglePlayer);
 
                 Config.Players[0].IsPlayersTurn = true;
                 Config.Players[0].IsDevice = true;
@@ -1851,8 +1851,8 @@ namespace Cymetec.GDK
 
             // status
             Config.IsLocalGame = true;
-            Config.DeviceGameStatus = (Config.DeviceGameStatus == (int)TurnConfig<PlayerType>.GameStatusType.INVALID) 
-                ? (int)TurnConfig<PlayerType>.GameStatusType.PLAYING 
+            Config.DeviceGameStatus = (Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusEmpty) 
+                ? (int)CymetecDeviceGameStatus.DeviceGameStatusPlaying 
                 : Config.DeviceGameStatus;
             Config.WinningPlayerId = -1;
 
@@ -1878,7 +1878,7 @@ namespace Cymetec.GDK
             }
             if (Config.Players.Count == 1)
             {
-                bool isOpponentADevice = (Config.StartGameContext != (int)TurnConfig<PlayerType>.TurnContextType.ImmediateSingleplayer);
+                bool isOpponentADevice = (Config.StartGameContext != (int)StartContextEnum.SinglePlayer);
 
                 Config.Players[0].IsPlayersTurn = true;
                 Config.Players[0].IsDevice = true;

@@ -403,7 +403,7 @@ namespace Cymetec.GDK
 		/// </summary>
 		public bool IsSinglePlayer {
 			get {
-				return (StartGameContext == (int)GameContextEnum.SinglePlayer) || IsShowingSinglePlayer;
+				return (StartGameContext == (int)StartContextEnum.SinglePlayer) || IsShowingSinglePlayer;
 			}
 		}
 		
@@ -422,10 +422,10 @@ namespace Cymetec.GDK
 		/// </summary>
 		public bool IsGameOver {
 			get {
-				// Every status except InProgress and WaitingForOpponent counts as game over,
+				// Every status except Playing and Request counts as game over,
 				// including any status value not in the enum.
-				return !((DeviceGameStatus == (int)DeviceGameStatusEnum.InProgress) || 
-						(DeviceGameStatus == (int)DeviceGameStatusEnum.WaitingForOpponent));
+				return !((DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusPlaying) || 
+						(DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusRequest));
 			}
 		}
 	}
@@ -546,11 +546,11 @@ namespace Cymetec.GDK
 			WinningPlayerId = player.PlayerId;
 			if(player.IsDevice) 
 			{
-				DeviceGameStatus = (int)DeviceGameStatusEnum.Won;
+				DeviceGameStatus = (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceWon;
 			}
 			else 
 			{
-				DeviceGameStatus = (int)DeviceGameStatusEnum.Lost;
+				DeviceGameStatus = (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceLost;
 			}
 		}
 		
@@ -559,7 +559,7 @@ namespace Cymetec.GDK
 		/// </summary>
 		public void MarkAsTie()
 		{
-			DeviceGameStatus = (int)DeviceGameStatusEnum.Tie;
+			DeviceGameStatus = (int)CymetecDeviceGameStatus.DeviceGameStatusTied;
 		}
 		
 		/// <summary>
@@ -569,8 +569,8 @@ namespace Cymetec.GDK
 			get {
 				// DeviceGameStatus is nullable here, so a null status compares unequal to both
 				// values and counts as game over.
-				return !((DeviceGameStatus == (int)DeviceGameStatusEnum.InProgress) ||
-						(DeviceGameStatus == (int)DeviceGameStatusEnum.WaitingForOpponent));
+				return !((DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusPlaying) ||
+						(DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusRequest));
 			}
 		}
 		

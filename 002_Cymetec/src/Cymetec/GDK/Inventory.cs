@@ -134,5 +134,10 @@ namespace Cymetec.GDK
 		/// Memo describing what this line item represents; helpful to developers.
 		/// </summary>
 		public string Memo = "Default inventory line item memo.";
+
+		public InventoryLineItem Clone()
+		{
+			return (InventoryLineItem)MemberwiseClone();
+		}
 	}
 }

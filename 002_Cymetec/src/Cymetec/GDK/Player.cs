@@ -93,7 +93,7 @@ namespace Cymetec.GDK
 		/// <summary>
 		/// Type of player that this is
 		/// </summary>
-		public int PlayerType = (int)PlayerTypeEnum.Device;
+		public int PlayerType = (int)Cymetec.GDK.PlayerType.Human;
 		
 		public Player()
 		{
@@ -102,7 +102,7 @@ namespace Cymetec.GDK
 			PlayerId = -1;
 			PlayerName = "Unknown";
 			ImageUrl = string.Empty;
-			PlayerType = (int)PlayerTypeEnum.Device;
+			PlayerType = (int)Cymetec.GDK.PlayerType.Human;
 			// Awards stays null rather than empty, so callers must null-check before iterating.
 			Awards = null;
 		}

@@ -1,0 +1,374 @@
+// Stand-in for the Unity engine (UnityEngine): Resources, TextAsset, PlayerPrefs, WWW, WWWForm, AssetBundle, Caching. Real files and HTTP; asset bundles come from Host.RegisterAssetBundle.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		internal byte[] _bytes = new byte[0];
+		public string text { get { return WWW.Decode(_bytes); } }
+		public byte[] bytes { get { return _bytes; } }
+		public override string ToString() { return text; }
+	}
+
+	public static class Resources
+	{
+		internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
+		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+		static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg" };
+
+		public static Object Load(string path)
+		{
+			if (path == null) return null;
+			Object o;
+			if (registered.TryGetValue(path, out o) && !Object.IsNull(o)) return o;
+			if (cache.TryGetValue(path, out o) && !Object.IsNull(o)) return o;
+			string basePath = Path.Combine(Host.resourcesPath, path);
+			foreach (string ext in textExtensions)
+				if (File.Exists(basePath + ext))
+				{
+					o = new TextAsset { _name = Path.GetFileName(path), _bytes = File.ReadAllBytes(basePath + ext) };
+					cache[path] = o;
+					return o;
+				}
+			foreach (string ext in imageExtensions)
+				if (File.Exists(basePath + ext))
+				{
+					o = WWW.MakeTexture(File.ReadAllBytes(basePath + ext));
+					o._name = Path.GetFileName(path);
+					cache[path] = o;
+					return o;
+				}
+			return null;
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			Object o = Load(path);
+			return o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
+		}
+
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+		public static AsyncOperation UnloadUnusedAssets() { return AsyncOperation.DoneNow(); }
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(cache))
+				if (ReferenceEquals(kv.Value, assetToUnload)) cache.Remove(kv.Key);
+		}
+	}
+
+	// Kept in memory; loaded from and saved to persistentDataPath/PlayerPrefs.txt, one "type<TAB>key<TAB>value" per line.
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> prefs;
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+
+		internal static void Unload() { prefs = null; }
+
+		static Dictionary<string, object> Prefs
+		{
+			get
+			{
+				if (prefs != null) return prefs;
+				prefs = new Dictionary<string, object>();
+				string file = FilePath;
+				if (!File.Exists(file)) return prefs;
+				foreach (string line in File.ReadAllLines(file, Encoding.UTF8))
+				{
+					string[] p = line.Split('\t');
+					if (p.Length != 3) continue;
+					string key = Unescape(p[1]), value = Unescape(p[2]);
+					if (p[0] == "i") prefs[key] = int.Parse(value, CultureInfo.InvariantCulture);
+					else if (p[0] == "f") prefs[key] = float.Parse(value, CultureInfo.InvariantCulture);
+					else prefs[key] = value;
+				}
+				return prefs;
+			}
+		}
+
+		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+
+		static string Unescape(string s)
+		{
+			StringBuilder b = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] != '\\' || i + 1 == s.Length) { b.Append(s[i]); continue; }
+				char c = s[++i];
+				b.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+			}
+			return b.ToString();
+		}
+
+		public static void SetInt(string key, int value) { Prefs[key] = value; }
+		public static void SetFloat(string key, float value) { Prefs[key] = value; }
+		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
+
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+
+		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
+		public static void DeleteKey(string key) { Prefs.Remove(key); }
+		public static void DeleteAll() { Prefs.Clear(); }
+
+		public static void Save()
+		{
+			StringBuilder b = new StringBuilder();
+			foreach (KeyValuePair<string, object> kv in Prefs)
+			{
+				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				b.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
+			}
+			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
+		}
+	}
+
+	public sealed class WWWForm
+	{
+		readonly List<KeyValuePair<string, object>> fields = new List<KeyValuePair<string, object>>();
+		readonly string boundary = "----StandInBoundary" + Guid.NewGuid().ToString("N");
+		bool multipart;
+
+		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, object>(fieldName, value ?? "")); }
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
+		public void AddBinaryData(string fieldName, byte[] contents) { fields.Add(new KeyValuePair<string, object>(fieldName, contents ?? new byte[0])); multipart = true; }
+
+		public Hashtable headers
+		{
+			get
+			{
+				Hashtable h = new Hashtable();
+				h["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded";
+				return h;
+			}
+		}
+
+		public byte[] data
+		{
+			get
+			{
+				if (!multipart)
+				{
+					StringBuilder b = new StringBuilder();
+					foreach (KeyValuePair<string, object> f in fields)
+					{
+						if (b.Length > 0) b.Append('&');
+						b.Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL((string)f.Value));
+					}
+					return Encoding.UTF8.GetBytes(b.ToString());
+				}
+				MemoryStream m = new MemoryStream();
+				foreach (KeyValuePair<string, object> f in fields)
+				{
+					byte[] bin = f.Value as byte[];
+					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"" +
+						(bin != null ? "; filename=\"" + f.Key + ".dat\"\r\nContent-Type: application/octet-stream" : "") + "\r\n\r\n";
+					Write(m, head);
+					if (bin != null) m.Write(bin, 0, bin.Length); else Write(m, (string)f.Value);
+					Write(m, "\r\n");
+				}
+				Write(m, "--" + boundary + "--\r\n");
+				return m.ToArray();
+			}
+		}
+
+		static void Write(MemoryStream m, string s) { byte[] b = Encoding.UTF8.GetBytes(s); m.Write(b, 0, b.Length); }
+	}
+
+	public sealed class WWW : IDisposable
+	{
+		static readonly HttpClient http = new HttpClient();
+
+		readonly object sync = new object();
+		readonly CancellationTokenSource cancel = new CancellationTokenSource();
+		byte[] _bytes = new byte[0];
+		string _error;
+		volatile bool _done;
+		AssetBundle _bundle;
+
+		public string url { get; private set; }
+
+		public WWW(string url) { Start(url, null, null); }
+		public WWW(string url, WWWForm form) { Start(url, form.data, form.headers); }
+		public WWW(string url, byte[] postData, Hashtable headers) { Start(url, postData, headers); }
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+
+		void Start(string url, byte[] postData, Hashtable headers)
+		{
+			this.url = url;
+			if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+			{
+				Task.Run(() => Request(url, postData, headers));
+				return;
+			}
+			string path = url ?? "";
+			if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				path = Uri.UnescapeDataString(path.Substring(7));
+			try { _bytes = File.ReadAllBytes(path); }
+			catch (Exception e) { _error = "Couldn't open file " + path + ": " + e.Message; }
+			_done = true;
+		}
+
+		async Task Request(string url, byte[] postData, Hashtable headers)
+		{
+			byte[] body = null;
+			string error = null;
+			try
+			{
+				HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+				string contentType = null;
+				if (postData != null) req.Content = new ByteArrayContent(postData);
+				if (headers != null)
+					foreach (DictionaryEntry h in headers)
+					{
+						string name = Convert.ToString(h.Key), value = Convert.ToString(h.Value);
+						if (string.Equals(name, "Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = value;
+						else if (!req.Headers.TryAddWithoutValidation(name, value) && req.Content != null)
+							req.Content.Headers.TryAddWithoutValidation(name, value);
+					}
+				if (req.Content != null)
+				{
+					req.Content.Headers.Remove("Content-Type");
+					req.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
+				}
+				using (HttpResponseMessage resp = await http.SendAsync(req, cancel.Token).ConfigureAwait(false))
+				{
+					body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+				}
+			}
+			catch (Exception e)
+			{
+				error = e is OperationCanceledException ? "Aborted" : e.Message;
+			}
+			lock (sync)
+			{
+				_bytes = body ?? new byte[0];
+				_error = error;
+			}
+			_done = true;
+		}
+
+		public bool isDone { get { return _done; } }
+		public float progress { get { return _done ? 1f : 0f; } }
+		public string error { get { lock (sync) return _error; } }
+		public byte[] bytes { get { lock (sync) return _bytes; } }
+		public string text { get { return Decode(bytes); } }
+
+		public Texture2D texture { get { return MakeTexture(bytes); } }
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (_bundle == null && _done)
+				{
+					string name = (url ?? "").Split('?')[0];
+					name = Path.GetFileNameWithoutExtension(name.Substring(name.LastIndexOf('/') + 1));
+					_bundle = AssetBundle.Open(Uri.UnescapeDataString(name)) ?? AssetBundle.Open(Decode(bytes).Trim());
+				}
+				return _bundle;
+			}
+		}
+
+		public void Dispose() { if (!_done) cancel.Cancel(); }
+
+		public static string EscapeURL(string s) { return System.Web.HttpUtility.UrlEncode(s ?? "", Encoding.UTF8); }
+		public static string UnEscapeURL(string s) { return System.Web.HttpUtility.UrlDecode(s ?? "", Encoding.UTF8); }
+
+		internal static string Decode(byte[] b)
+		{
+			if (b == null || b.Length == 0) return "";
+			int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+			return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+		}
+
+		// A Texture2D whose size is read from the PNG header when the bytes are a PNG (else 0 x 0).
+		internal static Texture2D MakeTexture(byte[] b)
+		{
+			int w = 0, h = 0;
+			if (b != null && b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
+			{
+				w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
+				h = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
+			}
+			return new Texture2D(w, h);
+		}
+	}
+
+	public sealed class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle bundle;
+		public AssetBundle assetBundle { get { return isDone ? bundle : null; } }
+	}
+
+	public sealed class AssetBundle : Object
+	{
+		internal static readonly Dictionary<string, Dictionary<string, Object>> registered = new Dictionary<string, Dictionary<string, Object>>();
+		Dictionary<string, Object> assets;
+
+		internal static AssetBundle Open(string name)
+		{
+			Dictionary<string, Object> a;
+			if (name == null || !registered.TryGetValue(name, out a)) return null;
+			return new AssetBundle { _name = name, assets = a };
+		}
+
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		{
+			AssetBundleCreateRequest r = new AssetBundleCreateRequest { doneFrame = Time.frameCount + 1 };
+			r.bundle = Open(WWW.Decode(binary).Trim());
+			return r;
+		}
+
+		public Object mainAsset
+		{
+			get
+			{
+				Object o;
+				if (assets == null) return null;
+				if (assets.TryGetValue("", out o) || assets.TryGetValue(_name, out o)) return o;
+				foreach (Object v in assets.Values) return v;
+				return null;
+			}
+		}
+
+		public Object Load(string name)
+		{
+			Object o;
+			return assets != null && name != null && assets.TryGetValue(name, out o) ? o : null;
+		}
+
+		public Object Load(string name, Type type)
+		{
+			Object o = Load(name);
+			return o != null && type.IsInstanceOfType(o) ? o : null;
+		}
+
+		// The registered assets are shared by every bundle opened under that name, so they stay alive.
+		public void Unload(bool unloadAllLoadedObjects) { assets = null; destroyed = true; }
+	}
+
+	public static class Caching
+	{
+		public static bool CleanCache() { return true; }
+	}
+}
