@@ -58,8 +58,7 @@ namespace Cymetec.GDK
 			Type testStateAtt;
 			Type testResultsAtt;
 			Type testPlayerAtt;
-			// Testing always returns false, so the My* attributes are used and the MyTest* ones
-			// are not.
+			// Only the test build sets Testing, which picks the MyTest* attributes over the My* ones.
 			if( Testing == true ) {
 				testConfigAtt = typeof( MyTestTurnConfig );
 				testStateAtt = typeof( MyTestTurnState );
@@ -163,7 +162,11 @@ namespace Cymetec.GDK
 		// used only for in-editor testing with Game Simulator: to initialize the game to non-connected single player
 		public static bool SimulatorConnected { get; set; }
 		public static bool TCP { get { return true; } } // Using TCP to connect
+#if TESTING
+		public static bool Testing { get { return true; } } // the test build
+#else
 		public static bool Testing { get { return false; } } // not test mode 
+#endif
 
 		/// <summary>
 		/// Testing and SimulatorConnected are not logged.

@@ -89,7 +89,8 @@ namespace Cymetec.Tests
 		
 		#endregion
 		
-		[Test]
+		// Runs before the tests that credit coins, as NUnitLite's declaration order ran it.
+		[Test, Order(1)]
 		public void TestGetInventoryQuantityInvalid()
 		{
 			// With nothing credited, an unknown balance reads as 0 rather than an error.
