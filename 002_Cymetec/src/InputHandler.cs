@@ -7,8 +7,7 @@ using UnityEngine;
 /// velocity is pixels per second over the whole gesture in game time, scaled by
 /// passiveFlickMultiplier and, on tablets, by tabletFlickScaler. Drags shorter than
 /// minDragScreenFraction of the screen height are taps and report nothing.
-/// The events and settings are static. The engine only updates an object, so the first listener
-/// creates a persistent "InputHandler" object unless one is already there.
+/// The events and settings are static; the scene holds the one handler that reads the input.
 /// </summary>
 public class InputHandler : MonoBehaviour
 {
@@ -37,71 +36,12 @@ public class InputHandler : MonoBehaviour
 	/// </summary>
 	private const float minGestureSecs = 1f / 60f;
 
-	private static OnFlickEventHandler onFlick;
-	private static OnSwipeEventHandler onSwipe;
-	private static InputHandler instance = null;
+	public static event OnFlickEventHandler OnFlick;
+	public static event OnSwipeEventHandler OnSwipe;
 
 	private bool tracking = false;
 	private Vector2 startPos = Vector2.zero;
 	private float startTime = 0f;
-
-	public static event OnFlickEventHandler OnFlick
-	{
-		add
-		{
-			onFlick += value;
-			EnsureInstance();
-		}
-		remove
-		{
-			onFlick -= value;
-		}
-	}
-
-	public static event OnSwipeEventHandler OnSwipe
-	{
-		add
-		{
-			onSwipe += value;
-			EnsureInstance();
-		}
-		remove
-		{
-			onSwipe -= value;
-		}
-	}
-
-	private static void EnsureInstance()
-	{
-		if (instance == null)
-		{
-			GameObject go = new GameObject("InputHandler");
-			DontDestroyOnLoad(go);
-			go.AddComponent<InputHandler>();
-		}
-	}
-
-	/// <summary>
-	/// Only one handler reads the input, so a second one (say, also placed in a scene) removes
-	/// itself.
-	/// </summary>
-	private void Awake()
-	{
-		if (instance != null && instance != this)
-		{
-			Destroy(this);
-			return;
-		}
-		instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (instance == this)
-		{
-			instance = null;
-		}
-	}
 
 	private void Update()
 	{
@@ -155,16 +95,16 @@ public class InputHandler : MonoBehaviour
 			dir = (delta.y > 0f) ? SwipeDir.Up : SwipeDir.Down;
 		}
 
-		if (onSwipe != null)
+		if (OnSwipe != null)
 		{
-			onSwipe(dir, startPos, endPos, velocity, distance);
+			OnSwipe(dir, startPos, endPos, velocity, distance);
 		}
 
 		// Any drag that ends higher than it started is a flick, sideways ones too; the game
 		// decides which of them throw.
-		if (delta.y > 0f && onFlick != null)
+		if (delta.y > 0f && OnFlick != null)
 		{
-			onFlick(startPos, endPos, velocity, distance);
+			OnFlick(startPos, endPos, velocity, distance);
 		}
 	}
 

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using Cymetec.GDK;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+
+/// <summary>
+/// The GDK's jobs through the app as it runs: boot, the link to the core, achievements, inventory.
+/// </summary>
+public class GdkTests
+{
+	private const string CoreReady = "{\"Message\":1005,\"Config\":{\"UseSplitView\":true}}";
+
+	[Test]
+	public void BootOpensTheAndroidChannelAndTellsTheCoreItIsReady()
+	{
+		Core.Sent();
+		Assert.AreEqual(1, (int)Core.AllSent[0]["Message"]);
+		Assert.IsNotNull(Core.Gdk.GetComponent<AndroidChannel>());
+		Assert.IsNotNull(Core.Gdk.GetComponent<Cache>());
+	}
+
+	[Test]
+	public void CoreMessageArrivesInPiecesAndIsRoutedOnDone()
+	{
+		AndroidChannel channel = Core.Gdk.GetComponent<AndroidChannel>();
+		channel.PassString(CoreReady.Substring(0, 10));
+		channel.PassString(CoreReady.Substring(10));
+		channel.PassString("DONE");
+
+		Assert.IsTrue(Core.Gdk.CoreReady);
+		Assert.IsTrue(Core.Gdk.IsTablet);
+	}
+
+	[Test]
+	public void AchievementProgressIsDeferredThenSentOnePerQuarterSecond()
+	{
+		Core.Send(CoreReady);
+		Core.Sent();
+
+		Assert.IsTrue(Core.Gdk.TrackProgress(Core.Gdk.Config.GameId, "BallsThrown", 2));
+		Assert.IsTrue(Core.Gdk.TrackProgress(Core.Gdk.Config.GameId, "CupsHit", 1));
+		Assert.IsEmpty(Core.Sent());
+
+		Core.Frames(1, 0.1f);
+		List<JObject> first = Core.Sent();
+		Core.Frames(3, 0.1f);
+		Assert.IsEmpty(Core.Sent());
+		Core.Frames(1, 0.1f);
+		List<JObject> second = Core.Sent();
+
+		Assert.AreEqual(1, first.Count);
+		Assert.AreEqual(20, (int)first[0]["Message"]);
+		Assert.AreEqual("CupsHit", (string)first[0]["Results"]["Metric"]);
+		Assert.AreEqual(1, second.Count);
+		Assert.AreEqual(2, (int)second[0]["Results"]["Quantity"]);
+	}
+
+	[Test]
+	public void AchievementProgressForAnotherGameOrWithoutQuantityIsRefused()
+	{
+		Assert.IsFalse(Core.Gdk.TrackProgress("another game", "BallsThrown", 1));
+		Assert.IsFalse(Core.Gdk.TrackProgress(Core.Gdk.Config.GameId, "", 1));
+		Assert.IsFalse(Core.Gdk.TrackProgress(Core.Gdk.Config.GameId, "BallsThrown", 0));
+	}
+
+	[Test]
+	public void DebitSendsTheAdjustmentToTheCoreAndOverdraftIsRefused()
+	{
+		Core.Sent();
+		Assert.IsTrue(Core.Gdk.CreditCoins(10, "test credit"));
+		int coins = Core.Gdk.GetCoins();
+
+		Assert.IsFalse(Core.Gdk.DebitCoins(coins + 1, "overdraft"));
+		Assert.IsEmpty(Core.Sent());
+		Assert.IsTrue(Core.Gdk.DebitCoins(3, "power-up"));
+
+		Assert.AreEqual(coins - 3, Core.Gdk.GetCoins());
+		List<JObject> sent = Core.Sent();
+		Assert.AreEqual(1, sent.Count);
+		Assert.AreEqual(7, (int)sent[0]["Message"]);
+		JToken debit = sent[0]["Results"]["InventoryCollected"][0];
+		Assert.AreEqual(-3, (int)debit["Quantity"]);
+		Assert.AreEqual("power-up", (string)debit["Memo"]);
+	}
+}
