@@ -1947,8 +1947,7 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator OnEndRound () {
 		
-		// displayedScore is advanced outside this method through SetDisplayedScore. If it never
-		// reaches currentScore, this coroutine waits forever.
+		// displayedScore is advanced through SetDisplayedScore as points are scored.
 		while (displayedScore < currentScore) { 
 			yield return 0;		
 		}
@@ -2508,6 +2507,7 @@ public class GameManager : MonoBehaviour {
 			
 			// tally the score for the main score or the BR scoreboard
 			currentScore += points;
+			SetDisplayedScore(currentScore);
 		}
 		
 		if (!wasPowerupBall || (wasPowerupBall && (overrideFlags & BonusFlags.AnyBonus) != BonusFlags.None) ) 
