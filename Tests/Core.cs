@@ -1,40 +1,30 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.InteropServices;
-using Cymetec.GDK;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 using UnityEngine;
 
 /// <summary>
 /// The app as the tests run it: "GDK" with SBGameController is made once, as the first scene holds
-/// it for the app's life. What the game sends to the core is read back from the lines stubs/jni
-/// prints on stdout, which points at a file while the tests run.
+/// it for the app's life, and the game scene is registered as stubs/Player registers it. What the
+/// game sends to the core is read back through stubs/Player's CoreLink.
 /// </summary>
 [SetUpFixture]
 public class Core
 {
-	[DllImport("libc")] private static extern int dup(int fd);
-	[DllImport("libc")] private static extern int dup2(int oldFd, int newFd);
-
 	public static SBGameController Gdk;
 	/// <summary>
 	/// Every message the game has sent to the core, in order.
 	/// </summary>
 	public static readonly List<JObject> AllSent = new List<JObject>();
-	private static string _sentPath;
-	private static int _stdout;
-	private static int _linesRead;
+	private static readonly List<string> _lines = new List<string>();
+	private static int _sentRead;
+	private static int _errorsRead;
 
 	[OneTimeSetUp]
 	public void Boot()
 	{
-		_sentPath = Path.GetTempFileName();
-		_stdout = dup(1);
-		using (FileStream file = File.OpenWrite(_sentPath))
-		{
-			dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
-		}
+		CoreLink.Open();
+		GameScene.Register();
 		GameObject gdk = new GameObject("GDK");
 		Gdk = gdk.AddComponent<SBGameController>();
 	}
@@ -42,7 +32,7 @@ public class Core
 	[OneTimeTearDown]
 	public void Shutdown()
 	{
-		dup2(_stdout, 1);
+		CoreLink.Close();
 	}
 
 	/// <summary>
@@ -50,18 +40,36 @@ public class Core
 	/// </summary>
 	public static List<JObject> Sent()
 	{
+		_lines.AddRange(CoreLink.ReadLines());
 		List<JObject> messages = new List<JObject>();
-		string[] lines = File.ReadAllLines(_sentPath);
-		for (; _linesRead < lines.Length; _linesRead++)
+		for (; _sentRead < _lines.Count; _sentRead++)
 		{
-			const string prefix = "sendScriptString: ";
-			if (lines[_linesRead].StartsWith(prefix))
+			JObject message = CoreLink.SentMessage(_lines[_sentRead]);
+			if (message != null)
 			{
-				messages.Add(JObject.Parse(lines[_linesRead].Substring(prefix.Length)));
+				messages.Add(message);
 			}
 		}
 		AllSent.AddRange(messages);
 		return messages;
+	}
+
+	/// <summary>
+	/// The error strings the game sent to the core since the last call.
+	/// </summary>
+	public static List<string> SentErrors()
+	{
+		_lines.AddRange(CoreLink.ReadLines());
+		List<string> errors = new List<string>();
+		for (; _errorsRead < _lines.Count; _errorsRead++)
+		{
+			const string prefix = "sendErrorString: ";
+			if (_lines[_errorsRead].StartsWith(prefix))
+			{
+				errors.Add(_lines[_errorsRead].Substring(prefix.Length));
+			}
+		}
+		return errors;
 	}
 
 	public static List<int> SentCodes()
@@ -74,12 +82,7 @@ public class Core
 	/// </summary>
 	public static void Send(string json)
 	{
-		AndroidChannel channel = Gdk.GetComponent<AndroidChannel>();
-		for (int i = 0; i < json.Length; i += 16)
-		{
-			channel.PassString(json.Substring(i, System.Math.Min(16, json.Length - i)));
-		}
-		channel.PassString("DONE");
+		CoreApp.Send(json, 16);
 	}
 
 	public static void Frames(int count, float deltaTime = 0.1f)

@@ -4,11 +4,7 @@
 // once EndTurn (6) has gone to the core, 1 if that takes more than MaxFrames frames.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Runtime.InteropServices;
 using Cymetec.GDK;
-using Microsoft.Win32.SafeHandles;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -16,37 +12,20 @@ public static class Program
 {
 	private const float FrameSecs = 1f / 30f;
 	private const int MaxFrames = 30 * 60 * 10;
-	private const string SentPrefix = "sendScriptString: ";
 
-	[DllImport("libc")] private static extern int dup(int fd);
-	[DllImport("libc")] private static extern int dup2(int oldFd, int newFd);
-
-	// What goes to fd 1 (the game's messages printed by stubs/jni, and its logs) lands in a file
-	// first, so the core can read the messages; every line is passed on to the real stdout.
-	private static string _capturePath;
-	private static long _captureRead;
-	private static StreamWriter _out;
 	private static readonly Queue<JObject> _sent = new Queue<JObject>();
 
 	public static int Main()
 	{
-		_capturePath = Path.GetTempFileName();
-		int stdout = dup(1);
-		_out = new StreamWriter(new FileStream(new SafeFileHandle((IntPtr)stdout, false), FileAccess.Write)) { AutoFlush = true };
-		using (FileStream file = File.OpenWrite(_capturePath))
-		{
-			dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
-		}
+		CoreLink.Open();
 		try
 		{
 			return Play();
 		}
 		finally
 		{
-			Console.Out.Flush();
 			Pump();
-			dup2(stdout, 1);
-			File.Delete(_capturePath);
+			CoreLink.Close();
 		}
 	}
 
@@ -59,7 +38,7 @@ public static class Program
 		SendToGame(CoreApp.NewTurn());
 
 		bool tappedPlay = false;
-		int flickFrame = -1, ballsThrown = 0, rollingFrames = 0;
+		int ballsThrown = 0, rollingFrames = 0;
 		for (int frame = 0; frame < MaxFrames; frame++)
 		{
 			Frame();
@@ -96,31 +75,24 @@ public static class Program
 			}
 
 			// The physics: a ball on its way up the lane drops into a hole after half a second.
-			Ball rolling = UnityEngine.Object.FindObjectsOfType(typeof(Ball)).Cast<Ball>().FirstOrDefault(b => b.IsRolling());
+			Ball rolling = Device.RollingBall();
 			if (rolling != null)
 			{
 				if (++rollingFrames >= 15)
 				{
 					rollingFrames = 0;
-					Hole[] holes = UnityEngine.Object.FindObjectsOfType(typeof(Hole)).Cast<Hole>().Where(h => h.points > 0).OrderBy(h => h.name).ToArray();
+					Hole[] holes = Device.ScoringHoles();
 					Hole hole = holes[ballsThrown % holes.Length];
 					ballsThrown++;
-					hole.SendMessage("OnTriggerEnter", rolling.collider);
+					Device.Reach(rolling, hole);
 					Say("ball " + ballsThrown + " into " + hole.name + ": score " + game.GetScore());
 				}
 				continue;
 			}
 
-			// The player flicks: press low on the screen, drag up over a few frames, let go.
-			if (flickFrame < 0 && game.IsGameActive() && game.GetBallsRemaining() > 0)
+			if (game.IsGameActive() && game.GetBallsRemaining() > 0)
 			{
-				flickFrame = 0;
-			}
-			if (flickFrame >= 0)
-			{
-				Host.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * (0.15f + 0.1f * flickFrame), 0f);
-				Host.mouseButton = flickFrame < 4;
-				flickFrame = flickFrame < 4 ? flickFrame + 1 : -1;
+				Device.Flick(Frame);
 			}
 		}
 		Say("the turn did not end within " + MaxFrames + " frames");
@@ -142,9 +114,8 @@ public static class Program
 
 	private static void Say(string line)
 	{
-		Console.Out.Flush();
 		Pump();
-		_out.WriteLine(line);
+		CoreLink.Stdout.WriteLine(line);
 	}
 
 	/// <summary>
@@ -152,24 +123,13 @@ public static class Program
 	/// </summary>
 	private static void Pump()
 	{
-		using (FileStream file = new FileStream(_capturePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+		foreach (string line in CoreLink.ReadLines())
 		{
-			file.Position = _captureRead;
-			byte[] bytes = new byte[file.Length - _captureRead];
-			int count = file.Read(bytes, 0, bytes.Length);
-			int end = count > 0 ? Array.LastIndexOf(bytes, (byte)'\n', count - 1) + 1 : 0;
-			if (end <= 0)
+			CoreLink.Stdout.WriteLine(line);
+			JObject message = CoreLink.SentMessage(line);
+			if (message != null)
 			{
-				return;
-			}
-			_captureRead += end;
-			foreach (string line in System.Text.Encoding.UTF8.GetString(bytes, 0, end).Split('\n', StringSplitOptions.RemoveEmptyEntries))
-			{
-				_out.WriteLine(line);
-				if (line.StartsWith(SentPrefix))
-				{
-					_sent.Enqueue(JObject.Parse(line.Substring(SentPrefix.Length)));
-				}
+				_sent.Enqueue(message);
 			}
 		}
 	}

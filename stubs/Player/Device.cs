@@ -1,0 +1,42 @@
+// Stand-in for the device and the physics engine: the player's touches through the input stand-in,
+// and a thrown ball reaching a hole, reported as the physics engine would with OnTriggerEnter.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Device
+{
+	/// <summary>
+	/// The player's flick: press low on the screen, drag up over a few frames, let go.
+	/// </summary>
+	public static void Flick(Action frame)
+	{
+		for (int step = 0; step <= 4; step++)
+		{
+			Host.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * (0.15f + 0.1f * step), 0f);
+			Host.mouseButton = step < 4;
+			frame();
+		}
+	}
+
+	/// <summary>
+	/// A thrown ball on its way up the lane, or null.
+	/// </summary>
+	public static Ball RollingBall()
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(Ball)).Cast<Ball>().FirstOrDefault(b => b.IsRolling());
+	}
+
+	/// <summary>
+	/// The active board's holes that score, by name.
+	/// </summary>
+	public static Hole[] ScoringHoles()
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(Hole)).Cast<Hole>().Where(h => h.points > 0).OrderBy(h => h.name).ToArray();
+	}
+
+	public static void Reach(Ball ball, Hole hole)
+	{
+		hole.SendMessage("OnTriggerEnter", ball.collider);
+	}
+}
