@@ -1,0 +1,66 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The player's side of a turn in the play tests, on the game scene stubs/Player builds, with the
+/// device and physics of stubs/Player's Device.
+/// </summary>
+public static class Play
+{
+	public static GameManager Game { get { return GameManager.Instance; } }
+
+	public static void Frame()
+	{
+		Host.Frame(1f / 30f);
+	}
+
+	/// <summary>
+	/// Runs frames until the condition holds; false if it didn't within maxFrames.
+	/// </summary>
+	public static bool Until(Func<bool> condition, int maxFrames = 900)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			Frame();
+		}
+		return condition();
+	}
+
+	/// <summary>
+	/// The core sends the turn and the player taps Play on the scoreboard shown before it; returns
+	/// once the player can flick.
+	/// </summary>
+	public static void StartTurn(string newTurn)
+	{
+		Core.Send(CoreApp.CoreReady());
+		Core.Send(newTurn);
+		Until(() => Game != null && Game.GetLastUI() == UI.GameSummary);
+		GameObject.Find("PlayButton").SendMessage("OnClick");
+		Until(() => Game.IsGameActive() && Device.RollingBall() == null);
+		Core.Sent();
+	}
+
+	/// <summary>
+	/// A flick; the ball it threw, or null.
+	/// </summary>
+	public static Ball Throw()
+	{
+		Device.Flick(Frame);
+		Until(() => Device.RollingBall() != null, 10);
+		return Device.RollingBall();
+	}
+
+	/// <summary>
+	/// A flick whose ball drops into the hole.
+	/// </summary>
+	public static void ThrowInto(Hole hole)
+	{
+		Device.Reach(Throw(), hole);
+		Frame();
+	}
+
+	public static Hole Hole(string name)
+	{
+		return Array.Find(Device.ScoringHoles(), hole => hole.name == name);
+	}
+}
