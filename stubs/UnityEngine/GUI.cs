@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the immediate-mode debug GUI (GUI, GUILayout, GUISkin, GUIStyle). Plain; nothing is drawn, a button reports pressed only when the host presses it by its label.
+// Stand-in for the Unity engine (UnityEngine): the immediate-mode debug GUI (GUI, GUILayout, GUISkin, GUIStyle). Plain; nothing is drawn, a button reports pressed (a toggle flips) only when the host presses it by its label.
 namespace UnityEngine
 {
 	public class GUIStyle
@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Pressed(text) ? !value : value; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Box(Texture image, params GUILayoutOption[] options) { }

@@ -21,7 +21,7 @@ namespace UnityEngine
 		public static int screenWidth = 640, screenHeight = 960;
 		public static float screenDpi = 326;
 
-		// GUI.Button / GUILayout.Button return true when their label equals this (then it is cleared).
+		// GUI.Button / GUILayout.Button return true (GUILayout.Toggle flips) when their label equals this (then it is cleared).
 		public static string pressedButton;
 
 		static string _dataPath, _resourcesPath;

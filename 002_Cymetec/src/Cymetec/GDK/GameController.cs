@@ -780,6 +780,7 @@ namespace Cymetec.GDK
                 {
                     Logger.LogError("RequestContentBucketForCommodity: content bucket is already downloading", Logger.Channel.ASSET_LOADING);
                     failureHandler(commodity.ContentUrl);
+                    return;
                 }
 
                 if (commodity.ContentUrl.StartsWith("steamingassets://"))
@@ -2254,6 +2255,14 @@ namespace Cymetec.GDK
             MeasuringTool.Update();
 
             AttemptSendDeferredMessage();
+        }
+
+        public virtual void OnGUI()
+        {
+            if (Configuration.EnableHarness)
+            {
+                harness.Render();
+            }
         }
 
         private void AttemptSendDeferredMessage()
