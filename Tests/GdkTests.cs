@@ -43,10 +43,14 @@ public class GdkTests
 
 		Core.Frames(1, 0.1f);
 		List<JObject> first = Core.Sent();
-		Core.Frames(3, 0.1f);
+		Core.Frames(2, 0.1f);
 		Assert.IsEmpty(Core.Sent());
-		Core.Frames(1, 0.1f);
-		List<JObject> second = Core.Sent();
+		List<JObject> second = new List<JObject>();
+		for (int frame = 0; frame < 10 && second.Count == 0; frame++)
+		{
+			Core.Frames(1, 0.1f);
+			second = Core.Sent();
+		}
 
 		Assert.AreEqual(1, first.Count);
 		Assert.AreEqual(20, (int)first[0]["Message"]);

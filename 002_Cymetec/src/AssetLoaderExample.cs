@@ -75,7 +75,7 @@ public class AssetLoaderExample : MonoBehaviour
 
         if (GUI.Button(new Rect(0, 240, 400, 50), "Load test_texture_bundle - arcade_background Texture"))
         {
-            AssetBundleLoader.Instance.LoadAssetViaWWW("test_audio_bundle", "arcade_background", BundleAssetTypes.Texture, true);
+            AssetBundleLoader.Instance.LoadAssetViaWWW("test_texture_bundle", "arcade_background", BundleAssetTypes.Texture, true);
         }
     }
 

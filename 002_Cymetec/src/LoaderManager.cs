@@ -8,9 +8,9 @@ public class LoaderManager {
 
   private Dictionary<string, ContentLoader> _loaderDict = new Dictionary<string, ContentLoader>();
   /// <summary>
-  /// Static, so every LoaderManager shares the holder created by the most recent constructor.
+  /// This manager's own holder, so Unload finds its loaders by the holder's name.
   /// </summary>
-  private static GameObject HolderObject;
+  private GameObject HolderObject;
   
   public LoaderManager(string contentPath){
        GameObject o = GameObject.Find(contentPath + "-HolderObject");

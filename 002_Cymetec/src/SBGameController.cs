@@ -223,6 +223,8 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     private void HandlePerformanceMeasurements(Cymetec.GDK.BridgeMessage msg)
     {
+        MeasuringTool.StopMeasuring(false);
+        MeasuringTool.StartMeasuring(msg.ToString());
     }
 
     public override void PeekMessage(Bridge<SBTurnConfig, SBTurnState, SBTurnResults, SBPlayer>.BridgePacket bridgePacket)

@@ -301,10 +301,11 @@ namespace UnityEngine
 			return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 		}
 
-		// A Texture2D whose size is read from the PNG header when the bytes are a PNG (else 0 x 0).
+		// A Texture2D whose size is read from the PNG header when the bytes are a PNG; other bytes (an
+		// error page, a failed download) give Unity's 8 x 8 "?" placeholder.
 		internal static Texture2D MakeTexture(byte[] b)
 		{
-			int w = 0, h = 0;
+			int w = 8, h = 8;
 			if (b != null && b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
 			{
 				w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];

@@ -118,10 +118,11 @@ public abstract class DataManager<DataType, IndexType> : MonoSingleton<DataManag
 
 	protected virtual DataCache cache {
 		get {
-			// Loads from disk only once, while _cache is still null. Staleness is then checked on
-			// every read.
+			// Loads from disk only once, while _cache is still null, and indexes what it loaded by
+			// Id. Staleness is then checked on every read.
 			if(cacheBacked && _cache == null){
 				_cache = Cache.Load<DataCache>(dataTypeName);
+				_cache.data.ForEach(item => _internalDictionary[item.Id] = item);
 			}
 			
 			// The async path returns the old (or null) cache now, and the setter fills it in

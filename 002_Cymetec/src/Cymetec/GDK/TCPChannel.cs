@@ -51,6 +51,7 @@ namespace  Cymetec.GDK
 
             TcpClient client = null;
             NetworkStream clientStream = null;
+            StreamReader clientReader = null;
             bool restart = false;
             try
             {
@@ -66,10 +67,11 @@ namespace  Cymetec.GDK
                         {
                             client = _listener.AcceptTcpClient();
                             clientStream = client.GetStream();
+                            clientReader = new StreamReader(clientStream);
                         }
 
                         //for some reason with xcode+sim the update loop is never called and this only works as a blocking call
-                        string message = ReceiveMessage(clientStream);
+                        string message = ReceiveMessage(clientReader);
                         // The message is queued before the empty check, so a null from a closed
                         // connection is queued too; GetCachedMessage then returns it like an empty
                         // queue would.
@@ -80,7 +82,7 @@ namespace  Cymetec.GDK
                         if(message == null || message.Length == 0)
                         {
                             restart = true;
-                            throw new Exception();
+                            break;
                         }
                     }
                     else
@@ -186,14 +188,14 @@ namespace  Cymetec.GDK
             ChannelLog("(SEND) "+message);
         }
         
-        private string ReceiveMessage(NetworkStream stream)
+        private string ReceiveMessage(StreamReader reader)
         {
             string messageReceived = null;
 
             try {
                 // ReadLine blocks until a newline or end of stream; it returns null when the peer
-                // closes.
-                StreamReader reader = new StreamReader(stream);
+                // closes. The reader lives as long as the connection, so lines it has buffered are
+                // read on the next call.
                 messageReceived = reader.ReadLine();
 
                 ChannelLog("(RECEIVE) "+messageReceived);
