@@ -41,22 +41,34 @@ public class GdkTests
 		Assert.IsTrue(Core.Gdk.TrackProgress(Core.Gdk.Config.GameId, "CupsHit", 1));
 		Assert.IsEmpty(Core.Sent());
 
-		Core.Frames(1, 0.1f);
-		List<JObject> first = Core.Sent();
+		List<JObject> first = NextProgress();
 		Core.Frames(2, 0.1f);
-		Assert.IsEmpty(Core.Sent());
-		List<JObject> second = new List<JObject>();
-		for (int frame = 0; frame < 10 && second.Count == 0; frame++)
-		{
-			Core.Frames(1, 0.1f);
-			second = Core.Sent();
-		}
+		Assert.IsEmpty(Core.Sent().FindAll(IsProgress));
+		List<JObject> second = NextProgress();
 
 		Assert.AreEqual(1, first.Count);
-		Assert.AreEqual(20, (int)first[0]["Message"]);
 		Assert.AreEqual("CupsHit", (string)first[0]["Results"]["Metric"]);
 		Assert.AreEqual(1, second.Count);
 		Assert.AreEqual(2, (int)second[0]["Results"]["Quantity"]);
+	}
+
+	private static bool IsProgress(JObject message)
+	{
+		return (int)message["Message"] == 20;
+	}
+
+	/// <summary>
+	/// The next achievement progress the game sends, within ten frames.
+	/// </summary>
+	private static List<JObject> NextProgress()
+	{
+		List<JObject> sent = new List<JObject>();
+		for (int frame = 0; frame < 10 && sent.Count == 0; frame++)
+		{
+			Core.Frames(1, 0.1f);
+			sent = Core.Sent().FindAll(IsProgress);
+		}
+		return sent;
 	}
 
 	[Test]

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -41,6 +43,17 @@ public static class Play
 	}
 
 	/// <summary>
+	/// StartTurn, then the board's bonus cups and lanes are cleared and none is placed at random,
+	/// so a throw scores only what the test puts on the board.
+	/// </summary>
+	public static void StartPlainTurn()
+	{
+		StartTurn(CoreApp.NewTurn());
+		Game.SetBonusItems(BonusItems.None);
+		Game.ClearTheBonuses();
+	}
+
+	/// <summary>
 	/// A flick; the ball it threw, or null.
 	/// </summary>
 	public static Ball Throw()
@@ -57,6 +70,30 @@ public static class Play
 	{
 		Device.Reach(Throw(), hole);
 		Frame();
+	}
+
+	/// <summary>
+	/// Flicks every ball and drops it into the first scoring hole until the round is over (over
+	/// reads the messages sent to the core meanwhile); those messages.
+	/// </summary>
+	public static List<JObject> PlayOutRound(Func<List<JObject>, bool> over)
+	{
+		List<JObject> sent = new List<JObject>();
+		for (int frame = 0; frame < 3000 && !over(sent); frame++)
+		{
+			Ball rolling = Device.RollingBall();
+			if (rolling != null)
+			{
+				Device.Reach(rolling, Device.ScoringHoles()[0]);
+			}
+			else if (Game.IsGameActive() && Game.GetBallsRemaining() > 0)
+			{
+				Device.Flick(Frame);
+			}
+			Frame();
+			sent.AddRange(Core.Sent());
+		}
+		return sent;
 	}
 
 	public static Hole Hole(string name)

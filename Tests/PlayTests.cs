@@ -8,7 +8,7 @@ public class PlayTests
 	[Test]
 	public void FlickThrowsABallAndItsHoleScores()
 	{
-		Play.StartTurn(CoreApp.NewTurn());
+		Play.StartPlainTurn();
 		int balls = Play.Game.GetBallsRemaining();
 
 		Play.ThrowInto(Play.Hole("hole_50"));

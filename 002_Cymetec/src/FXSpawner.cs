@@ -34,8 +34,7 @@ public class FXSpawner : MonoBehaviour
 			GameManager.Instance.PlaySound(soundClip, 0.8f);
 		}
 
-		// Checks prefab while fxPrefab is spawned, so a lowEndPrefab alone spawns nothing.
-		if(prefab != null)
+		if(fxPrefab != null)
 		{
 			if(spawnAtOrigin)
 			{

@@ -1381,8 +1381,9 @@ public class GameManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Returns the match to a fresh state. It stops round coroutines, clears the overlays and
-	/// bonuses, reloads the settings from Config and resets the board. Throw data is replaced only
-	/// for a new turn; a restored turn keeps what it saved.
+	/// bonuses, reloads the settings from Config and resets the board. Throw data, the bonus-board
+	/// trigger and the free balls earned are replaced only for a new turn; a restored turn keeps
+	/// what it saved.
 	/// </summary>
 	public void ResetTheGame (bool restored=false)
 	{	
@@ -1403,18 +1404,18 @@ public class GameManager : MonoBehaviour {
 		
 		displayedScore = 0;
 	
-		bonusBoardTriggered = false;
 		offeredRefill = false;
 		
 		// Starting the miss counter at the threshold lets a free-ball hole appear in the first
 		// reshuffle.
 		missedFreeBallCount = missesBeforeFreeBall;	// call this early to allow  the rune a chance to work out the bonus buckets
-		freeBallsEarned = 0;
 		
 		ResetDefaultBoard(true);
 		
 		if (!restored)
 		{						
+			bonusBoardTriggered = false;
+			freeBallsEarned = 0;
 			boardThrowData = new BoardThrowData();		// track results
 			boardThrowData.NumThrowsStart = globalMaxBalls;
 			
@@ -2352,12 +2353,12 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only an exact BonusBall flag, after ShakeCamera is removed, grants a free ball. A BonusBall
-	/// combined with any other flag falls to the default case.
+	/// Only an exact BonusBall flag, after the display-only flags are removed, grants a free ball. A
+	/// BonusBall combined with any other flag falls to the default case.
 	/// </summary>
 	void GrantAwardsForBall(BonusFlags flags)
 	{
-		flags &= ~BonusFlags.ShakeCamera;
+		flags &= ~BonusFlags.NonMultiplierBonuses;
 				
 		switch (flags)
 		{
@@ -2383,7 +2384,7 @@ public class GameManager : MonoBehaviour {
 		int basePoints = points;
 		
 		// NOTE: this is the logic for actually calculating the score in a fair way (if we wish to toggle the usePowerUpFlags, do it in the validation function)
-		points = SBTurnValidator.GetScore( hole, points, ballType, overrideFlags, laneFlags, powerUpFlags, activePowerUpTypes );
+		points = SBTurnValidator.GetScore( hole, points, ballType, overrideFlags & ~BonusFlags.NonMultiplierBonuses, laneFlags, powerUpFlags, activePowerUpTypes );
 
 		// A base of 0 is a gutter ball. It only counts toward reshuffling the bonus buckets and
 		// adds no points.
@@ -2396,8 +2397,8 @@ public class GameManager : MonoBehaviour {
 		} 
 		else 
 		{		
-			// overrideFlags is passed before ShakeCamera is stripped, but GrantAwardsForBall
-			// strips ShakeCamera itself before comparing.
+			// overrideFlags is passed before the display-only flags are stripped, but
+			// GrantAwardsForBall strips them itself before comparing.
 			GrantAwardsForBall(overrideFlags);
 			
 			if ((overrideFlags & BonusFlags.ShakeCamera) ==  BonusFlags.ShakeCamera) 
@@ -2411,7 +2412,7 @@ public class GameManager : MonoBehaviour {
 			}
 
 			// remove any fake scores...
-			overrideFlags &= ~(BonusFlags.ShakeCamera);
+			overrideFlags &= ~BonusFlags.NonMultiplierBonuses;
 			
 			string exclaim = string.Empty;
 			
@@ -2690,7 +2691,8 @@ public class GameManager : MonoBehaviour {
 			yield return new WaitForSeconds(delaySecs);
 		}
 		
-		if (holes == null || holes.Count == 0) 
+		// The cups may have gone during the delay, as when the machine select puts the machine away.
+		if (holes == null || holes.Count == 0 || OnChangeBonusHole == null) 
 		{
 			queuedBonusItems = false;
 			yield break;
@@ -4170,7 +4172,8 @@ public class GameManager : MonoBehaviour {
 	}
 		
 	/// <summary>
-	/// Unlike GetPlayerTotalScore, this always adds the live score for the player whose turn it is.
+	/// Unlike GetPlayerTotalScore, this adds the live score for the player whose turn it is whenever
+	/// it is not yet posted to the player's scores, paused or not.
 	/// </summary>
 	public int GetPlayerTotalScoreAnalytics(PlayerIndex player) 
 	{			
@@ -4181,7 +4184,7 @@ public class GameManager : MonoBehaviour {
 			totalScore += Config.Players[(int)player].PlayerScores[i];
 		}
 		
-		if (GDK.IsPlayersTurnIndex == (int)player) 
+		if (GDK.IsPlayersTurnIndex == (int)player && State.beforePostingScores) 
 		{
 			totalScore += currentScore;
 		}

@@ -226,7 +226,7 @@ public class MachineManager : MonoBehaviour
 			MachineLoadStatus preloadStatus = MachineLoadStatus.Undefined;
 			// A machine not yet cached is loaded asynchronously and this call always returns
 			// false; the callback reports progress and can cancel by returning false.
-			if (!GameManager.GetGDK().IsMachinePrefabOnDisk(machineId))
+			if (GameManager.GetGDK().IsMachinePrefabOnDisk(machineId))
 				preloadStatus = MachineLoadStatus.LoadingFromDisk;
 			else
 			{

@@ -501,13 +501,13 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                 HandleDeviceRejectedGame();
                 break;
             case CymetecDeviceGameStatus.DeviceGameStatusOpponentResigned:
-                HandleDeviceResignedGame();
+                HandleOpponentResignedGame();
                 break;
             case CymetecDeviceGameStatus.DeviceGameStatusOpponentRejected:
                 HandleOpponentRejectedGame();
                 break;
             case CymetecDeviceGameStatus.DeviceGameStatusDeviceResigned:
-                HandleOpponentResignedGame();
+                HandleDeviceResignedGame();
                 break;
             case CymetecDeviceGameStatus.DeviceGameStatusDeviceWon:
             case CymetecDeviceGameStatus.DeviceGameStatusDeviceLost:
@@ -1574,6 +1574,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                 Analytics_MachineSelect_DownloadFailure("Commodity.ContentUrl not defined for " + machineName);
             }
             PromptUpgrade();
+            onMachineLoad(MachineLoadStatus.Failure);
             yield break;
         }
 
@@ -1606,6 +1607,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                     Analytics_MachineSelect_VersionMismatch(-1, requiredVersion);
                     Analytics_MachineSelect_DownloadFailure("AssetManifest_Bundle could not be retrieved for " + machineName);
                     PromptUpgrade();
+                    onMachineLoad(MachineLoadStatus.Failure);
                     yield break;
                 }
 
@@ -1618,6 +1620,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                         Analytics_MachineSelect_VersionMismatch(bundleModel.version, requiredVersion);
                         Analytics_MachineSelect_DownloadFailure(string.Format("Version mismatch(A) for {0}. bundleModel.version:{1}, contentUrlVersion:{2}", machineName, bundleModel.version, requiredVersion));
                         PromptUpgrade();
+                        onMachineLoad(MachineLoadStatus.Failure);
                         yield break;
                     }
                     else if (requiredVersion < bundleModel.version)

@@ -23,6 +23,7 @@ public class UIMachineGrid : MonoBehaviour
     private Transform thisTransform;
 	private bool initialized = false;
 	private bool hideInactive = true;
+	private Vector3 beginning = Vector3.zero;
     private BetterList<UIMachineItem> items = new BetterList<UIMachineItem>();
 
     private void Awake()
@@ -107,12 +108,14 @@ public class UIMachineGrid : MonoBehaviour
 
 	public void OnScrollToMachine(MachineId machineId, ScrollMode scrollMode)
 	{
-		// Items are built the first time a scroll is asked for, not in Awake.
+		// Items are built the first time a scroll is asked for, not in Awake; the panel's position
+		// then is the grid's beginning.
 		if (!initialized)
 		{
 			BuildItems();
 			Reposition();
 			initialized = true;
+			beginning = NGUITools.FindInParents<UIDraggablePanel>(gameObject).transform.localPosition;
 		}
 
 		UIMachineItem machineItem = null;
@@ -133,6 +136,10 @@ public class UIMachineGrid : MonoBehaviour
 			else if (scrollMode == ScrollMode.EnsureVisible)
 			{
 				EnsureVisible(machineItem.transform);
+			}
+			else if (scrollMode == ScrollMode.Beginning)
+			{
+				SpringPanel.Begin(NGUITools.FindInParents<UIDraggablePanel>(gameObject).gameObject, beginning, 8f);
 			}
 		}
 	}

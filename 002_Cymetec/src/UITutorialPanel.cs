@@ -365,9 +365,9 @@ public class UITutorialPanel : UIBasePanel
 			FadeWidgets(reminderWidgets, 0f);
 			showingReminder = false;
 		}
-		else if (state == TutorialState.Starting && throwsUntilTrigger > 1)
+		else if (state == TutorialState.FlickAFew && throwsUntilTrigger > 1)
 		{
-			// A weak first flick on the Starting page stops throwing and shows the swipe reminder
+			// A weak first flick on the first page stops throwing and shows the swipe reminder
 			// after half a second.
 			if (Ball.lastThrowVelocityScale < 0.25f)
 			{
@@ -515,7 +515,7 @@ public class UITutorialPanel : UIBasePanel
 	
 	private void ShowThrowingHint()
 	{
-		if (state == TutorialState.Starting)
+		if (state == TutorialState.FlickAFew)
 		{
 			if (!showingReminder)
 			{

@@ -50,6 +50,8 @@ public class ZoomCamera : MonoBehaviour {
 	/// </summary>
 	public static float globalZoomTimeScale = 0.5f;
 
+	IEnumerator zoomRoutine;
+
 	// Use this for initialization
 	void Awake() {
 		thisTransform = this.transform;
@@ -322,13 +324,11 @@ public class ZoomCamera : MonoBehaviour {
 		}
 
 		if(zoomEnabled) {
-			// The string form only stops coroutines started by name, and the StartCoroutine below
-			// passes an IEnumerator.
-			StopCoroutine("ZoomTheCamera");
+			StopCoroutine(zoomRoutine);
 			zoomEnabled = false;
 		}
 
-		StartCoroutine(ZoomTheCamera(zoomTransform, 1.4f));
+		StartCoroutine(zoomRoutine = ZoomTheCamera(zoomTransform, 1.4f));
 	}
 
 	IEnumerator ZoomTheCamera(Transform zoomTo, float timeSecs) {

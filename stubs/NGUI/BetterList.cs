@@ -6,9 +6,14 @@ public class BetterList<T>
 {
 	private readonly List<T> items = new List<T>();
 
+	/// <summary>
+	/// A read past the end gives an empty slot rather than an error, as NGUI's list reads its
+	/// backing array, which is longer than the list (GameManager reads balls[currentBall] when the
+	/// round's balls are all thrown).
+	/// </summary>
 	public T this[int i]
 	{
-		get { return items[i]; }
+		get { return i < items.Count ? items[i] : default(T); }
 		set { items[i] = value; }
 	}
 

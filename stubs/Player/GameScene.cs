@@ -25,11 +25,17 @@ public static class GameScene
 	/// </summary>
 	public static void Build()
 	{
-		// The play camera looks down the lane from above the gutter.
-		GameObject gameCamera = Make("GameCamera", null, typeof(Camera), typeof(ZoomCamera));
+		// The play camera looks down the lane from above the gutter; ZoomCamera keeps the pose it
+		// wakes with as its rest pose.
+		GameObject gameCamera = Inactive("GameCamera", null);
 		gameCamera.tag = "MainCamera";
 		gameCamera.transform.position = new Vector3(0f, 1f, -0.8f);
 		gameCamera.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+		gameCamera.AddComponent<Camera>();
+		gameCamera.AddComponent<ZoomCamera>();
+		// Passes GameManager's zoom for a slow-time throw on to ZoomCamera.
+		gameCamera.AddComponent<FXEventHandler>().fxType = FXEventHandler.FXType.OnCameraZoom;
+		gameCamera.SetActive(true);
 		Make("GUICamera", null, typeof(Camera));
 
 		// The lane (z from -0.5 to 3) and the board at its far end: the flick's raycast targets.
@@ -57,6 +63,12 @@ public static class GameScene
 		classic.machineId = MachineId.Classic;
 		classic.preloadedMachineObject = machine;
 		machines.AddComponent<MachineManager>().machineDefs.Add(classic);
+		// Basketball: known to the machine select but not on the device; locked until its commodity
+		// is owned.
+		MachineDef basketball = new MachineDef();
+		basketball.machineId = MachineId.Basketball;
+		basketball.unlocked = false;
+		machines.GetComponent<MachineManager>().machineDefs.Add(basketball);
 		machines.SetActive(true);
 
 		// PowerUps: a prefab for each PowerUpType, in its order ([0] the plain ball's, None), each
@@ -70,11 +82,44 @@ public static class GameScene
 		for (int i = 0; i < powerUpClasses.Length; i++)
 		{
 			powerUpPrefabs[i] = Prefab(((PowerUpType)i).ToString(), powerUpClasses[i]);
-			powerUpPrefabs[i].GetComponent<PowerUp>().powerUpType = (PowerUpType)i;
+			PowerUp powerUp = powerUpPrefabs[i].GetComponent<PowerUp>();
+			powerUp.powerUpType = (PowerUpType)i;
+			// The store's power-ups are counted in the inventory (MagnetHoles has no store key);
+			// those that change the throw itself, or split the ball on the ramp, lead the ball.
+			powerUp.isInventoryItem = i != (int)PowerUpType.None && i != (int)PowerUpType.MagnetHoles;
+			powerUp.isPrimaryPowerUp = powerUp is TripleBall || powerUp is StraightShot || powerUp is ClusterBall || powerUp is MultiBall;
+			powerUp.wantsCollisions = powerUp is ClusterBall || powerUp is MultiBall;
 		}
+		// The cluster's balls in one variation, with the ball's own material and trail.
+		ClusterBall cluster = powerUpPrefabs[(int)PowerUpType.ClusterBalls].GetComponent<ClusterBall>();
+		cluster.clusterBallMaterials = new Material[1];
+		cluster.clusterBallTrailPrefabs = new GameObject[1];
 		GameObject powerUps = Inactive("PowerUps", null);
 		powerUps.AddComponent<PowerUps>().powerUpPrefabs = powerUpPrefabs;
 		powerUps.SetActive(true);
+
+		// A bonus lane beside the lane's centre line: a trigger that gives a passing ball the
+		// multiplier it shows, with a child for each multiplier.
+		GameObject laneBonus = Make("lane_bonus", null, typeof(BoxCollider));
+		laneBonus.tag = "LaneBonuses";
+		laneBonus.transform.position = new Vector3(0.3f, 0.05f, 1.5f);
+		laneBonus.GetComponent<BoxCollider>().isTrigger = true;
+		laneBonus.GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
+		foreach (string multiplier in new[] { "bonus_2x", "bonus_3x", "bonus_4x" })
+		{
+			Make(multiplier, laneBonus.transform);
+		}
+		laneBonus.AddComponent<LaneBonus>();
+
+		// The lane's edges at the throwing end, which bound where a flick can start.
+		GameObject laneEdges = Make("lane_edges", null);
+		Make("left", laneEdges.transform).transform.position = new Vector3(-0.4f, 0f, 0.1f);
+		Make("right", laneEdges.transform).transform.position = new Vector3(0.4f, 0f, 0.1f);
+
+		// Where the camera zooms to follow a slow-time throw.
+		GameObject zoomTo = Make("ZoomCameraPosition", null);
+		zoomTo.transform.position = new Vector3(0f, 0.6f, 1.2f);
+		zoomTo.transform.rotation = Quaternion.Euler(40f, 0f, 0f);
 
 		// The gesture recogniser that reads the touches.
 		Make("InputHandler", null, typeof(InputHandler));
@@ -82,11 +127,23 @@ public static class GameScene
 		// The panels whose events GameManager raises unguarded on the turn's way, with the children
 		// they look up.
 		Panel("LoadingPanel", typeof(UILoadingPanel), "OverlayPanel/PopOverButton");
+		Panel("PowerUpRechargePanel", typeof(UIPowerUpRechargePanel),
+			"Name", "Description", "IconParent/Icon", "IconParent/PurchaseCount", "AddButton/Label");
 		Panel("PowerUpRefillPanel", typeof(UIPowerUpRefillPanel),
 			"MachinePowerUps/PowerUp0/IconParent/Icon", "MachinePowerUps/PowerUp0/Name", "MachinePowerUps/PowerUp0/Description",
 			"MachinePowerUps/PowerUp0/Count", "MachinePowerUps/PowerUp0/AddButton/Label",
 			"MachinePowerUps/PowerUp1/IconParent/Icon", "MachinePowerUps/PowerUp1/Name", "MachinePowerUps/PowerUp1/Description",
 			"MachinePowerUps/PowerUp1/Count", "MachinePowerUps/PowerUp1/AddButton/Label");
+
+		// The panels shown through GameManager's unguarded events on the tutorial's, the pause's
+		// and the machine select's way.
+		TutorialPanel();
+		PausePanel();
+		MachineSelectPanel();
+		VersusPanel();
+		ScoreBoard();
+		GoalsPanel();
+		RewardPanel();
 
 		// The main score board's marquee, which shows the texts GameManager sends it (raised
 		// unguarded on the last turn's win).
@@ -158,6 +215,194 @@ public static class GameScene
 		}
 		go.AddComponent(panel);
 		return go;
+	}
+
+	/// <summary>
+	/// The tutorial: a page per step, named for its TutorialState, with its hint; the power-up
+	/// buttons the player presses (found by their UITutorialSprite), the ticket count, the swipe
+	/// reminder, the skip button, and the ending that ends the tutorial.
+	/// </summary>
+	private static void TutorialPanel()
+	{
+		GameObject panel = new GameObject("TutorialPanel");
+		for (TutorialState step = TutorialState.FlickAFew; step <= TutorialState.GetSocial; step++)
+		{
+			GameObject page = Make(step.ToString(), panel.transform, typeof(UILabel));
+			Make("Hint", page.transform, typeof(UILabel), typeof(UITutorialHint)).GetComponent<UITutorialHint>().hint = step;
+		}
+		Transform comboHint = panel.transform.FindChild("UsePowerUpCombos/Hint");
+		Make("Arrows0", comboHint, typeof(UISprite));
+		Make("Arrows1", comboHint, typeof(UISprite));
+		GameObject powerUps = Make("PowerUps", panel.transform);
+		GameObject buttons = Make("PowerUpButtons", powerUps.transform);
+		TutorialPowerUp(buttons, PowerUpType.StraightShot, TutorialSprite.StraightShotButton);
+		TutorialPowerUp(buttons, PowerUpType.LaneChargers, TutorialSprite.LaneChargerButton);
+		Make("TicketCount", powerUps.transform, typeof(UILabel));
+		Make("SwipeReminder", panel.transform, typeof(UILabel));
+		Make("Button", Make("SkipButton", panel.transform).transform, typeof(UISprite), typeof(BoxCollider));
+		Make("Ending", panel.transform, typeof(UITutorialEnding));
+		panel.AddComponent<UIPanelAlpha>();
+		panel.AddComponent<UITutorialPanel>().enableGameCamera = true;
+	}
+
+	private static void TutorialPowerUp(GameObject buttons, PowerUpType type, TutorialSprite sprite)
+	{
+		GameObject button = Make(type.ToString(), buttons.transform);
+		Make("Icon", Make("IconParent", button.transform).transform, typeof(UISprite), typeof(UITutorialSprite))
+			.GetComponent<UITutorialSprite>().spriteId = sprite;
+		Make("Glow", button.transform);
+		button.AddComponent<UITutorialPowerUp>().selectedPowerUp = type;
+	}
+
+	/// <summary>
+	/// The in-game pause button, and the pause panel with its resume, menu, forfeit, chat and
+	/// tournament buttons.
+	/// </summary>
+	private static void PausePanel()
+	{
+		Make("PauseButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.PauseGame;
+		GameObject panel = new GameObject("PausePanel");
+		Make("ResumeButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.UnpauseGame;
+		Make("MenuButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ReturnToMenu;
+		Make("ChatButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ShowChat;
+		Make("TournamentButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ShowTournamentStats;
+		GameObject forfeit = Make("ForfeitButton", panel.transform);
+		Make("Icon", forfeit.transform, typeof(UISprite));
+		forfeit.AddComponent<UIButtonPressed>();
+		forfeit.AddComponent<UIButtonForfeit>();
+		panel.AddComponent<UIPanelAlpha>();
+		panel.AddComponent<UIPausePanel>().enableGameCamera = true;
+	}
+
+	/// <summary>
+	/// The versus screen's button to the machine select, and the machine select: the scrolling grid
+	/// that builds an item per machine from the item prefab, the selected machine's power-ups and
+	/// screenshots, and the labels and overlays that follow the selection.
+	/// </summary>
+	private static void MachineSelectPanel()
+	{
+		GameObject item = Inactive("MachineItem", null);
+		foreach (string part in new[] { "Icon", "Selection", "Badge", "Shadow" })
+		{
+			Make(part, item.transform, typeof(UISprite));
+		}
+		item.AddComponent<UIDragPanelContents>();
+		item.AddComponent<UIMachineItem>();
+		Host.MakePrefab(item);
+		item.SetActive(true);
+
+		// The versus screen's button that goes on to the machine select.
+		Make("SelectMachineButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.SelectMachine;
+		GameObject screenshots = Make("MachineScreenshots", null, typeof(Animation));
+		for (int i = 0; i < 2; i++)
+		{
+			Make("machine_" + i, screenshots.transform, typeof(Renderer)).GetComponent<Renderer>().sharedMaterial = new Material((Shader)null);
+		}
+		screenshots.AddComponent<UIMachineScreenshots>();
+
+		GameObject panel = new GameObject("MachineSelectPanel");
+		GameObject grid = Make("MachineGrid", Make("DraggableMachineGrid", panel.transform, typeof(UIPanel), typeof(UIDraggablePanel)).transform, typeof(UIMachineGrid));
+		grid.GetComponent<UIMachineGrid>().machineItemPrefab = item;
+		GameObject powerUps = Make("MachinePowerUps", panel.transform);
+		UIMachinePowerUpItem[] slots = new UIMachinePowerUpItem[2];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			GameObject slot = Make("PowerUp" + i, powerUps.transform);
+			Transform iconParent = Make("IconParent", slot.transform).transform;
+			Make("Icon", iconParent, typeof(UISprite));
+			Make("Shadow", iconParent, typeof(UISprite));
+			Make("Count", slot.transform, typeof(UILabel));
+			slots[i] = slot.AddComponent<UIMachinePowerUpItem>();
+			slots[i].powerUpIndex = (PowerUpIndex)i;
+		}
+		Make("TicketCount", panel.transform, typeof(UILabel));
+		Make("Locked", panel.transform, typeof(UIPanelAlpha), typeof(UILabel), typeof(UIMachineLockedItem));
+		Make("Unlocked", panel.transform, typeof(UIPanelAlpha), typeof(UILabel), typeof(UIMachineUnlockedItem));
+		Make("Secret", panel.transform, typeof(UIPanelAlpha), typeof(UILabel), typeof(UIMachineSecretItem));
+		Make("TicketCost", panel.transform, typeof(UILabel), typeof(UIMachineCostLabel));
+		Make("IAPCost", panel.transform, typeof(UILabel), typeof(UIMachineCostLabel)).GetComponent<UIMachineCostLabel>().unlockType = UnlockType.WithIAP;
+		Make("UnlockText", panel.transform, typeof(UILabel), typeof(UIMachineUnlockLabel));
+		UIMachineSelectPanel select = panel.AddComponent<UIMachineSelectPanel>();
+		select.enableGameCamera = true;
+		select.screenshots = screenshots.GetComponent<UIMachineScreenshots>();
+		foreach (UIMachinePowerUpItem slot in slots)
+		{
+			slot.machineSelectPanel = select;
+		}
+	}
+
+	/// <summary>
+	/// The versus panel shown on a game's first turn: its icon, each player's name and winner badge.
+	/// </summary>
+	private static void VersusPanel()
+	{
+		GameObject panel = Make("VersusPanel", null, typeof(Animation));
+		Make("VersusIcon", Make("VersusControls", panel.transform).transform, typeof(UISprite));
+		PlayerLabels(panel, "Versus");
+		foreach (PlayerIndex player in new[] { PlayerIndex.One, PlayerIndex.Two })
+		{
+			GameObject badge = Make("Versus" + player + "Winner", panel.transform);
+			Make("Badge", badge.transform, typeof(UISprite));
+			badge.AddComponent<UIWinnerBadge>().player = player;
+		}
+		panel.AddComponent<UIVersusPanel>();
+	}
+
+	/// <summary>
+	/// The scoreboard of the game summary, with each player's name.
+	/// </summary>
+	private static void ScoreBoard()
+	{
+		GameObject board = Make("ScoreBoard", null, typeof(Animation));
+		PlayerLabels(board, "ScoreBoard");
+		board.AddComponent<ScoreBoard>();
+	}
+
+	private static void PlayerLabels(GameObject panel, string prefix)
+	{
+		foreach (PlayerIndex player in new[] { PlayerIndex.One, PlayerIndex.Two })
+		{
+			Make(prefix + player + "Name", panel.transform, typeof(UILabel), typeof(UIPlayerNameLabel)).GetComponent<UIPlayerNameLabel>().player = player;
+		}
+	}
+
+	/// <summary>
+	/// The goals panel: two goal rows under the anchored "Controls".
+	/// </summary>
+	private static void GoalsPanel()
+	{
+		GameObject panel = new GameObject("GoalsPanel");
+		GameObject controls = Make("Controls", panel.transform, typeof(UIAnchor));
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject row = Inactive("Goal" + i, controls.transform);
+			UIGoalItem item = row.AddComponent<UIGoalItem>();
+			item.titleLabel = Make("Title", row.transform, typeof(UILabel)).GetComponent<UILabel>();
+			item.rewardLabel = Make("Reward", row.transform, typeof(UILabel)).GetComponent<UILabel>();
+			item.checkMark = Make("Check", row.transform, typeof(UISprite)).GetComponent<UISprite>();
+			row.SetActive(true);
+		}
+		panel.AddComponent<UIPanelAlpha>();
+		panel.AddComponent<UIGoalsPanel>();
+	}
+
+	/// <summary>
+	/// The rewards shown at a game's end: two reward items and the effect each plays as it lands.
+	/// </summary>
+	private static void RewardPanel()
+	{
+		GameObject panel = new GameObject("RewardPanel");
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject item = Make("Reward" + i, panel.transform);
+			Make("Icon", item.transform, typeof(UISprite));
+			Make("Shadow", item.transform, typeof(UISprite));
+			Make("Count", item.transform, typeof(UILabel));
+			item.AddComponent<UIRewardItem>();
+		}
+		UIRewardPanel rewards = panel.AddComponent<UIRewardPanel>();
+		rewards.particleFX = Prefab("RewardFX");
+		rewards.ticketSprite = "icon_tickets";
 	}
 
 	private static GameObject Inactive(string name, Transform parent)

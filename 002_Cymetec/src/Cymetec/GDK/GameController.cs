@@ -1770,6 +1770,7 @@ namespace Cymetec.GDK
 
         public virtual void ShowView(ConfigType config)
         {
+            Config = config;
             ShowView();
         }
         
@@ -1928,7 +1929,7 @@ namespace Cymetec.GDK
             {
                 Logger.LogWarning("GameController: Calling StartTutorial with a config with IsTutorial = false.", Logger.Channel.GAME_CALLBACKS | Logger.Channel.STATE);
             }
-            else
+            else if (config == null)
             {
                 config = new ConfigType();
             }

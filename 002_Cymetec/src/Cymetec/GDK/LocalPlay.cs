@@ -52,7 +52,7 @@ namespace Cymetec.GDK
             PlayerType currentPlayer = null;
             int playerIndex = 0;
             // The first player flagged IsPlayersTurn receives the per-player result fields copied
-            // below.
+            // below; with none flagged, the first player does, as the turn was played as theirs.
             if( newConfig.Players.Count > 0 )
             {
                 for( ; playerIndex < newConfig.Players.Count; playerIndex++ )
@@ -66,6 +66,7 @@ namespace Cymetec.GDK
                 if( playerIndex == newConfig.Players.Count )
                 {
                     Logger.LogError( "LocalPlayer: A current player wasn't found.", Logger.Channel.LOCAL_PLAY | Logger.Channel.GAME_CALLBACKS | Logger.Channel.STATE );
+                    playerIndex = 0;
                 }
 
                 currentPlayer = newConfig.Players[playerIndex];

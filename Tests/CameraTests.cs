@@ -1,0 +1,98 @@
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>
+/// The play camera's zoom and shake, and the quality chosen for low-end devices.
+/// </summary>
+public class CameraTests
+{
+	private static Transform Camera
+	{
+		get { return GameObject.Find("GameCamera").transform; }
+	}
+
+	private static ZoomCamera Zoom
+	{
+		get { return Camera.GetComponent<ZoomCamera>(); }
+	}
+
+	[Test]
+	public void BallHittingABumperScoresAndShakesTheCamera()
+	{
+		Play.StartTurn(CoreApp.NewTurn());
+		GameObject bumpers = new GameObject("Bumpers");
+		GameObject bumper = new GameObject("Bumper");
+		bumper.transform.parent = bumpers.transform;
+		bumper.AddComponent<FXBumper>();
+		Vector3 rest = Camera.position;
+		int score = Play.Game.GetScore();
+
+		bumper.SendMessage("OnTriggerEnter", Play.Throw().collider);
+		float shake = 0f;
+		for (int i = 0; i < 6; i++)
+		{
+			Play.Frame();
+			shake = Mathf.Max(shake, Vector3.Distance(rest, Camera.position));
+		}
+		Play.Until(() => false, 30);
+
+		Assert.AreEqual(score + 100, Play.Game.GetScore());
+		Assert.Greater(shake, 0.001f);
+		Assert.Less(Vector3.Distance(rest, Camera.position), 0.0001f);
+		Object.Destroy(bumpers);
+	}
+
+	[Test]
+	public void ZoomGoesToItsPoseHoldsAndReturnsAndASecondZoomReplacesTheFirst()
+	{
+		Play.StartTurn(CoreApp.NewTurn());
+		GameObject pose = new GameObject("ZoomPose");
+		pose.transform.position = new Vector3(0f, 0.5f, 1.5f);
+		Vector3 rest = Camera.position;
+
+		Camera.SendMessage("OnCameraZoom", pose.transform);
+		Play.Until(() => false, 21);
+		Camera.SendMessage("OnCameraZoom", pose.transform);
+		Play.Until(() => false, 57);
+
+		Assert.IsTrue(Zoom.IsZooming());
+		Assert.Less(Vector3.Distance(pose.transform.position, Camera.position), 0.01f);
+		Assert.IsTrue(Play.Until(() => !Zoom.IsZooming() && Time.timeScale == GameManager.globalTimeScale, 300));
+		Assert.Less(Vector3.Distance(rest, Camera.position), 0.01f);
+		Object.Destroy(pose);
+	}
+
+	[Test]
+	public void SmallScreenIsLowEndGetsTheFastestQualityAndLosesMinSpecObjects()
+	{
+		int width = Host.screenWidth, height = Host.screenHeight;
+		try
+		{
+			Host.screenWidth = 320;
+			Host.screenHeight = 480;
+			new GameObject("LowEndQuality").AddComponent<QualityManager>();
+			GameObject extra = new GameObject("MinSpecExtra");
+			extra.AddComponent<MinSpec>();
+			Play.Frame();
+
+			Assert.IsTrue(QualityManager.isLowEndDevice);
+			Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+			Assert.IsTrue(extra == null);
+		}
+		finally
+		{
+			Host.screenWidth = width;
+			Host.screenHeight = height;
+		}
+
+		GameObject forced = new GameObject("ForcedQuality");
+		forced.SetActive(false);
+		forced.AddComponent<QualityManager>().forceLowEndDevice = true;
+		forced.SetActive(true);
+		Assert.IsFalse(QualityManager.isLowEndDevice);
+		Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+
+		new GameObject("Quality").AddComponent<QualityManager>();
+		Assert.AreEqual("Fast", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+	}
+}

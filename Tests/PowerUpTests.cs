@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using System.Linq;
+using Cymetec.GDK;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+using UnityEngine;
+
+/// <summary>
+/// Power-ups: offered when none is owned, bought through the core, used for one ball with the
+/// charge sent to the core, and each type's effect on the throw, the board or the balls. The core
+/// here answers a purchase only when the test makes it.
+/// </summary>
+public class PowerUpTests
+{
+	/// <summary>
+	/// The core's inventory update (1002): the store's offer of the power-up's key, and how many of
+	/// it the player owns.
+	/// </summary>
+	private static string Inventory(PowerUpType type, int owned)
+	{
+		string key = PowerUps.GetPowerUpCommodityKey(type);
+		SBTurnConfig config = new SBTurnConfig();
+		config.Commodity.Add(new Commodity { CommodityKey = key, Name = key, Quantity = 3, Price = 0.99m, DenominationCommodityKey = "USD", DenominationCommodityName = "US Dollar", IAPSku = "test." + key });
+		config.Inventory.LineItems.Add(new InventoryLineItem { CommodityKey = key, CommodityName = key, Quantity = owned });
+		return Serialization.Serialize(BridgeMessage.CommandUnityUpdateInventory, config, null, null);
+	}
+
+	/// <summary>
+	/// A plain turn where the player owns this many of the power-up.
+	/// </summary>
+	private static void StartOwning(PowerUpType type, int owned)
+	{
+		Play.StartPlainTurn();
+		Core.Send(Inventory(type, owned));
+		Core.Sent();
+	}
+
+	private static void Flick(Vector2 from, Vector2 to)
+	{
+		for (int step = 0; step <= 4; step++)
+		{
+			Host.mousePosition = Vector3.Lerp(from, to, step / 4f);
+			Host.mouseButton = step < 4;
+			Play.Frame();
+		}
+	}
+
+	private static List<Ball> RollingBalls()
+	{
+		return Object.FindObjectsOfType(typeof(Ball)).Cast<Ball>().Where(b => b.IsRolling()).ToList();
+	}
+
+	private static JObject Debit(List<JObject> sent)
+	{
+		return (JObject)sent.Single(m => (int)m["Message"] == 7)["Results"]["InventoryCollected"][0];
+	}
+
+	[Test]
+	public void PowerUpNotOwnedIsOfferedBoughtAndOnceTheCoreCreditsItUsedForTheNextBall()
+	{
+		StartOwning(PowerUpType.StraightShot, 0);
+
+		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+		Assert.AreEqual(UI.PowerUpIAP, Play.Game.GetLastUI());
+		GameObject.Find("PowerUpRechargePanel").SendMessage("OnPurchaseSelectedPowerUp");
+		Play.Frame();
+
+		List<JObject> sent = Core.Sent();
+		Assert.AreEqual("test.StraightShot", (string)sent.Single(m => (int)m["Message"] == 8)["Results"]["PurchaseCommodity"]);
+		Assert.AreEqual(0, Core.Gdk.GetPowerUpCount(PowerUpType.StraightShot));
+		Assert.IsFalse(Play.Game.IsPowerUpActive(PowerUpType.StraightShot));
+
+		Core.Send(Inventory(PowerUpType.StraightShot, 3));
+
+		JObject debit = Debit(Core.Sent());
+		Assert.AreEqual("StraightShot", (string)debit["CommodityKey"]);
+		Assert.AreEqual(-1, (int)debit["Quantity"]);
+		Assert.AreEqual(2, Core.Gdk.GetPowerUpCount(PowerUpType.StraightShot));
+		Assert.IsTrue(Play.Game.IsPowerUpActive(PowerUpType.StraightShot));
+
+		Play.Throw();
+		Assert.IsFalse(Play.Game.IsPowerUpActive(PowerUpType.StraightShot));
+	}
+
+	[Test]
+	public void StraightShotThrowsStraightUpTheLaneWhateverTheFlicksAngle()
+	{
+		StartOwning(PowerUpType.StraightShot, 1);
+		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+
+		Flick(new Vector2(320f, 150f), new Vector2(450f, 430f));
+
+		Vector3 velocity = RollingBalls().Single().rigidbody.velocity;
+		Assert.AreEqual(0f, velocity.x, 1e-4f);
+	}
+
+	[TestCase(PowerUpType.SweetShot)]
+	[TestCase(PowerUpType.LaneChargers)]
+	public void ChargersMultiplyEveryCupOrLaneByFour(PowerUpType type)
+	{
+		StartOwning(type, 1);
+		Play.Game.ActivatePowerUp(type);
+
+		Ball ball = Play.Throw();
+		GameObject.Find("lane_bonus").SendMessage("OnTriggerEnter", ball.collider);
+		Device.Reach(ball, Play.Hole("hole_10"));
+		Play.Frame();
+
+		Assert.AreEqual(40, Play.Game.GetScore());
+	}
+
+	[Test]
+	public void SlowTimeSlowsTheGameForTheThrow()
+	{
+		StartOwning(PowerUpType.SlowMoBall, 1);
+		Play.Game.ActivatePowerUp(PowerUpType.SlowMoBall);
+
+		Play.Throw();
+
+		Assert.AreEqual(0.5f, Time.timeScale);
+	}
+
+	[Test]
+	public void TripleBallThrowsTwoMoreBallsAfterTheFirst()
+	{
+		StartOwning(PowerUpType.TripleBall, 1);
+		int balls = Play.Game.GetBallsRemaining();
+		Play.Game.ActivatePowerUp(PowerUpType.TripleBall);
+
+		Play.Throw();
+		Play.Until(() => RollingBalls().Count == 3, 30);
+
+		Assert.AreEqual(3, RollingBalls().Count);
+		Assert.AreEqual(balls - 1, Play.Game.GetBallsRemaining());
+	}
+
+	[TestCase(PowerUpType.ClusterBalls, 4)]
+	[TestCase(PowerUpType.MultiBall, 2)]
+	public void BallSplitsWhenItHitsTheRamp(PowerUpType type, int rolling)
+	{
+		StartOwning(type, 1);
+		Play.Game.ActivatePowerUp(type);
+
+		Ball ball = Play.Throw();
+		ball.SendMessage("OnCollisionStay", new Collision(null, ball.rigidbody.velocity, new ContactPoint(ball.transform.position, new Vector3(0f, 0.573f, -0.819f))));
+
+		Assert.AreEqual(rolling, RollingBalls().Count);
+	}
+
+	[Test]
+	public void ThreeMoreBallsInTheLastBallWaitChargeThreeAndPlayGoesOn()
+	{
+		StartOwning(PowerUpType.ThreeMoreBalls, 5);
+		while (Play.Game.GetBallsRemaining() > 0)
+		{
+			Play.ThrowInto(Play.Hole("hole_10"));
+		}
+		Assert.IsFalse(Play.Game.IsGameActive());
+
+		Play.Game.OnCommand(Command.BuyThreeMore);
+
+		JObject debit = Debit(Core.Sent());
+		Assert.AreEqual("ExtraBall", (string)debit["CommodityKey"]);
+		Assert.AreEqual(-3, (int)debit["Quantity"]);
+		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
+		Assert.IsTrue(Play.Game.IsGameActive());
+		Assert.AreEqual(3, Core.Gdk.State.boardThrowData.NumThrowsPurchased);
+	}
+
+	[Test]
+	public void PowerUpIsRefusedWithoutChargeWhenItHasNoStoreKeyOrNoBallIsLeft()
+	{
+		StartOwning(PowerUpType.TripleBall, 1);
+
+		Play.Game.ActivatePowerUp(PowerUpType.MagnetHoles);
+		while (Play.Game.GetBallsRemaining() > 0)
+		{
+			Play.ThrowInto(Play.Hole("hole_10"));
+		}
+		Play.Game.ActivatePowerUp(PowerUpType.TripleBall);
+
+		Assert.IsEmpty(Core.Sent().Where(m => (int)m["Message"] == 7 || (int)m["Message"] == 8));
+		Assert.AreEqual(1, Core.Gdk.GetPowerUpCount(PowerUpType.TripleBall));
+		Assert.IsEmpty(Play.Game.GetActivePowerUps());
+	}
+
+	[Test]
+	public void RefillPanelBuysTheMachinesPowerUpAndGrantsNothingUnpaid()
+	{
+		StartOwning(PowerUpType.LaneChargers, 0);
+
+		GameObject.Find("PowerUpRefillPanel").SendMessage("OnPurchasePowerUp", PowerUpIndex.Two);
+
+		Assert.AreEqual("test.LaneCharger", (string)Core.Sent().Single(m => (int)m["Message"] == 8)["Results"]["PurchaseCommodity"]);
+		Assert.AreEqual(0, PowerUps.GetPowerUpCount(PowerUpType.LaneChargers));
+	}
+}
