@@ -32,8 +32,7 @@ namespace UnityEngine
 			{
 				if (_dataPath == null)
 				{
-					string cwd = Path.Combine(Directory.GetCurrentDirectory(), "UnityData");
-					_dataPath = Directory.Exists(cwd) ? cwd : Path.Combine(Path.GetTempPath(), "UnityData");
+					_dataPath = Path.Combine(AppContext.BaseDirectory, "UnityData");
 				}
 				Directory.CreateDirectory(_dataPath);
 				return _dataPath;
