@@ -1,5 +1,5 @@
 // Stand-in for NUnitLite's Unity runner: runs the calling assembly's tests through NUnit's own
-// runner API and logs the outcome of each test and the totals.
+// runner API and logs the totals.
 using System.Collections.Generic;
 using System.Reflection;
 using NUnit.Framework.Api;
