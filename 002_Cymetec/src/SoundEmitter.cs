@@ -19,11 +19,6 @@ public class SoundEmitter : MonoBehaviour
 	private void Awake()
 	{
 		source = GetComponent<AudioSource>();
-		// Also added by hand, for engines that do not honour RequireComponent.
-		if (source == null)
-		{
-			source = gameObject.AddComponent<AudioSource>();
-		}
 		source.playOnAwake = false;
 	}
 

@@ -165,6 +165,9 @@ namespace UnityEngine
 				return null;
 			}
 			if (componentType == typeof(Transform)) return _transform;
+			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+					if (required != null && GetComponent(required) == null) AddComponent(required);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			if (activeInHierarchy) EngineCore.Wake(c);
