@@ -40,16 +40,7 @@ public class Core
 	/// </summary>
 	public static List<JObject> Sent()
 	{
-		_lines.AddRange(CoreLink.ReadLines());
-		List<JObject> messages = new List<JObject>();
-		for (; _sentRead < _lines.Count; _sentRead++)
-		{
-			JObject message = CoreLink.SentMessage(_lines[_sentRead]);
-			if (message != null)
-			{
-				messages.Add(message);
-			}
-		}
+		List<JObject> messages = Take(ref _sentRead, CoreLink.SentMessage);
 		AllSent.AddRange(messages);
 		return messages;
 	}
@@ -59,17 +50,26 @@ public class Core
 	/// </summary>
 	public static List<string> SentErrors()
 	{
+		const string prefix = "sendErrorString: ";
+		return Take(ref _errorsRead, line => line.StartsWith(prefix) ? line.Substring(prefix.Length) : null);
+	}
+
+	/// <summary>
+	/// What parse finds in the lines printed since read, which moves past them.
+	/// </summary>
+	private static List<T> Take<T>(ref int read, System.Func<string, T> parse) where T : class
+	{
 		_lines.AddRange(CoreLink.ReadLines());
-		List<string> errors = new List<string>();
-		for (; _errorsRead < _lines.Count; _errorsRead++)
+		List<T> found = new List<T>();
+		for (; read < _lines.Count; read++)
 		{
-			const string prefix = "sendErrorString: ";
-			if (_lines[_errorsRead].StartsWith(prefix))
+			T item = parse(_lines[read]);
+			if (item != null)
 			{
-				errors.Add(_lines[_errorsRead].Substring(prefix.Length));
+				found.Add(item);
 			}
 		}
-		return errors;
+		return found;
 	}
 
 	public static List<int> SentCodes()

@@ -138,12 +138,16 @@ public abstract class UITweener : MonoBehaviour
 		return tween;
 	}
 
-	/// <summary>For Begin with duration 0 or less: the target is applied at once and the tween turns off.</summary>
-	protected void FinishNow()
+	/// <summary>Ends Begin once from and to are set: with duration 0 or less the target is applied at once and the tween turns off.</summary>
+	protected static T Started<T>(T tween) where T : UITweener
 	{
-		factor = 1f;
-		OnUpdate(1f, true);
-		enabled = false;
+		if (tween.duration <= 0f)
+		{
+			tween.factor = 1f;
+			tween.OnUpdate(1f, true);
+			tween.enabled = false;
+		}
+		return tween;
 	}
 }
 
@@ -191,11 +195,7 @@ public class TweenAlpha : UITweener
 		TweenAlpha tween = Prepare<TweenAlpha>(go, duration);
 		tween.from = tween.current;
 		tween.to = alpha;
-		if (duration <= 0f)
-		{
-			tween.FinishNow();
-		}
-		return tween;
+		return Started(tween);
 	}
 }
 
@@ -215,11 +215,7 @@ public class TweenScale : UITweener
 		TweenScale tween = Prepare<TweenScale>(go, duration);
 		tween.from = go.transform.localScale;
 		tween.to = scale;
-		if (duration <= 0f)
-		{
-			tween.FinishNow();
-		}
-		return tween;
+		return Started(tween);
 	}
 }
 
@@ -244,11 +240,7 @@ public class TweenColor : UITweener
 		UIWidget widget = go.GetComponent<UIWidget>();
 		tween.from = widget != null ? widget.color : Color.white;
 		tween.to = color;
-		if (duration <= 0f)
-		{
-			tween.FinishNow();
-		}
-		return tween;
+		return Started(tween);
 	}
 }
 
@@ -273,11 +265,7 @@ public class TweenAnchor : UITweener
 		UIAnchor anchor = go.GetComponent<UIAnchor>();
 		tween.from = anchor != null ? anchor.relativeOffset : Vector2.zero;
 		tween.to = offset;
-		if (duration <= 0f)
-		{
-			tween.FinishNow();
-		}
-		return tween;
+		return Started(tween);
 	}
 }
 

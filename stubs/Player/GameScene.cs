@@ -62,13 +62,14 @@ public static class GameScene
 		MachineDef classic = new MachineDef();
 		classic.machineId = MachineId.Classic;
 		classic.preloadedMachineObject = machine;
-		machines.AddComponent<MachineManager>().machineDefs.Add(classic);
+		MachineManager machineManager = machines.AddComponent<MachineManager>();
+		machineManager.machineDefs.Add(classic);
 		// Basketball: known to the machine select but not on the device; locked until its commodity
 		// is owned.
 		MachineDef basketball = new MachineDef();
 		basketball.machineId = MachineId.Basketball;
 		basketball.unlocked = false;
-		machines.GetComponent<MachineManager>().machineDefs.Add(basketball);
+		machineManager.machineDefs.Add(basketball);
 		machines.SetActive(true);
 
 		// PowerUps: a prefab for each PowerUpType, in its order ([0] the plain ball's, None), each
