@@ -76,7 +76,7 @@ public class BonusTests
 		Assert.IsFalse(Play.Until(() => Play.Game.GetLastUI() == UI.GameSummary, 60));
 		Device.Reach(last, Play.Hole("hole_10"));
 
-		Assert.IsTrue(Play.Until(() => Play.Game.GetLastUI() == UI.GameSummary));
+		Assert.IsTrue(Play.Until(() => { Play.DismissThreeMore(); return Play.Game.GetLastUI() == UI.GameSummary; }));
 	}
 
 	[Test]

@@ -69,7 +69,7 @@ public class MachineSelectTests
 		Core.Send(CoreApp.CoreReady());
 		Core.Send(WithBasketball(CoreApp.NewTurn(1, new int[0], new int[0]), 0));
 		Play.Until(() => Play.Game != null && Play.Game.GetLastUI() == UI.ShowVersus);
-		GameObject.Find("SelectMachineButton").SendMessage("OnClick");
+		Device.Tap("SelectMachineButton");
 		Play.Until(() => false, 10);
 	}
 

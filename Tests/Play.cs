@@ -37,7 +37,7 @@ public static class Play
 		Core.Send(CoreApp.CoreReady());
 		Core.Send(newTurn);
 		Until(() => Game != null && Game.GetLastUI() == UI.GameSummary);
-		GameObject.Find("PlayButton").SendMessage("OnClick");
+		Device.Tap("PlayButton");
 		Until(() => Game.IsGameActive() && Device.RollingBall() == null);
 		Core.Sent();
 	}
@@ -73,8 +73,9 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Flicks every ball and drops it into the first scoring hole until the round is over (over
-	/// reads the messages sent to the core meanwhile); those messages.
+	/// Flicks every ball and drops it into the first scoring hole, turning down the offer of three
+	/// more, until the round is over (over reads the messages sent to the core meanwhile); those
+	/// messages.
 	/// </summary>
 	public static List<JObject> PlayOutRound(Func<List<JObject>, bool> over)
 	{
@@ -86,7 +87,7 @@ public static class Play
 			{
 				Device.Reach(rolling, Device.ScoringHoles()[0]);
 			}
-			else if (Game.IsGameActive() && Game.GetBallsRemaining() > 0)
+			else if (!DismissThreeMore() && Game.IsGameActive() && Game.GetBallsRemaining() > 0)
 			{
 				Device.Flick(Frame);
 			}
@@ -94,6 +95,16 @@ public static class Play
 			sent.AddRange(Core.Sent());
 		}
 		return sent;
+	}
+
+	/// <summary>
+	/// The player turns down the offer of three more balls once the prompt is fully shown; false
+	/// while it isn't.
+	/// </summary>
+	public static bool DismissThreeMore()
+	{
+		GameObject prompt = GameObject.Find("BuyThreeMorePanel");
+		return prompt.GetComponent<UIPanelAlpha>().alpha == 1f && Device.Tap("BuyThreeMorePanel/DismissButton");
 	}
 
 	public static Hole Hole(string name)

@@ -12,7 +12,7 @@ using UnityEngine;
 public class SummaryTests
 {
 	[Test]
-	public void LastTurnWonByTheDeviceMarksItTheWinnerAndShowsTheSummary()
+	public void LastTurnPlayedThroughTheRefillPromptAndWonByTheDeviceNamesItTheWinner()
 	{
 		int won = 0;
 		OnGameWonEventHandler onWon = () => won++;
@@ -23,9 +23,9 @@ public class SummaryTests
 			Core.Send(CoreApp.CoreReady());
 			Core.Send(CoreApp.NewTurn(8, new[] { 100, 100, 100, 100 }, new[] { 1000, 1000, 1000 }));
 			Play.Until(() => Play.Game != null && Play.Game.GetLastUI() == UI.GameSummary, 30);
-			GameObject.Find("PlayButton").SendMessage("OnClick");
+			Device.Tap("PlayButton");
 			Play.Until(() => Play.Game.GetLastUI() == UI.PowerUpRefill, 30);
-			Play.Game.OnCommand(Command.ReturnToGame);
+			Assert.IsTrue(Device.Tap("PowerUpRefillPanel/ContinueButton"));
 
 			sent = Play.PlayOutRound(messages => messages.Exists(m => (int)m["Message"] == 6));
 			Play.Until(() => Play.Game.GetLastUI() == UI.GameSummary, 90);

@@ -102,7 +102,7 @@ public class TurnTests
 		Core.Send(Turn(CoreApp.NewTurn(), config => config["DeviceGameStatus"] = (int)CymetecDeviceGameStatus.DeviceGameStatusRequest));
 		Play.Until(() => Play.Game != null && Play.Game.GetLastUI() == UI.GameSummary, 30);
 		List<int> onTurn = Core.SentCodes();
-		GameObject.Find("PlayButton").SendMessage("OnClick");
+		Device.Tap("PlayButton");
 		Play.Frame();
 		Play.Frame();
 		List<int> onPlay = Core.SentCodes();
@@ -182,7 +182,7 @@ public class TurnTests
 	{
 		Play.StartTurn(CoreApp.NewTurn());
 		Core.Send(Turn(CoreApp.NewTurn(), config => config["IsLocalGame"] = true));
-		GameObject.Find("PlayButton").SendMessage("OnClick");
+		Device.Tap("PlayButton");
 
 		int score = 0;
 		List<JObject> sent = Play.PlayOutRound(messages => (score = Core.Gdk.State.currentScore > 0 ? Core.Gdk.State.currentScore : score) > 0
@@ -204,7 +204,7 @@ public class TurnTests
 			config["IsLocalGame"] = true;
 			config["Players"][1]["IsPlayersTurn"] = false;
 		}));
-		GameObject.Find("PlayButton").SendMessage("OnClick");
+		Device.Tap("PlayButton");
 
 		Play.PlayOutRound(messages => Core.Gdk.Config.CurrentTurnIndex == 3);
 

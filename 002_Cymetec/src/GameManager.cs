@@ -3766,11 +3766,17 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void ActivateMagnetHoles () {
-		
+		for (int i=0; i < holes.Count; ++i)
+		{
+			holes[i].ActivateMagnetHole(magnetHoleFxPrefab, magnetHoleSound, magnetAttractDistance, magnetAttractVelocity);
+		}
 	}
 	
 	public void ClearTheMagnetHoles () {
-		
+		for (int i=0; i < holes.Count; ++i)
+		{
+			holes[i].DeactivateMagnetHole();
+		}
 	}
 		
 	public bool IsBonusRoundActivated () 

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI UI library: layout and input pieces (UIAnchor, UIStretch, UIButton, UICamera, UIDraggablePanel, UIDragPanelContents, UIFollowTarget, UISlider) and HUDText; they hold their values. Nothing is drawn.
+// Stand-in for the NGUI UI library: layout and input pieces (UIAnchor, UIStretch, UIButton, UIButtonMessage, UICamera, UIDraggablePanel, UIDragPanelContents, UIFollowTarget, UISlider) and HUDText; they hold their values. Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,6 +41,21 @@ public class UIButton : MonoBehaviour
 				c.enabled = value;
 			}
 			enabledWithoutCollider = value;
+		}
+	}
+}
+
+/// <summary>A button that, when clicked, sends its function name to the target.</summary>
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+
+	private void OnClick()
+	{
+		if (enabled)
+		{
+			target.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

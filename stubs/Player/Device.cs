@@ -1,5 +1,6 @@
-// Stand-in for the device and the physics engine: the player's touches through the input stand-in,
-// and a thrown ball reaching a hole, reported as the physics engine would with OnTriggerEnter.
+// Stand-in for the device and the physics engine: the player's touches through the input stand-in
+// and on the UI's buttons, and a thrown ball reaching a hole, reported as the physics engine would
+// with OnTriggerEnter.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -17,6 +18,20 @@ public static class Device
 			Host.mouseButton = step < 4;
 			frame();
 		}
+	}
+
+	/// <summary>
+	/// The player taps a button that the screen shows, found by its name or path; false when none
+	/// is shown.
+	/// </summary>
+	public static bool Tap(string button)
+	{
+		GameObject go = GameObject.Find(button);
+		if (go != null)
+		{
+			go.SendMessage("OnClick");
+		}
+		return go != null;
 	}
 
 	/// <summary>

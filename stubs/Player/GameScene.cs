@@ -25,6 +25,9 @@ public static class GameScene
 	/// </summary>
 	public static void Build()
 	{
+		// The device's quality settings, read by what wakes after it (MinSpec, the FX spawners).
+		Make("QualityManager", null, typeof(QualityManager));
+
 		// The play camera looks down the lane from above the gutter; ZoomCamera keeps the pose it
 		// wakes with as its rest pose.
 		GameObject gameCamera = Inactive("GameCamera", null);
@@ -53,11 +56,12 @@ public static class GameScene
 		GameObject board = Board(machine, "DefaultBoard", true);
 		Hole(board, "hole_10", "Classic", 10);
 		Hole(board, "hole_50", "Classic", 50);
-		Hole(board, "hole_100", "Classic", 100);
+		Hole(board, "hole_100", "Classic", 100).isMagnetHole = true;
 		Hole(board, "gutter", "Classic", 0);
 		GameObject bonusBoard = Board(machine, "BonusBoard", false);
 		Hole(bonusBoard, "hole_500", "ClassicBonus", 500);
 		Hole(bonusBoard, "gutter", "ClassicBonus", 0);
+		MachineFX(machine);
 		machine.SetActive(true);
 		MachineDef classic = new MachineDef();
 		classic.machineId = MachineId.Classic;
@@ -126,15 +130,29 @@ public static class GameScene
 		Make("InputHandler", null, typeof(InputHandler));
 
 		// The panels whose events GameManager raises unguarded on the turn's way, with the children
-		// they look up.
-		Panel("LoadingPanel", typeof(UILoadingPanel), "OverlayPanel/PopOverButton");
-		Panel("PowerUpRechargePanel", typeof(UIPowerUpRechargePanel),
+		// they look up and the buttons the player taps; the prompts show over the game.
+		Panel("LoadingPanel", "OverlayPanel/PopOverButton").AddComponent<UILoadingPanel>();
+		GameObject recharge = Panel("PowerUpRechargePanel",
 			"Name", "Description", "IconParent/Icon", "IconParent/PurchaseCount", "AddButton/Label");
-		Panel("PowerUpRefillPanel", typeof(UIPowerUpRefillPanel),
+		MessageButton(recharge.transform.FindChild("AddButton").gameObject, recharge, "OnPurchaseSelectedPowerUp");
+		Make("CloseButton", recharge.transform, typeof(UIButtonCloseIAP));
+		recharge.AddComponent<UIPanelAlpha>();
+		recharge.AddComponent<UIPowerUpRechargePanel>().enableGameCamera = true;
+		GameObject refill = Panel("PowerUpRefillPanel",
 			"MachinePowerUps/PowerUp0/IconParent/Icon", "MachinePowerUps/PowerUp0/Name", "MachinePowerUps/PowerUp0/Description",
 			"MachinePowerUps/PowerUp0/Count", "MachinePowerUps/PowerUp0/AddButton/Label",
 			"MachinePowerUps/PowerUp1/IconParent/Icon", "MachinePowerUps/PowerUp1/Name", "MachinePowerUps/PowerUp1/Description",
 			"MachinePowerUps/PowerUp1/Count", "MachinePowerUps/PowerUp1/AddButton/Label");
+		Make("ContinueButton", refill.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ReturnToGame;
+		refill.AddComponent<UIPanelAlpha>();
+		refill.AddComponent<UIPowerUpRefillPanel>().enableGameCamera = true;
+
+		// The prompt offered when the balls are spent: buy three more, or go on.
+		GameObject threeMore = new GameObject("BuyThreeMorePanel");
+		Make("BuyButton", threeMore.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.BuyThreeMore;
+		Make("DismissButton", threeMore.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.DismissBuyThreeMore;
+		threeMore.AddComponent<UIPanelAlpha>();
+		threeMore.AddComponent<UIBuyThreeMorePanel>().enableGameCamera = true;
 
 		// The panels shown through GameManager's unguarded events on the tutorial's, the pause's
 		// and the machine select's way.
@@ -159,6 +177,7 @@ public static class GameScene
 		ball.GetComponent<Ball>().velocityCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		GameObject gameManager = Inactive("GameManager", null);
 		gameManager.AddComponent<GameManager>().ballPrefab = ball;
+		gameManager.GetComponent<GameManager>().magnetHoleFxPrefab = Prefab("MagnetHoleFX");
 		gameManager.SetActive(true);
 	}
 
@@ -170,7 +189,7 @@ public static class GameScene
 		return board;
 	}
 
-	private static void Hole(GameObject board, string name, string tag, int points)
+	private static Hole Hole(GameObject board, string name, string tag, int points)
 	{
 		GameObject hole = Make(name, board.transform, typeof(BoxCollider), typeof(Hole));
 		hole.tag = tag;
@@ -179,6 +198,34 @@ public static class GameScene
 		Hole component = hole.GetComponent<Hole>();
 		component.points = points;
 		component.allowBonuses = points > 0;
+		return component;
+	}
+
+	/// <summary>
+	/// The machine's effects: a bumper, the lane lights, and sparks each time a ball is thrown (a
+	/// lighter effect on a low-end device).
+	/// </summary>
+	private static void MachineFX(GameObject machine)
+	{
+		Make("Bumper", machine.transform, typeof(BoxCollider), typeof(FXBumper)).GetComponent<BoxCollider>().isTrigger = true;
+		GameObject laneLights = Make("LaneLights", machine.transform);
+		Make("Light", laneLights.transform);
+		laneLights.AddComponent<LaneLights>();
+		GameObject throwFX = Make("ThrowFX", machine.transform, typeof(FXEventHandler));
+		throwFX.GetComponent<FXEventHandler>().fxType = FXEventHandler.FXType.OnBallThrown;
+		FXSpawner spawner = throwFX.AddComponent<FXSpawner>();
+		spawner.prefab = Prefab("ThrowSparks");
+		spawner.lowEndPrefab = Prefab("LowEndSparks");
+	}
+
+	/// <summary>
+	/// A button that sends a handler's name to its panel when the player taps it.
+	/// </summary>
+	private static void MessageButton(GameObject button, GameObject panel, string functionName)
+	{
+		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.target = panel;
+		message.functionName = functionName;
 	}
 
 	private static GameObject Make(string name, Transform parent, params Type[] components)
@@ -193,10 +240,10 @@ public static class GameScene
 	}
 
 	/// <summary>
-	/// A UI panel with the children it looks up by path: each leaf a UILabel, or a UISprite when
-	/// named "Icon".
+	/// A UI panel's object with the children it looks up by path: each leaf a UILabel, or a UISprite
+	/// when named "Icon". The panel's script goes on last, once its buttons are there.
 	/// </summary>
-	private static GameObject Panel(string name, Type panel, params string[] children)
+	private static GameObject Panel(string name, params string[] children)
 	{
 		GameObject go = new GameObject(name);
 		foreach (string path in children)
@@ -214,7 +261,6 @@ public static class GameScene
 			}
 			node.gameObject.AddComponent(node.name == "Icon" ? typeof(UISprite) : typeof(UILabel));
 		}
-		go.AddComponent(panel);
 		return go;
 	}
 
@@ -236,28 +282,29 @@ public static class GameScene
 		Make("Arrows1", comboHint, typeof(UISprite));
 		GameObject powerUps = Make("PowerUps", panel.transform);
 		GameObject buttons = Make("PowerUpButtons", powerUps.transform);
-		TutorialPowerUp(buttons, PowerUpType.StraightShot, TutorialSprite.StraightShotButton);
-		TutorialPowerUp(buttons, PowerUpType.LaneChargers, TutorialSprite.LaneChargerButton);
+		MessageButton(TutorialPowerUp(buttons, PowerUpType.StraightShot, TutorialSprite.StraightShotButton), panel, "ActivateStraightShot");
+		MessageButton(TutorialPowerUp(buttons, PowerUpType.LaneChargers, TutorialSprite.LaneChargerButton), panel, "ActivateLaneChargers");
 		Make("TicketCount", powerUps.transform, typeof(UILabel));
 		Make("SwipeReminder", panel.transform, typeof(UILabel));
-		Make("Button", Make("SkipButton", panel.transform).transform, typeof(UISprite), typeof(BoxCollider));
+		MessageButton(Make("Button", Make("SkipButton", panel.transform).transform, typeof(UISprite), typeof(BoxCollider)), panel, "SkipTutorial");
 		Make("Ending", panel.transform, typeof(UITutorialEnding));
 		panel.AddComponent<UIPanelAlpha>();
 		panel.AddComponent<UITutorialPanel>().enableGameCamera = true;
 	}
 
-	private static void TutorialPowerUp(GameObject buttons, PowerUpType type, TutorialSprite sprite)
+	private static GameObject TutorialPowerUp(GameObject buttons, PowerUpType type, TutorialSprite sprite)
 	{
 		GameObject button = Make(type.ToString(), buttons.transform);
 		Make("Icon", Make("IconParent", button.transform).transform, typeof(UISprite), typeof(UITutorialSprite))
 			.GetComponent<UITutorialSprite>().spriteId = sprite;
 		Make("Glow", button.transform);
 		button.AddComponent<UITutorialPowerUp>().selectedPowerUp = type;
+		return button;
 	}
 
 	/// <summary>
-	/// The in-game pause button, and the pause panel with its resume, menu, forfeit, chat and
-	/// tournament buttons.
+	/// The in-game pause button, and the pause panel with its resume, menu, forfeit, chat (with the
+	/// unread count) and tournament buttons.
 	/// </summary>
 	private static void PausePanel()
 	{
@@ -265,7 +312,13 @@ public static class GameScene
 		GameObject panel = new GameObject("PausePanel");
 		Make("ResumeButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.UnpauseGame;
 		Make("MenuButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ReturnToMenu;
-		Make("ChatButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ShowChat;
+		GameObject chat = Make("ChatButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand));
+		chat.GetComponent<UIButtonCommand>().commandId = Command.ShowChat;
+		// The unread chat count's badge.
+		GameObject messageCount = Make("MessageCount", chat.transform);
+		Make("Count", messageCount.transform, typeof(UILabel));
+		Make("CountBackground", messageCount.transform, typeof(UISprite));
+		messageCount.AddComponent<UIMessageCount>();
 		Make("TournamentButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ShowTournamentStats;
 		GameObject forfeit = Make("ForfeitButton", panel.transform);
 		Make("Icon", forfeit.transform, typeof(UISprite));
@@ -278,7 +331,7 @@ public static class GameScene
 	/// <summary>
 	/// The versus screen's button to the machine select, and the machine select: the scrolling grid
 	/// that builds an item per machine from the item prefab, the selected machine's power-ups and
-	/// screenshots, and the labels and overlays that follow the selection.
+	/// screenshots, the labels and overlays that follow the selection, and its play button.
 	/// </summary>
 	private static void MachineSelectPanel()
 	{
@@ -323,6 +376,7 @@ public static class GameScene
 		Make("TicketCost", panel.transform, typeof(UILabel), typeof(UIMachineCostLabel));
 		Make("IAPCost", panel.transform, typeof(UILabel), typeof(UIMachineCostLabel)).GetComponent<UIMachineCostLabel>().unlockType = UnlockType.WithIAP;
 		Make("UnlockText", panel.transform, typeof(UILabel), typeof(UIMachineUnlockLabel));
+		MessageButton(Make("PlayMachineButton", panel.transform), panel, "OnPlaySelectedMachine");
 		UIMachineSelectPanel select = panel.AddComponent<UIMachineSelectPanel>();
 		select.enableGameCamera = true;
 		select.screenshots = screenshots.GetComponent<UIMachineScreenshots>();
@@ -333,7 +387,8 @@ public static class GameScene
 	}
 
 	/// <summary>
-	/// The versus panel shown on a game's first turn: its icon, each player's name and winner badge.
+	/// The versus panel shown on a game's first turn: its icon, each player's name, avatar and winner
+	/// badge.
 	/// </summary>
 	private static void VersusPanel()
 	{
@@ -345,6 +400,7 @@ public static class GameScene
 			GameObject badge = Make("Versus" + player + "Winner", panel.transform);
 			Make("Badge", badge.transform, typeof(UISprite));
 			badge.AddComponent<UIWinnerBadge>().player = player;
+			Make("Versus" + player + "Avatar", panel.transform, typeof(UITexture), typeof(UIAvatarImage)).GetComponent<UIAvatarImage>().player = player;
 		}
 		panel.AddComponent<UIVersusPanel>();
 	}

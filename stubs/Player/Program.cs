@@ -37,7 +37,7 @@ public static class Program
 		SendToGame(CoreApp.CoreReady());
 		SendToGame(CoreApp.NewTurn());
 
-		bool tappedPlay = false;
+		bool tappedPlay = false, dismissedThreeMore = false;
 		int ballsThrown = 0, rollingFrames = 0;
 		for (int frame = 0; frame < MaxFrames; frame++)
 		{
@@ -70,7 +70,15 @@ public static class Program
 			{
 				tappedPlay = true;
 				Say("device: tap Play");
-				GameObject.Find("PlayButton").SendMessage("OnClick");
+				Device.Tap("PlayButton");
+				continue;
+			}
+
+			// The player turns down the offer of three more balls, once a turn.
+			if (!dismissedThreeMore && Device.Tap("BuyThreeMorePanel/DismissButton"))
+			{
+				dismissedThreeMore = true;
+				Say("device: tap Dismiss on the three-more prompt");
 				continue;
 			}
 
