@@ -19,16 +19,24 @@ public class GdkTests
 		Assert.IsNotNull(Core.Gdk.GetComponent<Cache>());
 	}
 
+	/// <summary>
+	/// UpdateSettings (1024) whose app settings hold only "Piece" with this value.
+	/// </summary>
+	private static string Settings(string piece)
+	{
+		return "{\"Message\":1024,\"Config\":{\"AppSettings\":{\"Piece\":\"" + piece + "\"}}}";
+	}
+
 	[Test]
 	public void CoreMessageArrivesInPiecesAndIsRoutedOnDone()
 	{
+		string settings = Settings("in pieces");
 		AndroidChannel channel = Core.Gdk.GetComponent<AndroidChannel>();
-		channel.PassString(CoreReady.Substring(0, 10));
-		channel.PassString(CoreReady.Substring(10));
+		channel.PassString(settings.Substring(0, 10));
+		channel.PassString(settings.Substring(10));
 		channel.PassString("DONE");
 
-		Assert.IsTrue(Core.Gdk.CoreReady);
-		Assert.IsTrue(Core.Gdk.IsTablet);
+		Assert.AreEqual("in pieces", Core.Gdk.Config.AppSettings["Piece"]);
 	}
 
 	[Test]
