@@ -40,6 +40,18 @@ public class GdkTests
 	}
 
 	[Test]
+	public void MalformedMessageIsReportedAndTheNextMessageIsStillTakenIn()
+	{
+		Core.Sent();
+		Assert.Catch(() => Core.Send("{\"Message\":1024,\"Config\":{\"SoundOn\":tru"));
+		CollectionAssert.AreEqual(new[] { 24 }, Core.SentCodes());
+
+		Core.Send(Settings("after the bad one"));
+
+		Assert.AreEqual("after the bad one", Core.Gdk.Config.AppSettings["Piece"]);
+	}
+
+	[Test]
 	public void AchievementProgressIsDeferredThenSentOnePerQuarterSecond()
 	{
 		Core.Send(CoreReady);

@@ -153,7 +153,7 @@ namespace Cymetec.GDK
 
         /// <summary>
         /// The host delivers a message in pieces; pieces are appended until a piece equal to
-        /// COMPLETION_TOKEN arrives, which fires the full message and resets the buffer.
+        /// COMPLETION_TOKEN arrives, which resets the buffer and fires the full message.
         /// </summary>
         public void PassString(string s)
         {
@@ -161,11 +161,12 @@ namespace Cymetec.GDK
             if (s == COMPLETION_TOKEN)
             {
                 ChannelLog("receiving: " + s);
+                string message = _message;
+                _message = string.Empty;
                 if (OnMessageReceived != null)
                 {
-                    OnMessageReceived(_message);    
+                    OnMessageReceived(message);    
                 }
-                _message = string.Empty;
             }
             else
             {
