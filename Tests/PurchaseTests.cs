@@ -79,6 +79,16 @@ public class PurchaseTests
 	}
 
 	[Test]
+	public void PurchaseByKeyOfAnUnknownCommodityIsRefusedWithoutAsking()
+	{
+		Assert.IsFalse(Core.Gdk.PurchaseCommodityWithCoins("NoSuchThing"));
+		Assert.IsFalse(Core.Gdk.PurchaseCommodityWithStars("NoSuchThing"));
+		Assert.IsFalse(Core.Gdk.PurchaseCommodityWithDollars("NoSuchThing"));
+
+		Assert.IsEmpty(Core.Sent());
+	}
+
+	[Test]
 	public void StoreOpensAndItsDismissReplyCallsTheHandlerOnce()
 	{
 		int dismissed = 0;

@@ -257,8 +257,6 @@ namespace Cymetec.GDK
             // Looks up by denomination key "Stars". The dollar and coin variants below look up by
             // denomination name instead.
             Commodity commodity = GetCommodityByCommodityKeyAndDenominationKey(commodityKey, "Stars");
-            // The lookup helpers fall back to a new Commodity rather than null, so this branch
-            // does not catch an unknown key.
             if (commodity == null)
             {
                 Logger.LogError("InventoryManager: PurchaseCommodityWithStars: unable to find commodity with commodityKey = " + commodityKey, Logger.Channel.INVENTORY_COMMODITIES_IAP);
@@ -353,7 +351,7 @@ namespace Cymetec.GDK
         #region Local Helper Methods               
         /// <summary>
         /// In the editor with no simulator connected, a synthetic commodity with Quantity 1 and no
-        /// price is returned instead of a config lookup.
+        /// price is returned instead of a config lookup. An unknown key gives null.
         /// </summary>
         private Commodity GetCommodityByCommodityKeyAndDenomination(string commodityKey, string denominationName)
         {
@@ -365,8 +363,7 @@ namespace Cymetec.GDK
                     Quantity = 1
                 };
             }
-            // Falls back to an empty Commodity, never null.
-            return commodity.Find(c => c.CommodityKey == commodityKey && c.DenominationCommodityName == denominationName) ?? new Commodity();
+            return commodity.Find(c => c.CommodityKey == commodityKey && c.DenominationCommodityName == denominationName);
         }
         
         private Commodity GetCommodityByCommodityKeyAndDenominationKey(string commodityKey, string denominationKey)
@@ -379,7 +376,7 @@ namespace Cymetec.GDK
                     Quantity = 1
                 };
             }
-            return commodity.Find(c => c.CommodityKey == commodityKey && c.DenominationCommodityKey == denominationKey) ?? new Commodity();
+            return commodity.Find(c => c.CommodityKey == commodityKey && c.DenominationCommodityKey == denominationKey);
         }
         
         #endregion
