@@ -92,6 +92,19 @@ public class ToolsTests
 	}
 
 	[Test]
+	public void MeasurementReadsFramesAtTheirRealTimeUnderTheGamesTimeScale()
+	{
+		Time.timeScale = GameManager.globalTimeScale;
+		MeasuringTool.StopMeasuring(false);
+		MeasuringTool.StartMeasuring("scaled");
+		Core.Frames(3, 0.0625f);
+
+		MeasurementResults results = MeasuringTool.StopMeasuring(false);
+		Assert.AreEqual(16, results.MinFramerate);
+		Assert.AreEqual(16, results.MaxFramerate);
+	}
+
+	[Test]
 	public void ShortOrUnknownMeasurementIsNotKeptAsATrial()
 	{
 		MeasuringTool.StopMeasuring(false);

@@ -404,7 +404,7 @@ namespace Cymetec.GDK
             {
                 // Must be called once per frame while measuring. Each call adds one frame delta,
                 // so the count is the number of frames rendered.
-                _frameDelaysInSeconds.Add(Time.deltaTime);
+                _frameDelaysInSeconds.Add(Time.unscaledDeltaTime);
             }
         }
     }
