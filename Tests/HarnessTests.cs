@@ -105,6 +105,23 @@ public class HarnessTests
 	}
 
 	[Test]
+	public void FramesPerSecondToggleDrawsTheMetersReadingUntilItIsCleared()
+	{
+		Core.Send(ShowHarness);
+		Press("Open Harness");
+		Assert.IsTrue(Press("Frames Per Second"));
+		Press("Close Harness");
+		Core.Frames(12, 0.125f);
+		CollectionAssert.AreEqual(new[] { "8 FPS" }, Host.drawnLabels);
+
+		Press("Open Harness");
+		Press("Frames Per Second");
+		Press("Close Harness");
+
+		Assert.IsEmpty(Host.drawnLabels);
+	}
+
+	[Test]
 	public void SectionThatThrowsIsCaughtAndTheHarnessKeepsWorking()
 	{
 		Core.Send(ShowHarness);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the immediate-mode debug GUI (GUI, GUILayout, GUISkin, GUIStyle). Plain; nothing is drawn, a button reports pressed (a toggle flips) only when the host presses it by its label.
+// Stand-in for the Unity engine (UnityEngine): the immediate-mode debug GUI (GUI, GUILayout, GUISkin, GUIStyle). Plain; nothing is drawn, a button reports pressed (a toggle flips) only when the host presses it by its label, and a label's text is kept for the host.
 namespace UnityEngine
 {
 	public class GUIStyle
@@ -48,7 +48,7 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Pressed(text) ? !value : value; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, params GUILayoutOption[] options) { Host.drawnLabels.Add(text); }
 		public static void Box(Texture image, params GUILayoutOption[] options) { }
 		public static void Space(float pixels) { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }

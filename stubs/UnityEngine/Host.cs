@@ -24,6 +24,9 @@ namespace UnityEngine
 		// GUI.Button / GUILayout.Button return true (GUILayout.Toggle flips) when their label equals this (then it is cleared).
 		public static string pressedButton;
 
+		// The texts GUILayout.Label drew in the last frame's OnGUI.
+		public static readonly List<string> drawnLabels = new List<string>();
+
 		static string _dataPath, _resourcesPath;
 
 		public static string dataPath
@@ -98,6 +101,7 @@ namespace UnityEngine
 				EngineCore.RunCoroutines();
 				EngineCore.RunInvokes();
 				EngineCore.RunCallback("LateUpdate");
+				drawnLabels.Clear();
 				EngineCore.RunCallback("OnGUI");
 				EngineCore.EndOfFrame();
 			}
@@ -133,6 +137,7 @@ namespace UnityEngine
 			acceleration = Vector3.zero;
 			deviceOrientation = DeviceOrientation.Portrait;
 			pressedButton = null;
+			drawnLabels.Clear();
 			Input.Reset();
 			PlayerPrefs.Unload();
 			Time.Reset();

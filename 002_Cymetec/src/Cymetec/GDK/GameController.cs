@@ -2263,6 +2263,10 @@ namespace Cymetec.GDK
             if (Configuration.EnableHarness)
             {
                 harness.Render();
+                if (harness.ShowFPS)
+                {
+                    GUILayout.Label(fpsMeter.GetFPS());
+                }
             }
         }
 
