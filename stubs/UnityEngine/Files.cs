@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources, TextAsset, PlayerPrefs, WWW, WWWForm, AssetBundle, Caching. Real files and HTTP; asset bundles come from Host.RegisterAssetBundle.
+// Stand-in for the Unity engine (UnityEngine): Resources, TextAsset, PlayerPrefs, WWW, WWWForm, AssetBundle, Caching. Real files and HTTP; an asset bundle is one the host registered under its file's name (content the core downloads) or else its file's own placeholder assets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -283,7 +283,7 @@ namespace UnityEngine
 				{
 					string name = (url ?? "").Split('?')[0];
 					name = Path.GetFileNameWithoutExtension(name.Substring(name.LastIndexOf('/') + 1));
-					_bundle = AssetBundle.Open(Uri.UnescapeDataString(name)) ?? AssetBundle.Open(Decode(bytes).Trim());
+					_bundle = AssetBundle.Open(Uri.UnescapeDataString(name)) ?? AssetBundle.Read(bytes);
 				}
 				return _bundle;
 			}
@@ -333,10 +333,37 @@ namespace UnityEngine
 			return new AssetBundle { _name = name, assets = a };
 		}
 
+		static readonly string[] kinds = { "GameObject", "Texture2D", "AudioClip", "Scene" };
+
+		// A bundle file holds its placeholder assets one a line, "<kind> <name>": an empty GameObject
+		// (a prefab), a blank Texture2D, a silent AudioClip, or a Scene, which opening the bundle makes
+		// loadable as an empty level. Other bytes (an empty file, a download's error page) are no bundle.
+		internal static AssetBundle Read(byte[] bytes)
+		{
+			List<string[]> lines = new List<string[]>();
+			foreach (string line in WWW.Decode(bytes).Split('\n'))
+			{
+				string[] p = line.Trim().Split(' ', 2);
+				if (p[0].Length == 0) continue;
+				if (p.Length != 2 || Array.IndexOf(kinds, p[0]) < 0) return null;
+				lines.Add(p);
+			}
+			if (lines.Count == 0) return null;
+			Dictionary<string, Object> a = new Dictionary<string, Object>();
+			foreach (string[] p in lines)
+			{
+				if (p[0] == "GameObject") a[p[1]] = Host.MakePrefab(new GameObject(p[1]));
+				else if (p[0] == "Texture2D") a[p[1]] = new Texture2D(8, 8) { _name = p[1] };
+				else if (p[0] == "AudioClip") a[p[1]] = new AudioClip { _name = p[1] };
+				else Host.RegisterScene(p[1], () => { });
+			}
+			return new AssetBundle { assets = a };
+		}
+
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
 			AssetBundleCreateRequest r = new AssetBundleCreateRequest { doneFrame = Time.frameCount + 1 };
-			r.bundle = Open(WWW.Decode(binary).Trim());
+			r.bundle = Read(binary);
 			return r;
 		}
 
@@ -364,7 +391,7 @@ namespace UnityEngine
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
 
-		// The registered assets are shared by every bundle opened under that name, so they stay alive.
+		// The assets stay alive: registered ones are shared by every bundle opened under that name.
 		public void Unload(bool unloadAllLoadedObjects) { assets = null; destroyed = true; }
 	}
 

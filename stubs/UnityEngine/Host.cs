@@ -54,6 +54,7 @@ namespace UnityEngine
 
 		public static void RegisterResource(string path, Object o) { Resources.registered[path] = o; }
 
+		// The assets of a bundle the core downloads, found by its file's name (shipped bundles hold their own).
 		public static void RegisterAssetBundle(string name, Dictionary<string, Object> assets) { AssetBundle.registered[name] = assets; }
 
 		// Extra (not in HOSTAPI.md): makes go and its children a prefab asset: not in the scene (no callbacks,
