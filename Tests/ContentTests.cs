@@ -187,39 +187,46 @@ public class ContentTests
 		Assert.IsFalse(secondTexture == null);
 	}
 
+	/// <summary>
+	/// The asset buttons; the scene button is left out, as its level would replace the game scene
+	/// that the other tests share.
+	/// </summary>
 	[Test]
-	public void ExampleButtonsLoadTheManifestsBundlesAndTheirAssets()
+	public void ExampleButtonsLoadTheShippedBundlesAndTheirAssets()
 	{
-		GameObject hole = Host.MakePrefab(new GameObject("Hole"));
-		GameObject machine = Host.MakePrefab(new GameObject("Machine_Classic"));
-		Texture2D background = new Texture2D(16, 16);
-		Host.RegisterAssetBundle("test_prefab_bundle", new Dictionary<string, Object> { { "Hole", hole }, { "Machine_Classic", machine } });
-		Host.RegisterAssetBundle("test_texture_bundle", new Dictionary<string, Object> { { "arcade_background", background } });
-		List<Texture> textures = new List<Texture>();
+		List<Object> loaded = new List<Object>();
 		List<AssetLoaderError> errors = new List<AssetLoaderError>();
-		AssetBundleLoader.OnTextureLoaded onTexture = (model, texture) => textures.Add(texture);
+		AssetBundleLoader.OnAudioClipLoaded onClip = (model, clip) => loaded.Add(clip);
+		AssetBundleLoader.OnTextureLoaded onTexture = (model, texture) => loaded.Add(texture);
 		AssetBundleLoader.OnLoadError onError = error => errors.Add(error);
+		AssetBundleLoader.OnAudioClipLoadedEvt += onClip;
 		AssetBundleLoader.OnTextureLoadedEvt += onTexture;
 		AssetBundleLoader.OnLoadErrorEvt += onError;
+		GameObject camera = new GameObject("ExampleCamera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
 		GameObject example = new GameObject("AssetLoaderExample");
 		example.AddComponent<AssetLoaderExample>();
 		Core.Frames(1);
 
-		foreach (string button in new[] { "Load test_prefab_bundle", "Load test_prefab_bundle - Ball Prefab", "Load test_texture_bundle - arcade_background Texture" })
+		foreach (string button in new[] { "Load test_prefab_bundle", "Load test_prefab_bundle - Ball Prefab", "Load test_audio_bundle - ball_score_01 AudioClip", "Load test_texture_bundle - arcade_background Texture" })
 		{
 			Host.pressedButton = button;
 			Core.Frames(2);
 		}
+		AssetBundleLoader.OnAudioClipLoadedEvt -= onClip;
 		AssetBundleLoader.OnTextureLoadedEvt -= onTexture;
 		AssetBundleLoader.OnLoadErrorEvt -= onError;
-		Object.Destroy(example);
-
 		GameObject holeClone = GameObject.Find("Hole(Clone)"), machineClone = GameObject.Find("Machine_Classic(Clone)");
-		Object.Destroy(holeClone);
-		Object.Destroy(machineClone);
+		foreach (GameObject made in new[] { example, camera, holeClone, machineClone })
+		{
+			Object.Destroy(made);
+		}
+
 		Assert.IsNotNull(holeClone);
 		Assert.IsNotNull(machineClone);
-		Assert.AreEqual(new Texture[] { background }, textures);
+		Assert.AreEqual(new[] { "ball_score_01", "arcade_background" }, loaded.ConvertAll(asset => asset.name));
+		Assert.IsInstanceOf<Texture2D>(loaded[1]);
 		Assert.IsEmpty(errors);
 	}
 
@@ -232,7 +239,6 @@ public class ContentTests
 		AssetBundleLoader.OnTextureLoaded onTexture = (model, texture) => textures.Add(texture);
 		AssetBundleLoader.OnLoadErrorEvt += onError;
 		AssetBundleLoader.OnTextureLoadedEvt += onTexture;
-		Host.RegisterAssetBundle("test_texture_bundle", new Dictionary<string, Object>());
 		AssetBundleLoader.Instance.InitLoader("fooGame", "");
 
 		AssetBundleLoader.Instance.LoadAssetBundleViaWWW("no_such_bundle", false);
