@@ -403,8 +403,8 @@ namespace Cymetec.GDK
             if(_isMeasuring)
             {
                 // Must be called once per frame while measuring. Each call adds one frame delta,
-                // so the count is the number of frames rendered.
-                _frameDelaysInSeconds.Add(Time.unscaledDeltaTime);
+                // unscaled as FPSMeter reads it, so the count is the number of frames rendered.
+                _frameDelaysInSeconds.Add(Time.deltaTime / Time.timeScale);
             }
         }
     }
