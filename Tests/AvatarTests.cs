@@ -21,18 +21,11 @@ public class AvatarTests
 	}
 
 	/// <summary>
-	/// The avatar widget of a player, as the game scene's UI holds it.
+	/// The avatar widget of a player on the versus panel.
 	/// </summary>
-	private static UITexture AvatarWidget(PlayerIndex player, Texture2D defaultImage)
+	private static UITexture AvatarWidget(PlayerIndex player)
 	{
-		GameObject face = new GameObject("Avatar" + player);
-		face.SetActive(false);
-		UITexture texture = face.AddComponent<UITexture>();
-		UIAvatarImage widget = face.AddComponent<UIAvatarImage>();
-		widget.player = player;
-		widget.defaultAvatarImage = defaultImage;
-		face.SetActive(true);
-		return texture;
+		return GameObject.Find("VersusPanel").transform.FindChild("Versus" + player + "Avatar").GetComponent<UITexture>();
 	}
 
 	[Test]
@@ -43,12 +36,11 @@ public class AvatarTests
 			server.Files["device.png"] = Loopback.Png(37, 23);
 			Core.Send(Turn("", server.Url("device.png")));
 			Assert.IsTrue(Loopback.Until(() => GameManager.Instance != null));
-			UITexture shown = AvatarWidget(PlayerIndex.Two, null);
+			UITexture shown = AvatarWidget(PlayerIndex.Two);
 
 			Assert.IsTrue(Loopback.Until(() => shown.mainTexture != null && shown.mainTexture.width == 37));
 			Assert.AreEqual(23, shown.mainTexture.height);
 			Assert.AreEqual("1001", GameManager.avatars[1].playerId);
-			Object.Destroy(shown.gameObject);
 		}
 	}
 
@@ -60,34 +52,32 @@ public class AvatarTests
 			string turn = Turn(server.Url("missing.png"), "");
 			Core.Send(turn);
 			Assert.IsTrue(Loopback.Until(() => GameManager.Instance != null));
-			Texture2D defaultImage = new Texture2D(64, 64);
-			UITexture shown = AvatarWidget(PlayerIndex.One, defaultImage);
+			UITexture shown = AvatarWidget(PlayerIndex.One);
 
 			Assert.IsTrue(Loopback.Until(() => GameManager.avatars[0].texture != null && GameManager.avatars[0].playerId == "2002"));
 			Assert.AreEqual(8, GameManager.avatars[0].texture.width);
-			Assert.AreSame(defaultImage, shown.mainTexture);
+			Assert.AreSame(shown.GetComponent<UIAvatarImage>().defaultAvatarImage, shown.mainTexture);
 			Core.Send(turn);
 			Assert.IsNull(Core.Gdk.GetAvatarForPlayerIndex(0).Req);
 			Assert.AreEqual(1, server.Requests.Count);
-			Object.Destroy(shown.gameObject);
 		}
 	}
 
 	[Test]
-	public void ChatUpdateShowsTheUnreadCountAndHidesTheBadgeAtZero()
+	public void ChatUpdateShowsTheUnreadCountOnThePauseMenusChatButtonUntilTheChatIsDismissed()
 	{
-		GameObject badge = new GameObject("MessageCount");
-		UILabel count = new GameObject("Count").AddComponent<UILabel>();
-		count.transform.parent = badge.transform;
-		UISprite background = new GameObject("CountBackground").AddComponent<UISprite>();
-		background.transform.parent = badge.transform;
-		badge.AddComponent<UIMessageCount>();
+		Play.StartTurn(CoreApp.NewTurn());
+		Core.Send("{\"Message\":1011,\"Config\":{\"UnReadMessageCount\":3}}");
+		Device.Tap("PauseButton");
+		Transform badge = GameObject.Find("PausePanel/ChatButton/MessageCount").transform;
+		UILabel count = badge.FindChild("Count").GetComponent<UILabel>();
 
+		Assert.AreEqual("3", count.text);
+		Assert.IsTrue(count.gameObject.activeSelf && badge.FindChild("CountBackground").gameObject.activeSelf);
 		Core.Send("{\"Message\":1011,\"Config\":{\"UnReadMessageCount\":1234}}");
 		Assert.AreEqual("1,234", count.text);
-		Assert.IsTrue(count.gameObject.activeSelf && background.gameObject.activeSelf);
-		Core.Send("{\"Message\":1011,\"Config\":{\"UnReadMessageCount\":0}}");
-		Assert.IsFalse(count.gameObject.activeSelf || background.gameObject.activeSelf);
-		Object.Destroy(badge);
+		Core.Send("{\"Message\":1021}");
+		Assert.IsFalse(count.gameObject.activeSelf || badge.FindChild("CountBackground").gameObject.activeSelf);
+		Device.Tap("PausePanel/ResumeButton");
 	}
 }

@@ -4,8 +4,8 @@ using NUnit.Framework;
 using UnityEngine;
 
 /// <summary>
-/// The bonus cups and lane dealt each turn, the bonus board round the bonus cups power up, and the
-/// wait after the last ball.
+/// The bonus cups and lane dealt each turn, the bonus board round the bonus cups power up, the
+/// wait after the last ball and the offer of three more balls.
 /// </summary>
 public class BonusTests
 {
@@ -53,7 +53,7 @@ public class BonusTests
 		ThrowAllInto("hole_10");
 		int score = Play.Game.GetScore();
 
-		Assert.IsTrue(Play.Until(() => Play.Game.IsBonusRound() && Play.Game.IsGameActive()));
+		Assert.IsTrue(Play.Until(() => { Play.DismissThreeMore(); return Play.Game.IsBonusRound() && Play.Game.IsGameActive(); }));
 		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
 		Assert.IsTrue(Play.Until(() => !GameManager.GetActiveMachine().InhibitThrowing()));
 		Play.ThrowInto(Play.Hole("hole_500"));
@@ -77,6 +77,26 @@ public class BonusTests
 		Device.Reach(last, Play.Hole("hole_10"));
 
 		Assert.IsTrue(Play.Until(() => { Play.DismissThreeMore(); return Play.Game.GetLastUI() == UI.GameSummary; }));
+	}
+
+	[TestCase(false)]
+	[TestCase(true)]
+	public void ThreeMoreOfferedOnceTheBallsAreSpentHoldsTheRoundAndDismissingGoesOn(bool bonusBoard)
+	{
+		Play.StartPlainTurn(Play.AheadTurn());
+		for (int i = 0; bonusBoard && i < 3; i++)
+		{
+			Play.Game.ActivateAllChargers(BonusFlags.Bonus2x);
+			Play.ThrowInto(Play.Hole("hole_10"));
+		}
+		ThrowAllInto("hole_10");
+
+		Assert.IsTrue(Play.Until(Play.ThreeMoreShown));
+		Assert.IsFalse(Play.Until(() => Play.Game.IsBonusRound() || Play.Game.GetLastUI() == UI.GameSummary, 60));
+		Device.Tap("BuyThreeMorePanel/DismissButton");
+
+		Assert.IsTrue(Play.Until(() => bonusBoard ? Play.Game.IsBonusRound() && Play.Game.IsGameActive() : Play.Game.GetLastUI() == UI.GameSummary));
+		Assert.IsNull(GameObject.Find("BuyThreeMorePanel/DismissButton"));
 	}
 
 	[Test]

@@ -20,10 +20,7 @@ public class CameraTests
 	public void BallHittingABumperScoresAndShakesTheCamera()
 	{
 		Play.StartTurn(CoreApp.NewTurn());
-		GameObject bumpers = new GameObject("Bumpers");
-		GameObject bumper = new GameObject("Bumper");
-		bumper.transform.parent = bumpers.transform;
-		bumper.AddComponent<FXBumper>();
+		GameObject bumper = GameObject.Find("ClassicMachine/Bumper");
 		Vector3 rest = Camera.position;
 		int score = Play.Game.GetScore();
 
@@ -39,7 +36,6 @@ public class CameraTests
 		Assert.AreEqual(score + 100, Play.Game.GetScore());
 		Assert.Greater(shake, 0.001f);
 		Assert.Less(Vector3.Distance(rest, Camera.position), 0.0001f);
-		Object.Destroy(bumpers);
 	}
 
 	[Test]
@@ -62,37 +58,43 @@ public class CameraTests
 		Object.Destroy(pose);
 	}
 
-	[Test]
-	public void SmallScreenIsLowEndGetsTheFastestQualityAndLosesMinSpecObjects()
+	/// <summary>
+	/// A copy of one of the scene's objects, woken on a screen of this size as the scene's own would
+	/// be on such a device.
+	/// </summary>
+	public static GameObject WokenOn(int width, int height, string sceneObject)
 	{
-		int width = Host.screenWidth, height = Host.screenHeight;
-		try
-		{
-			Host.screenWidth = 320;
-			Host.screenHeight = 480;
-			new GameObject("LowEndQuality").AddComponent<QualityManager>();
-			GameObject extra = new GameObject("MinSpecExtra");
-			extra.AddComponent<MinSpec>();
-			Play.Frame();
+		int regularWidth = Host.screenWidth, regularHeight = Host.screenHeight;
+		Host.screenWidth = width;
+		Host.screenHeight = height;
+		GameObject copy = (GameObject)Object.Instantiate(GameObject.Find(sceneObject));
+		Host.screenWidth = regularWidth;
+		Host.screenHeight = regularHeight;
+		return copy;
+	}
 
-			Assert.IsTrue(QualityManager.isLowEndDevice);
-			Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
-			Assert.IsTrue(extra == null);
-		}
-		finally
-		{
-			Host.screenWidth = width;
-			Host.screenHeight = height;
-		}
+	[Test]
+	public void SceneQualityIsRegularOnTheDevicesScreenAndFastestOnASmallOneOrWhenForced()
+	{
+		Play.StartTurn(CoreApp.NewTurn());
+		Assert.IsFalse(QualityManager.isLowEndDevice);
+		Assert.AreEqual("Fast", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 
-		GameObject forced = new GameObject("ForcedQuality");
-		forced.SetActive(false);
-		forced.AddComponent<QualityManager>().forceLowEndDevice = true;
-		forced.SetActive(true);
+		GameObject lowEnd = WokenOn(320, 480, "QualityManager");
+		Assert.IsTrue(QualityManager.isLowEndDevice);
+		Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+
+		QualityManager quality = GameObject.Find("QualityManager").GetComponent<QualityManager>();
+		quality.forceLowEndDevice = true;
+		GameObject forced = WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
+		quality.forceLowEndDevice = false;
 		Assert.IsFalse(QualityManager.isLowEndDevice);
 		Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 
-		new GameObject("Quality").AddComponent<QualityManager>();
+		GameObject regular = WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
 		Assert.AreEqual("Fast", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+		Object.Destroy(lowEnd);
+		Object.Destroy(forced);
+		Object.Destroy(regular);
 	}
 }

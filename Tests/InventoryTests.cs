@@ -16,7 +16,7 @@ public class InventoryTests
 		Core.Gdk.Config.Commodity.Add(new Commodity { CommodityKey = "ExtraBall", Name = "ExtraBall", Quantity = 3, Price = 0.99m, DenominationCommodityKey = "USD", DenominationCommodityName = "US Dollar", IAPSku = "test.extraball" });
 		int balls = Play.Game.GetBallsRemaining();
 		Play.Game.ActivatePowerUp(PowerUpType.ThreeMoreBalls);
-		GameObject.Find("PowerUpRechargePanel").SendMessage("OnPurchaseSelectedPowerUp");
+		Device.Tap("PowerUpRechargePanel/AddButton");
 		List<int> onBuy = Core.SentCodes();
 		List<string> unlocked = new List<string>();
 		OnMachineUnlockedEventHandler onUnlocked = key => unlocked.Add(key);

@@ -102,14 +102,14 @@ public class MachineSelectTests
 		Assert.AreEqual(1f, Alpha("Locked"));
 		Assert.AreEqual("50", Text("TicketCost"));
 		Assert.AreEqual("$2.99", Text("IAPCost"));
-		Panel.SendMessage("OnPlaySelectedMachine");
+		Device.Tap("MachineSelectPanel/PlayMachineButton");
 		Play.Until(() => false, 10);
 		Assert.AreEqual(UI.SelectMachine, Play.Game.GetLastUI());
 
 		Swipe(SwipeDir.Right);
 		Assert.AreEqual(MachineId.Classic, Selected);
 		Core.Sent();
-		Panel.SendMessage("OnPlaySelectedMachine");
+		Device.Tap("MachineSelectPanel/PlayMachineButton");
 		Play.Until(() => Play.Game.IsGameActive());
 
 		Assert.IsNull(UIMachineSelectPanel.selected);
@@ -133,7 +133,7 @@ public class MachineSelectTests
 		Assert.AreEqual(1f, Alpha("Unlocked"));
 		Assert.AreEqual("", Text("TicketCost"));
 		Core.Sent();
-		Panel.SendMessage("OnPlaySelectedMachine");
+		Device.Tap("MachineSelectPanel/PlayMachineButton");
 		JObject download = Core.Sent().Find(m => (int)m["Message"] == 33);
 		Assert.IsNotNull(download);
 		Core.Send(CoreApp.FinishedDownloadingContent((string)download["Results"]["ContentUrl"], "BasketballMachine", ""));
@@ -152,7 +152,7 @@ public class MachineSelectTests
 		Swipe(SwipeDir.Right);
 		Assert.AreEqual(MachineId.Classic, Selected);
 		Assert.AreEqual(0f, Alpha("Unlocked"));
-		Panel.SendMessage("OnPlaySelectedMachine");
+		Device.Tap("MachineSelectPanel/PlayMachineButton");
 		Play.Until(() => false, 10);
 		Assert.AreEqual(UI.ArcadeView, Play.Game.GetLastUI());
 	}

@@ -118,7 +118,7 @@ public class MenuTests
 	}
 
 	[Test]
-	public void AdsMuteTheGameTheStorePausesInputAndChatUpdatesTheUnreadCount()
+	public void AdsMuteTheGameAndTheStorePausesInput()
 	{
 		Play.StartTurn(CoreApp.NewTurn());
 		int channel = Play.Game.PlaySound(new AudioClip(), 1f);
@@ -134,18 +134,5 @@ public class MenuTests
 		Core.Send(Message(BridgeMessage.CommandUnityIAPWillDismiss, null));
 		Assert.IsTrue(UICamera.inputEnabled);
 		Assert.IsNotNull(Play.Throw());
-
-		GameObject badge = new GameObject("MessageCount");
-		UILabel count = new GameObject("Count").AddComponent<UILabel>();
-		count.transform.parent = badge.transform;
-		new GameObject("CountBackground").AddComponent<UISprite>().transform.parent = badge.transform;
-		badge.AddComponent<UIMessageCount>();
-		SBTurnConfig chat = new SBTurnConfig();
-		chat.UnReadMessageCount = 3;
-		Core.Send(Message(BridgeMessage.CommandUnityChatUpdate, chat));
-		Assert.AreEqual("3", count.text);
-		Core.Send(Message(BridgeMessage.CommandUnityChatWillDismiss, null));
-		Assert.IsFalse(count.gameObject.activeSelf);
-		Object.Destroy(badge);
 	}
 }

@@ -43,12 +43,13 @@ public static class Play
 	}
 
 	/// <summary>
-	/// StartTurn, then the board's bonus cups and lanes are cleared and none is placed at random,
-	/// so a throw scores only what the test puts on the board.
+	/// StartTurn (of CoreApp's second turn unless another is given), then the board's bonus cups
+	/// and lanes are cleared and none is placed at random, so a throw scores only what the test
+	/// puts on the board.
 	/// </summary>
-	public static void StartPlainTurn()
+	public static void StartPlainTurn(string newTurn = null)
 	{
-		StartTurn(CoreApp.NewTurn());
+		StartTurn(newTurn ?? CoreApp.NewTurn());
 		Game.SetBonusItems(BonusItems.None);
 		Game.ClearTheBonuses();
 	}
@@ -98,13 +99,29 @@ public static class Play
 	}
 
 	/// <summary>
-	/// The player turns down the offer of three more balls once the prompt is fully shown; false
-	/// while it isn't.
+	/// The second turn of a game where the opponent has scored only 10: the device is ahead once it
+	/// scores, so the offer of three more balls is always made when its balls are spent.
+	/// </summary>
+	public static string AheadTurn()
+	{
+		return CoreApp.NewTurn(2, new[] { 10 }, new int[0]);
+	}
+
+	/// <summary>
+	/// Whether the offer of three more balls is fully shown.
+	/// </summary>
+	public static bool ThreeMoreShown()
+	{
+		return GameObject.Find("BuyThreeMorePanel").GetComponent<UIPanelAlpha>().alpha == 1f;
+	}
+
+	/// <summary>
+	/// The player turns down the offer of three more balls once it is fully shown; false while it
+	/// isn't.
 	/// </summary>
 	public static bool DismissThreeMore()
 	{
-		GameObject prompt = GameObject.Find("BuyThreeMorePanel");
-		return prompt.GetComponent<UIPanelAlpha>().alpha == 1f && Device.Tap("BuyThreeMorePanel/DismissButton");
+		return ThreeMoreShown() && Device.Tap("BuyThreeMorePanel/DismissButton");
 	}
 
 	public static Hole Hole(string name)

@@ -62,7 +62,7 @@ public class PowerUpTests
 
 		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
 		Assert.AreEqual(UI.PowerUpIAP, Play.Game.GetLastUI());
-		GameObject.Find("PowerUpRechargePanel").SendMessage("OnPurchaseSelectedPowerUp");
+		Device.Tap("PowerUpRechargePanel/AddButton");
 		Play.Frame();
 
 		List<JObject> sent = Core.Sent();
@@ -80,6 +80,21 @@ public class PowerUpTests
 
 		Play.Throw();
 		Assert.IsFalse(Play.Game.IsPowerUpActive(PowerUpType.StraightShot));
+	}
+
+	[Test]
+	public void PowerUpPromptClosedBuysNothingReportsTheCancelAndPlayGoesOn()
+	{
+		StartOwning(PowerUpType.StraightShot, 0);
+		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+
+		Assert.IsTrue(Device.Tap("PowerUpRechargePanel/CloseButton"));
+
+		List<JObject> sent = Core.Sent();
+		JToken purchase = sent.Single(m => m.SelectToken("Results.Analytics.MixPanel.PowerupPurchase") != null).SelectToken("Results.Analytics.MixPanel.PowerupPurchase");
+		Assert.AreEqual(PurchaseAction.Cancel.ToString(), purchase["PurchaseAction"].ToString());
+		Assert.IsFalse(sent.Exists(m => (int)m["Message"] == 8));
+		Assert.IsNotNull(Play.Throw());
 	}
 
 	[Test]
@@ -165,6 +180,53 @@ public class PowerUpTests
 		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
 		Assert.IsTrue(Play.Game.IsGameActive());
 		Assert.AreEqual(3, Core.Gdk.State.boardThrowData.NumThrowsPurchased);
+	}
+
+	[Test]
+	public void ThreeMoreBoughtAtTheOfferPlaysOnWithThreeMoreBallsOnceTheCoreCreditsThem()
+	{
+		Play.StartPlainTurn(Play.AheadTurn());
+		Core.Send(Inventory(PowerUpType.ThreeMoreBalls, 0));
+		while (Play.Game.GetBallsRemaining() > 0)
+		{
+			Play.ThrowInto(Play.Hole("hole_10"));
+		}
+		Assert.IsTrue(Play.Until(Play.ThreeMoreShown));
+		Core.Sent();
+
+		Device.Tap("BuyThreeMorePanel/BuyButton");
+		Device.Tap("PowerUpRechargePanel/AddButton");
+		Assert.AreEqual("test.ExtraBall", (string)Core.Sent().Single(m => (int)m["Message"] == 8)["Results"]["PurchaseCommodity"]);
+		Core.Send(Inventory(PowerUpType.ThreeMoreBalls, 3));
+
+		Assert.AreEqual(-3, (int)Debit(Core.Sent())["Quantity"]);
+		Assert.IsTrue(Play.Until(() => Play.Game.IsGameActive() && GameObject.Find("BuyThreeMorePanel/DismissButton") == null));
+		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
+		Assert.IsNotNull(Play.Throw());
+	}
+
+	[Test]
+	public void MagnetBallIsPulledIntoTheMagnetHoleUntilItDropsInAHole()
+	{
+		Play.StartPlainTurn();
+		Core.Send("{\"Message\":1003}");
+		JObject restore = Core.Sent().Find(m => (int)m["Message"] == 5);
+		restore["Message"] = 1001;
+		restore["State"]["activePowerUps"] = new JArray((int)PowerUpType.MagnetHoles);
+		Core.Send(restore.ToString(Newtonsoft.Json.Formatting.None));
+		Play.Until(() => Play.Game.IsGameActive(), 30);
+		Hole magnet = Play.Hole("hole_100");
+		Ball ball = Play.Throw();
+		Assert.IsNotNull(GameObject.Find("MagnetHoleFX"));
+		ball.transform.position = magnet.transform.position;
+		Assert.IsTrue(Play.Until(() => !ball.IsRolling(), 30));
+		Device.Reach(ball, magnet);
+		Play.Frame();
+
+		Assert.IsNull(GameObject.Find("MagnetHoleFX"));
+		Ball next = Play.Throw();
+		next.transform.position = magnet.transform.position;
+		Assert.IsFalse(Play.Until(() => !next.IsRolling(), 30));
 	}
 
 	[Test]

@@ -10,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class TutorialTests
 {
+	private const string PowerUpButtons = "TutorialPanel/PowerUps/PowerUpButtons/";
+
 	private static Transform Panel
 	{
 		get { return GameObject.Find("TutorialPanel").transform; }
@@ -37,38 +39,43 @@ public class TutorialTests
 	}
 
 	/// <summary>
-	/// The player throws as each page asks and presses the power-ups the power-up pages show,
-	/// until the tutorial is over; returns what the game sent meanwhile.
+	/// The player throws once as the page asks, pressing the power-ups the power-up pages show.
+	/// </summary>
+	private static void PlayAStep()
+	{
+		if (Shows(TutorialState.UseStraightShot) || Shows(TutorialState.UsePowerUpCombos))
+		{
+			Device.Tap(PowerUpButtons + "StraightShot");
+		}
+		if (Shows(TutorialState.UsePowerUpCombos))
+		{
+			Device.Tap(PowerUpButtons + "LaneChargers");
+		}
+		Ball ball = Play.Throw();
+		if (ball != null)
+		{
+			Device.Reach(ball, Device.ScoringHoles()[0]);
+		}
+		Play.Until(() => false, 90);
+	}
+
+	/// <summary>
+	/// Plays the steps until the tutorial is over; returns what the game sent meanwhile.
 	/// </summary>
 	private static List<JObject> PlayToTheEnd()
 	{
 		for (int i = 0; i < 20 && Play.Game.GetLastUI() == UI.Tutorial; i++)
 		{
-			if (Shows(TutorialState.UseStraightShot) || Shows(TutorialState.UsePowerUpCombos))
-			{
-				Panel.SendMessage("ActivateStraightShot");
-			}
-			if (Shows(TutorialState.UsePowerUpCombos))
-			{
-				Panel.SendMessage("ActivateLaneChargers");
-			}
-			Ball ball = Play.Throw();
-			if (ball != null)
-			{
-				Device.Reach(ball, Device.ScoringHoles()[0]);
-			}
-			Play.Until(() => false, 90);
+			PlayAStep();
 		}
 		return Core.Sent();
 	}
 
-	[Test]
-	public void CoreStartsTheTutorialTheStepsAreTrackedInOrderAndItEnds()
+	/// <summary>
+	/// The tutorial steps tracked in the messages, each as its number and name.
+	/// </summary>
+	private static List<string> Steps(List<JObject> sent)
 	{
-		StartTutorial("tutorial-1");
-		Assert.AreEqual("tutorial-1", Core.Gdk.Config.GameId);
-
-		List<JObject> sent = PlayToTheEnd();
 		List<string> steps = new List<string>();
 		foreach (JObject message in sent)
 		{
@@ -78,10 +85,38 @@ public class TutorialTests
 				steps.Add((int)step["Step"] + " " + (string)step["Notes"]);
 			}
 		}
+		return steps;
+	}
+
+	[Test]
+	public void CoreStartsTheTutorialTheStepsAreTrackedInOrderAndItEnds()
+	{
+		StartTutorial("tutorial-1");
+		Assert.AreEqual("tutorial-1", Core.Gdk.Config.GameId);
+
+		List<JObject> sent = PlayToTheEnd();
 		CollectionAssert.AreEqual(new[] { "-1 Starting", "0 FlickAFew", "1 HitCups", "2 TiltYourDevice", "3 UseStraightShot",
-			"4 UsePowerUpCombos", "5 SetupBonusBoard", "6 UnlockBonusBoards", "7 FinishTutorial" }, steps);
+			"4 UsePowerUpCombos", "5 SetupBonusBoard", "6 UnlockBonusBoards", "7 FinishTutorial" }, Steps(sent));
 		Assert.AreEqual(12, (int)sent[sent.Count - 1]["Message"]);
 		Assert.AreEqual(UI.Loading, Play.Game.GetLastUI());
+	}
+
+	[Test]
+	public void SkipTappedOnceItShowsEndsTheTutorialWithTheStepMarkedSkipped()
+	{
+		StartTutorial("tutorial-3");
+		for (int i = 0; i < 10 && !Shows(TutorialState.TiltYourDevice); i++)
+		{
+			PlayAStep();
+		}
+		Play.Until(() => false, 60);
+
+		Device.Tap("TutorialPanel/SkipButton/Button");
+		Play.Until(() => Play.Game.GetLastUI() != UI.Tutorial);
+
+		List<JObject> sent = Core.Sent();
+		CollectionAssert.AreEqual(new[] { "-1 Starting", "0 FlickAFew", "1 HitCups", "2 TiltYourDevice_Skipped" }, Steps(sent));
+		Assert.AreEqual(12, (int)sent[sent.Count - 1]["Message"]);
 	}
 
 	[Test]

@@ -54,14 +54,15 @@ public static class GameScene
 		GameObject machine = Inactive("ClassicMachine", machines.transform);
 		machine.AddComponent<Machine>().machineId = MachineId.Classic;
 		GameObject board = Board(machine, "DefaultBoard", true);
-		Hole(board, "hole_10", "Classic", 10);
-		Hole(board, "hole_50", "Classic", 50);
-		Hole(board, "hole_100", "Classic", 100).isMagnetHole = true;
-		Hole(board, "gutter", "Classic", 0);
+		Hole(board, "hole_10", "Classic", 10, 0.15f);
+		Hole(board, "hole_50", "Classic", 50, 0.35f);
+		Hole(board, "hole_100", "Classic", 100, 0.55f).isMagnetHole = true;
+		Hole(board, "gutter", "Classic", 0, 0f);
 		GameObject bonusBoard = Board(machine, "BonusBoard", false);
-		Hole(bonusBoard, "hole_500", "ClassicBonus", 500);
-		Hole(bonusBoard, "gutter", "ClassicBonus", 0);
-		MachineFX(machine);
+		Hole(bonusBoard, "hole_500", "ClassicBonus", 500, 0.55f);
+		Hole(bonusBoard, "gutter", "ClassicBonus", 0, 0f);
+		GameObject throwSparks = Prefab("ThrowSparks"), lowEndSparks = Prefab("LowEndSparks");
+		MachineFX(machine, throwSparks, lowEndSparks);
 		machine.SetActive(true);
 		MachineDef classic = new MachineDef();
 		classic.machineId = MachineId.Classic;
@@ -90,9 +91,10 @@ public static class GameScene
 			PowerUp powerUp = powerUpPrefabs[i].GetComponent<PowerUp>();
 			powerUp.powerUpType = (PowerUpType)i;
 			// The store's power-ups are counted in the inventory (MagnetHoles has no store key);
-			// those that change the throw itself, or split the ball on the ramp, lead the ball.
+			// those that change the throw itself, split the ball on the ramp or make it the magnet
+			// ball lead the ball.
 			powerUp.isInventoryItem = i != (int)PowerUpType.None && i != (int)PowerUpType.MagnetHoles;
-			powerUp.isPrimaryPowerUp = powerUp is TripleBall || powerUp is StraightShot || powerUp is ClusterBall || powerUp is MultiBall;
+			powerUp.isPrimaryPowerUp = powerUp is TripleBall || powerUp is StraightShot || powerUp is ClusterBall || powerUp is MultiBall || powerUp is MagnetHole;
 			powerUp.wantsCollisions = powerUp is ClusterBall || powerUp is MultiBall;
 		}
 		// The cluster's balls in one variation, with the ball's own material and trail.
@@ -171,13 +173,16 @@ public static class GameScene
 		// The scoreboard's play button, which the player taps to play the turn.
 		Make("PlayButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ContinueGame;
 
-		// GameManager, with the ball prefab.
+		// GameManager, with the ball prefab and the effects it shows.
 		GameObject ball = Prefab("Ball", typeof(Rigidbody), typeof(SphereCollider), typeof(Renderer), typeof(Ball));
 		ball.GetComponent<SphereCollider>().radius = 0.0325f;
 		ball.GetComponent<Ball>().velocityCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		GameObject gameManager = Inactive("GameManager", null);
-		gameManager.AddComponent<GameManager>().ballPrefab = ball;
-		gameManager.GetComponent<GameManager>().magnetHoleFxPrefab = Prefab("MagnetHoleFX");
+		GameManager game = gameManager.AddComponent<GameManager>();
+		game.ballPrefab = ball;
+		game.magnetHoleFxPrefab = Prefab("MagnetHoleFX");
+		// The effects kept ready in the pool, which is all a low-end device shows.
+		game.fxPrespawn = new[] { throwSparks, lowEndSparks, game.magnetHoleFxPrefab };
 		gameManager.SetActive(true);
 	}
 
@@ -189,10 +194,14 @@ public static class GameScene
 		return board;
 	}
 
-	private static Hole Hole(GameObject board, string name, string tag, int points)
+	/// <summary>
+	/// A hole on the board at the lane's far end, at this height up it.
+	/// </summary>
+	private static Hole Hole(GameObject board, string name, string tag, int points, float height)
 	{
 		GameObject hole = Make(name, board.transform, typeof(BoxCollider), typeof(Hole));
 		hole.tag = tag;
+		hole.transform.position = new Vector3(0f, height, 3.3f);
 		hole.GetComponent<BoxCollider>().isTrigger = true;
 		hole.GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
 		Hole component = hole.GetComponent<Hole>();
@@ -205,7 +214,7 @@ public static class GameScene
 	/// The machine's effects: a bumper, the lane lights, and sparks each time a ball is thrown (a
 	/// lighter effect on a low-end device).
 	/// </summary>
-	private static void MachineFX(GameObject machine)
+	private static void MachineFX(GameObject machine, GameObject throwSparks, GameObject lowEndSparks)
 	{
 		Make("Bumper", machine.transform, typeof(BoxCollider), typeof(FXBumper)).GetComponent<BoxCollider>().isTrigger = true;
 		GameObject laneLights = Make("LaneLights", machine.transform);
@@ -214,8 +223,8 @@ public static class GameScene
 		GameObject throwFX = Make("ThrowFX", machine.transform, typeof(FXEventHandler));
 		throwFX.GetComponent<FXEventHandler>().fxType = FXEventHandler.FXType.OnBallThrown;
 		FXSpawner spawner = throwFX.AddComponent<FXSpawner>();
-		spawner.prefab = Prefab("ThrowSparks");
-		spawner.lowEndPrefab = Prefab("LowEndSparks");
+		spawner.prefab = throwSparks;
+		spawner.lowEndPrefab = lowEndSparks;
 	}
 
 	/// <summary>
@@ -400,7 +409,12 @@ public static class GameScene
 			GameObject badge = Make("Versus" + player + "Winner", panel.transform);
 			Make("Badge", badge.transform, typeof(UISprite));
 			badge.AddComponent<UIWinnerBadge>().player = player;
-			Make("Versus" + player + "Avatar", panel.transform, typeof(UITexture), typeof(UIAvatarImage)).GetComponent<UIAvatarImage>().player = player;
+			GameObject avatar = Inactive("Versus" + player + "Avatar", panel.transform);
+			avatar.AddComponent<UITexture>();
+			UIAvatarImage image = avatar.AddComponent<UIAvatarImage>();
+			image.player = player;
+			image.defaultAvatarImage = new Texture2D(64, 64);
+			avatar.SetActive(true);
 		}
 		panel.AddComponent<UIVersusPanel>();
 	}
