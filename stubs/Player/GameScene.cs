@@ -54,13 +54,13 @@ public static class GameScene
 		GameObject machine = Inactive("ClassicMachine", machines.transform);
 		machine.AddComponent<Machine>().machineId = MachineId.Classic;
 		GameObject board = Board(machine, "DefaultBoard", true);
-		Hole(board, "hole_10", "Classic", 10, 0.15f);
-		Hole(board, "hole_50", "Classic", 50, 0.35f);
-		Hole(board, "hole_100", "Classic", 100, 0.55f).isMagnetHole = true;
-		Hole(board, "gutter", "Classic", 0, 0f);
+		Hole(board, "hole_10", "Classic", 10, -0.2f);
+		Hole(board, "hole_50", "Classic", 50, 0f);
+		Hole(board, "hole_100", "Classic", 100, 0.2f).isMagnetHole = true;
+		Hole(board, "gutter", "Classic", 0, -0.35f);
 		GameObject bonusBoard = Board(machine, "BonusBoard", false);
-		Hole(bonusBoard, "hole_500", "ClassicBonus", 500, 0.55f);
-		Hole(bonusBoard, "gutter", "ClassicBonus", 0, 0f);
+		Hole(bonusBoard, "hole_500", "ClassicBonus", 500, 0.2f);
+		Hole(bonusBoard, "gutter", "ClassicBonus", 0, -0.35f);
 		GameObject throwSparks = Prefab("ThrowSparks"), lowEndSparks = Prefab("LowEndSparks");
 		MachineFX(machine, throwSparks, lowEndSparks);
 		machine.SetActive(true);
@@ -195,13 +195,13 @@ public static class GameScene
 	}
 
 	/// <summary>
-	/// A hole on the board at the lane's far end, at this height up it.
+	/// A hole on the board (which stands at the lane's far end), this far above or below its middle.
 	/// </summary>
 	private static Hole Hole(GameObject board, string name, string tag, int points, float height)
 	{
 		GameObject hole = Make(name, board.transform, typeof(BoxCollider), typeof(Hole));
 		hole.tag = tag;
-		hole.transform.position = new Vector3(0f, height, 3.3f);
+		hole.transform.localPosition = new Vector3(0f, height, 0f);
 		hole.GetComponent<BoxCollider>().isTrigger = true;
 		hole.GetComponent<BoxCollider>().size = Vector3.one * 0.1f;
 		Hole component = hole.GetComponent<Hole>();
