@@ -7,12 +7,6 @@ namespace UnityEngine
 {
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
-	}
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -21,25 +15,15 @@ namespace UnityEngine
 
 		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
 
-		public static int loadedLevel { get; internal set; }
-		public static string loadedLevelName { get; internal set; } = "";
-
 		public static void LoadLevel(string name) { EngineCore.LoadLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineCore.LoadLevelAsync(levelName); }
 
 		static string Folder(string path) { Directory.CreateDirectory(path); return path; }
 
-		public static string dataPath { get { return Host.dataPath; } }
 		public static string persistentDataPath { get { return Folder(Path.Combine(Host.dataPath, "persistent")); } }
 		public static string streamingAssetsPath { get { return Folder(Path.Combine(Host.dataPath, "StreamingAssets")); } }
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
-
-		public static void Quit() { }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 	}
 
 	public static class Debug
@@ -72,11 +56,8 @@ namespace UnityEngine
 		static string Trace() { return new StackTrace(2, true).ToString(); }
 
 		public static void Log(object message) { Write(Text(message), "", LogType.Log); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write(Text(message), "", LogType.Warning); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write(Text(message), Trace(), LogType.Error); }
-		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogException(Exception exception)
 		{
@@ -103,13 +84,6 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return true; } }
 
 		public static void Break() { Log("Debug.Break"); }
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 
 	public static class Time
@@ -118,7 +92,6 @@ namespace UnityEngine
 
 		public static float time { get { return (float)timeD; } }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)realD; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
@@ -127,20 +100,10 @@ namespace UnityEngine
 		internal static void Advance(float dt)
 		{
 			if (dt < 0f) dt = 0f;
-			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			timeD += deltaTime;
 			realD += dt;
 			frameCount++;
-		}
-
-		internal static void Reset()
-		{
-			timeD = fixedTimeD = realD = 0;
-			deltaTime = unscaledDeltaTime = 0f;
-			frameCount = 0;
-			timeScale = 1f;
-			fixedDeltaTime = 0.02f;
 		}
 	}
 }

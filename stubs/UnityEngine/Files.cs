@@ -15,13 +15,11 @@ namespace UnityEngine
 	{
 		internal byte[] _bytes = new byte[0];
 		public string text { get { return WWW.Decode(_bytes); } }
-		public byte[] bytes { get { return _bytes; } }
 		public override string ToString() { return text; }
 	}
 
 	public static class Resources
 	{
-		internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 		static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 		static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg" };
@@ -30,7 +28,6 @@ namespace UnityEngine
 		{
 			if (path == null) return null;
 			Object o;
-			if (registered.TryGetValue(path, out o) && !Object.IsNull(o)) return o;
 			if (cache.TryGetValue(path, out o) && !Object.IsNull(o)) return o;
 			string basePath = Path.Combine(Host.resourcesPath, path);
 			foreach (string ext in textExtensions)
@@ -68,31 +65,26 @@ namespace UnityEngine
 		}
 	}
 
-	// Kept in memory; loaded from and saved to persistentDataPath/PlayerPrefs.txt, one "type<TAB>key<TAB>value" per line.
+	// Floats, kept in memory; loaded from and saved to persistentDataPath/PlayerPrefs.txt, one "f<TAB>key<TAB>value" per line.
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> prefs;
+		static Dictionary<string, float> prefs;
 
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
-		internal static void Unload() { prefs = null; }
-
-		static Dictionary<string, object> Prefs
+		static Dictionary<string, float> Prefs
 		{
 			get
 			{
 				if (prefs != null) return prefs;
-				prefs = new Dictionary<string, object>();
+				prefs = new Dictionary<string, float>();
 				string file = FilePath;
 				if (!File.Exists(file)) return prefs;
 				foreach (string line in File.ReadAllLines(file, Encoding.UTF8))
 				{
 					string[] p = line.Split('\t');
-					if (p.Length != 3) continue;
-					string key = Unescape(p[1]), value = Unescape(p[2]);
-					if (p[0] == "i") prefs[key] = int.Parse(value, CultureInfo.InvariantCulture);
-					else if (p[0] == "f") prefs[key] = float.Parse(value, CultureInfo.InvariantCulture);
-					else prefs[key] = value;
+					if (p.Length != 3 || p[0] != "f") continue;
+					prefs[Unescape(p[1])] = float.Parse(p[2], CultureInfo.InvariantCulture);
 				}
 				return prefs;
 			}
@@ -112,50 +104,32 @@ namespace UnityEngine
 			return b.ToString();
 		}
 
-		public static void SetInt(string key, int value) { Prefs[key] = value; }
 		public static void SetFloat(string key, float value) { Prefs[key] = value; }
-		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
+		public static float GetFloat(string key, float defaultValue) { float v; return Prefs.TryGetValue(key, out v) ? v : defaultValue; }
 
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();
-			foreach (KeyValuePair<string, object> kv in Prefs)
-			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-				b.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
-			}
+			foreach (KeyValuePair<string, float> kv in Prefs)
+				b.Append("f\t").Append(Escape(kv.Key)).Append('\t').Append(kv.Value.ToString("R", CultureInfo.InvariantCulture)).Append('\n');
 			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
 		}
 	}
 
 	public sealed class WWWForm
 	{
-		readonly List<KeyValuePair<string, object>> fields = new List<KeyValuePair<string, object>>();
-		readonly string boundary = "----StandInBoundary" + Guid.NewGuid().ToString("N");
-		bool multipart;
+		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, object>(fieldName, value ?? "")); }
+		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
-		public void AddBinaryData(string fieldName, byte[] contents) { fields.Add(new KeyValuePair<string, object>(fieldName, contents ?? new byte[0])); multipart = true; }
 
 		public Hashtable headers
 		{
 			get
 			{
 				Hashtable h = new Hashtable();
-				h["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded";
+				h["Content-Type"] = "application/x-www-form-urlencoded";
 				return h;
 			}
 		}
@@ -164,32 +138,15 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!multipart)
+				StringBuilder b = new StringBuilder();
+				foreach (KeyValuePair<string, string> f in fields)
 				{
-					StringBuilder b = new StringBuilder();
-					foreach (KeyValuePair<string, object> f in fields)
-					{
-						if (b.Length > 0) b.Append('&');
-						b.Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL((string)f.Value));
-					}
-					return Encoding.UTF8.GetBytes(b.ToString());
+					if (b.Length > 0) b.Append('&');
+					b.Append(WWW.EscapeURL(f.Key)).Append('=').Append(WWW.EscapeURL(f.Value));
 				}
-				MemoryStream m = new MemoryStream();
-				foreach (KeyValuePair<string, object> f in fields)
-				{
-					byte[] bin = f.Value as byte[];
-					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"" +
-						(bin != null ? "; filename=\"" + f.Key + ".dat\"\r\nContent-Type: application/octet-stream" : "") + "\r\n\r\n";
-					Write(m, head);
-					if (bin != null) m.Write(bin, 0, bin.Length); else Write(m, (string)f.Value);
-					Write(m, "\r\n");
-				}
-				Write(m, "--" + boundary + "--\r\n");
-				return m.ToArray();
+				return Encoding.UTF8.GetBytes(b.ToString());
 			}
 		}
-
-		static void Write(MemoryStream m, string s) { byte[] b = Encoding.UTF8.GetBytes(s); m.Write(b, 0, b.Length); }
 	}
 
 	public sealed class WWW : IDisposable
@@ -315,11 +272,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle bundle;
-		public AssetBundle assetBundle { get { return isDone ? bundle : null; } }
-	}
+	public sealed class AssetBundleCreateRequest : AsyncOperation { }
 
 	public sealed class AssetBundle : Object
 	{
@@ -362,33 +315,14 @@ namespace UnityEngine
 
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
 		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest { doneFrame = Time.frameCount + 1 };
-			r.bundle = Read(binary);
-			return r;
-		}
-
-		public Object mainAsset
-		{
-			get
-			{
-				Object o;
-				if (assets == null) return null;
-				if (assets.TryGetValue("", out o) || assets.TryGetValue(_name, out o)) return o;
-				foreach (Object v in assets.Values) return v;
-				return null;
-			}
+			Read(binary); // makes the bundle's scenes loadable
+			return new AssetBundleCreateRequest { doneFrame = Time.frameCount + 1 };
 		}
 
 		public Object Load(string name)
 		{
 			Object o;
 			return assets != null && name != null && assets.TryGetValue(name, out o) ? o : null;
-		}
-
-		public Object Load(string name, Type type)
-		{
-			Object o = Load(name);
-			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
 
 		// The assets stay alive: registered ones are shared by every bundle opened under that name.

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static bool mouseButton;
 		public static Vector3 acceleration;
 		public static DeviceOrientation deviceOrientation = DeviceOrientation.Portrait;
-		public static void SetKey(KeyCode k, bool held) { if (held) Input.heldKeys.Add(k); else Input.heldKeys.Remove(k); }
 
 		// Screen settings
 		public static int screenWidth = 640, screenHeight = 960;
@@ -27,7 +26,7 @@ namespace UnityEngine
 		// The texts GUILayout.Label drew in the last frame's OnGUI.
 		public static readonly List<string> drawnLabels = new List<string>();
 
-		static string _dataPath, _resourcesPath;
+		static string _dataPath;
 
 		public static string dataPath
 		{
@@ -40,13 +39,11 @@ namespace UnityEngine
 				Directory.CreateDirectory(_dataPath);
 				return _dataPath;
 			}
-			set { _dataPath = value; PlayerPrefs.Unload(); }
 		}
 
 		public static string resourcesPath
 		{
-			get { return _resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-			set { _resourcesPath = value; }
+			get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 
 		public static void RegisterScene(string name, Action build)
@@ -54,8 +51,6 @@ namespace UnityEngine
 			if (!EngineCore.sceneNames.Contains(name)) EngineCore.sceneNames.Add(name);
 			EngineCore.scenes[name] = build;
 		}
-
-		public static void RegisterResource(string path, Object o) { Resources.registered[path] = o; }
 
 		// The assets of a bundle the core downloads, found by its file's name (shipped bundles hold their own).
 		public static void RegisterAssetBundle(string name, Dictionary<string, Object> assets) { AssetBundle.registered[name] = assets; }
@@ -69,10 +64,6 @@ namespace UnityEngine
 			root.isAsset = true;
 			return go;
 		}
-
-		// Extra: what the player does when the app goes to the background / comes back, or quits.
-		public static void ApplicationPause(bool paused) { EngineCore.Broadcast("OnApplicationPause", paused); }
-		public static void ApplicationQuit() { EngineCore.Broadcast("OnApplicationQuit", null); PlayerPrefs.Save(); }
 
 		public static void Frame(float deltaTime)
 		{
@@ -110,39 +101,6 @@ namespace UnityEngine
 			{
 				EngineCore.inFrame = false;
 			}
-		}
-
-		public static void Reset()
-		{
-			EngineCore.inFrame = false;
-			foreach (GameObject go in EngineCore.objects.ToArray())
-				if (!go.destroyed && (object)go._transform._parent == null) EngineCore.DestroyNow(go);
-			foreach (Object o in Resources.registered.Values) if ((object)o != null) o.destroyed = true;
-			EngineCore.objects.Clear();
-			EngineCore.behaviours.Clear();
-			EngineCore.coroutines.Clear();
-			EngineCore.invokes.Clear();
-			EngineCore.pendingDestroy.Clear();
-			EngineCore.pendingLoad = null;
-			EngineCore.asyncLoads.Clear();
-			EngineCore.scenes.Clear();
-			EngineCore.sceneNames.Clear();
-			Application.loadedLevel = 0;
-			Application.loadedLevelName = "";
-			Application.logCallback = null;
-			Resources.registered.Clear();
-			Resources.cache.Clear();
-			AssetBundle.registered.Clear();
-			mousePosition = Vector3.zero;
-			mouseButton = false;
-			acceleration = Vector3.zero;
-			deviceOrientation = DeviceOrientation.Portrait;
-			pressedButton = null;
-			drawnLabels.Clear();
-			Input.Reset();
-			PlayerPrefs.Unload();
-			Time.Reset();
-			QualitySettings.Reset();
 		}
 	}
 
@@ -656,8 +614,6 @@ namespace UnityEngine
 			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
 			int level = sceneNames.IndexOf(name);
-			Application.loadedLevel = level;
-			Application.loadedLevelName = name;
 			try { build(); }
 			catch (Exception e) { Debug.LogException(e); }
 			Broadcast("OnLevelWasLoaded", level);
