@@ -6,14 +6,10 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		float _aspect = -1f;
-
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -22,21 +18,14 @@ namespace UnityEngine
 			get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
 		}
 
-		public float pixelWidth { get { return pixelRect.width; } }
-		public float pixelHeight { get { return pixelRect.height; } }
-
 		public float aspect
 		{
 			get
 			{
-				if (_aspect > 0f) return _aspect;
 				Rect p = pixelRect;
 				return p.height > 0f ? p.width / p.height : 1f;
 			}
-			set { _aspect = value; }
 		}
-
-		public void ResetAspect() { _aspect = -1f; }
 
 		static bool Usable(Camera c) { return !Object.IsNull(c) && c._enabled && c._go.activeInHierarchy; }
 
@@ -53,8 +42,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
-		public static Camera current { get { return main; } }
 
 		public static Camera[] allCameras
 		{

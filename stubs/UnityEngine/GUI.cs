@@ -1,18 +1,13 @@
 // Stand-in for the Unity engine (UnityEngine): the immediate-mode debug GUI (GUI, GUILayout, GUISkin, GUIStyle). Plain; nothing is drawn, a button reports pressed (a toggle flips) only when the host presses it by its label, and a label's text is kept for the host.
 namespace UnityEngine
 {
-	public class GUIStyle
-	{
-		public string name { get; set; } = "";
-	}
+	public class GUIStyle { }
 
 	public sealed class GUILayoutOption { }
 
 	public sealed class GUISkin : Object
 	{
-		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
-		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
-		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
+		public GUIStyle box { get; set; } = new GUIStyle();
 	}
 
 	public static class GUI

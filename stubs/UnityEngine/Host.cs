@@ -109,7 +109,6 @@ namespace UnityEngine
 		public MonoBehaviour owner;
 		public string method;
 		public double time;
-		public float repeat;
 	}
 
 	internal static class EngineCore
@@ -543,9 +542,9 @@ namespace UnityEngine
 
 		// ---------- Invoke ----------
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time)
 		{
-			invokes.Add(new InvokeEntry { owner = mb, method = method, time = Time.timeD + time, repeat = repeat });
+			invokes.Add(new InvokeEntry { owner = mb, method = method, time = Time.timeD + time });
 		}
 
 		internal static void RunInvokes()
@@ -555,8 +554,7 @@ namespace UnityEngine
 				if (!invokes.Contains(e)) continue;
 				if (e.owner.destroyed) { invokes.Remove(e); continue; }
 				if (e.time > Time.timeD + 1e-5) continue;
-				if (e.repeat < 0f) invokes.Remove(e);
-				else e.time += Math.Max(e.repeat, 1e-5f);
+				invokes.Remove(e);
 				MethodInfo mi = FindMethod(e.owner.GetType(), e.method, null, false, true);
 				if (mi == null)
 				{

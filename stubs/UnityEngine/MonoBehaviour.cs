@@ -22,10 +22,8 @@ namespace UnityEngine
 		internal int doneFrame = int.MaxValue;
 
 		public bool isDone { get { return done || Time.frameCount >= doneFrame; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 
 		internal static AsyncOperation DoneNow() { return new AsyncOperation { done = true }; }
-		internal static AsyncOperation DoneNextFrame() { return new AsyncOperation { doneFrame = Time.frameCount + 1 }; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -49,8 +47,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enabledCalled;
-
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutineCore(routine, null); }
 
@@ -102,16 +98,8 @@ namespace UnityEngine
 
 		public void StopAllCoroutines() { EngineCore.StopCoroutinesOf(this); }
 
-		public void Invoke(string methodName, float time) { EngineCore.AddInvoke(this, methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineCore.AddInvoke(this, methodName, time, repeatRate); }
-
-		public void CancelInvoke() { EngineCore.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
+		public void Invoke(string methodName, float time) { EngineCore.AddInvoke(this, methodName, time); }
 
 		public void CancelInvoke(string methodName) { EngineCore.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
-
-		public bool IsInvoking() { return EngineCore.invokes.Exists(i => ReferenceEquals(i.owner, this)); }
-
-		public bool IsInvoking(string methodName) { return EngineCore.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
 	}
 }
