@@ -14,23 +14,20 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
-		public string componentMenu { get; private set; }
+		public AddComponentMenu(string menuName) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class TooltipAttribute : Attribute
 	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
 	// ---------- assets ----------
@@ -49,7 +46,6 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { _name = name }; }
 		internal static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
 		public static void SetGlobalVector(string propertyName, Vector4 vec) { globalVectors[propertyName] = vec; }
 	}
@@ -57,7 +53,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
-		Dictionary<string, float> floats = new Dictionary<string, float>();
 		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		public Shader shader { get; set; }
@@ -74,7 +69,6 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			colors = new Dictionary<string, Color>(source.colors);
-			floats = new Dictionary<string, float>(source.floats);
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
@@ -90,16 +84,12 @@ namespace UnityEngine
 
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
-		public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
+		public void SetFloat(string propertyName, float value) { }
 		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
 	}
 
-	public class AudioClip : Object
-	{
-		public float length { get; set; }
-	}
+	public class AudioClip : Object { }
 
 	public class AnimationClip : Object
 	{
@@ -128,20 +118,6 @@ namespace UnityEngine
 			get { Instance(); return sharedMaterial; }
 			set { SetFirst(value); _instanced = true; }
 		}
-
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])_materials.Clone(); }
-			set { _materials = value == null ? new Material[0] : (Material[])value.Clone(); _instanced = false; }
-		}
-
-		public Material[] materials
-		{
-			get { Instance(); return (Material[])_materials.Clone(); }
-			set { _materials = value == null ? new Material[0] : (Material[])value.Clone(); _instanced = true; }
-		}
-
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
 		void SetFirst(Material m)
 		{
@@ -176,8 +152,6 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		internal Vector3[] positions = new Vector3[0];
-		internal float startWidth = 1f, endWidth = 1f;
-		internal Color startColor = Color.white, endColor = Color.white;
 
 		public void SetVertexCount(int count)
 		{
@@ -192,15 +166,10 @@ namespace UnityEngine
 			positions[index] = position;
 		}
 
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+		public void SetWidth(float start, float end) { }
 	}
 
-	public class Light : Behaviour
-	{
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-	}
+	public class Light : Behaviour { }
 
 	public class Projector : Behaviour
 	{
@@ -212,30 +181,16 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		internal bool playing;
 		public Color startColor { get; set; } = Color.white;
 		public bool enableEmission { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
 		public float time { get; set; }
-		public bool isPlaying { get { return playing; } }
 
 		public void Play() { Play(true); }
-		public void Play(bool withChildren)
-		{
-			playing = true;
-			if (withChildren) foreach (ParticleSystem p in Children()) p.playing = true;
-		}
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren)
-		{
-			playing = false;
-			if (withChildren) foreach (ParticleSystem p in Children()) p.playing = false;
-		}
+		public void Play(bool withChildren) { }
+		public void Stop(bool withChildren) { }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
 		public void Simulate(float t) { time += t; }
-
-		IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true); }
 	}
 
 	public class ParticleEmitter : Component
@@ -244,7 +199,6 @@ namespace UnityEngine
 		public float minEmission { get; set; } = 50f;
 		public float maxEmission { get; set; } = 50f;
 		public void Emit() { }
-		public void Emit(int count) { }
 	}
 
 	public class ParticleAnimator : Component
@@ -254,7 +208,7 @@ namespace UnityEngine
 
 	// ---------- audio ----------
 
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Linear = 1 }
 
 	public class AudioSource : Behaviour
 	{
@@ -282,18 +236,11 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	// ---------- animation ----------
 
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
 	public class TrackedReference { }
 
@@ -374,7 +321,6 @@ namespace UnityEngine
 		AnimationClip _clip;
 
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; } = true;
 
 		public AnimationClip clip
 		{
@@ -396,19 +342,6 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return State(name); } }
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState s in states.Values) if (s.enabled) return true;
-				return false;
-			}
-		}
-
-		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
-
-		public bool Play() { return Object.IsNull(_clip) ? false : Play(_clip._name); }
-
 		public bool Play(string animation)
 		{
 			AnimationState s = State(animation);
@@ -422,7 +355,6 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
-		public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
 		public void Rewind(string name) { State(name).time = 0f; }
 
 		public void Sample() { }

@@ -166,8 +166,7 @@ namespace UnityEngine
 			}
 			if (componentType == typeof(Transform)) return _transform;
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-					if (required != null && GetComponent(required) == null) AddComponent(required);
+				if (require.m_Type0 != null && GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			if (activeInHierarchy) EngineCore.Wake(c);
