@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { Component c = this as Component; if (c != null && (object)c._go != null) c._go._name = value; else _name = value; }
 		}
 
-		public int GetInstanceID() { return instanceId; }
-
 		internal static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
 
 		public static bool operator ==(Object x, Object y)
@@ -117,7 +115,6 @@ namespace UnityEngine
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return _tag; } set { _tag = value ?? "Untagged"; } }
-		public bool CompareTag(string tag) { return _tag == tag; }
 		public int layer { get { return _layer; } set { _layer = value; } }
 
 		public bool activeSelf { get { return _activeSelf; } }
@@ -182,13 +179,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
-
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
 		public Component GetComponentInChildren(Type type)
@@ -206,18 +196,9 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return new List<Component>(EngineCore.ComponentsInTree(this, type, includeInactive)).ToArray();
-		}
-
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -229,8 +210,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
 		{
@@ -241,7 +220,6 @@ namespace UnityEngine
 		}
 
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
@@ -279,8 +257,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in EngineCore.objects)
@@ -295,36 +271,25 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _go; } }
 		public Transform transform { get { return (object)_go == null ? null : _go._transform; } }
-		public string tag { get { return _go.tag; } set { _go.tag = value; } }
-		public bool CompareTag(string tag) { return _go.CompareTag(tag); }
 
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		public T GetComponent<T>() { return _go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _go.GetComponent(type); }
-		public Component GetComponent(string type) { return _go.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return _go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _go.GetComponentsInChildren(type, includeInactive); }
 
 		public void SendMessage(string methodName) { _go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { _go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { _go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { _go.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName) { _go.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { _go.SendMessageUpwards(methodName, value); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { _go.SendMessageUpwards(methodName, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { _go.SendMessageUpwards(methodName, value, options); }
 		public void BroadcastMessage(string methodName) { _go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { _go.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { _go.BroadcastMessage(methodName, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _go.BroadcastMessage(methodName, parameter, options); }
 
@@ -347,7 +312,5 @@ namespace UnityEngine
 				if ((object)mb != null) EngineCore.EnabledChanged(mb);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return _enabled && (object)_go != null && _go.activeInHierarchy; } }
 	}
 }
