@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode { Force = 0, VelocityChange = 2 }
 
 	public class PhysicMaterial : Object
 	{
@@ -13,34 +13,22 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		internal Collider _collider;
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Collider collider { get { return _collider; } }
-		public Transform transform { get { return Object.IsNull(_collider) ? null : _collider.transform; } }
-		public Rigidbody rigidbody { get { return Object.IsNull(_collider) ? null : _collider.attachedRigidbody; } }
 	}
 
 	public struct ContactPoint
 	{
-		public ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider = null, Collider otherCollider = null)
+		public ContactPoint(Vector3 point, Vector3 normal)
 		{
-			this.point = point;
 			this.normal = normal;
-			this.thisCollider = thisCollider;
-			this.otherCollider = otherCollider;
 		}
-		public Vector3 point { get; private set; }
 		public Vector3 normal { get; private set; }
-		public Collider thisCollider { get; private set; }
-		public Collider otherCollider { get; private set; }
 	}
 
 	// Built by the host (standing in for the physics engine) and sent with OnCollisionEnter/Stay/Exit.
 	public class Collision
 	{
-		public Collision() { contacts = new ContactPoint[0]; }
 		public Collision(Collider collider, Vector3 relativeVelocity, params ContactPoint[] contacts)
 		{
 			this.collider = collider;
@@ -51,8 +39,6 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; private set; }
 		public ContactPoint[] contacts { get; private set; }
 		public GameObject gameObject { get { return Object.IsNull(collider) ? null : collider.gameObject; } }
-		public Transform transform { get { return Object.IsNull(collider) ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return Object.IsNull(collider) ? null : collider.attachedRigidbody; } }
 	}
 
 	public class Collider : Component
@@ -61,40 +47,8 @@ namespace UnityEngine
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public bool isTrigger { get; set; }
 
-		public Rigidbody attachedRigidbody
-		{
-			get
-			{
-				for (Transform t = transform; (object)t != null; t = t._parent)
-				{
-					Rigidbody r = t._go.GetComponent<Rigidbody>();
-					if ((object)r != null) return r;
-				}
-				return null;
-			}
-		}
-
-		// The local box the collider covers (the unit box for a plain or mesh collider).
+		// The local box the collider covers (the unit box for a plain collider).
 		internal virtual void LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
-
-		public Bounds bounds
-		{
-			get
-			{
-				Vector3 c, s;
-				LocalBox(out c, out s);
-				Transform t = transform;
-				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = c + Vector3.Scale(s * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-					Vector3 w = t.TransformPoint(corner);
-					min = Vector3.Min(min, w);
-					max = Vector3.Max(max, w);
-				}
-				return new Bounds((min + max) * 0.5f, max - min);
-			}
-		}
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
@@ -112,8 +66,6 @@ namespace UnityEngine
 			Vector3 ld = t.InverseTransformPoint(origin + dir) - lo;
 			Vector3 min = c - s * 0.5f, max = c + s * 0.5f;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = -1;
-			float sign = 0f;
 			for (int i = 0; i < 3; i++)
 			{
 				float o = lo[i], d = ld[i];
@@ -124,7 +76,7 @@ namespace UnityEngine
 				}
 				float t1 = (min[i] - o) / d, t2 = (max[i] - o) / d;
 				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-				if (t1 > tmin) { tmin = t1; axis = i; sign = d > 0f ? -1f : 1f; }
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return false;
 			}
@@ -134,12 +86,8 @@ namespace UnityEngine
 			Vector3 world = t.TransformPoint(localHit);
 			float dist = Vector3.Distance(origin, world);
 			if (dist > maxDistance) return false;
-			Vector3 ln = Vector3.zero;
-			if (axis >= 0) ln[axis] = sign;
 			hit.point = world;
-			hit.normal = t.TransformDirection(ln).normalized;
 			hit.distance = dist;
-			hit._collider = this;
 			return true;
 		}
 	}
@@ -150,8 +98,6 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 		internal override void LocalBox(out Vector3 c, out Vector3 s) { c = center; s = size; }
 	}
-
-	public class MeshCollider : Collider { }
 
 	public class SphereCollider : Collider
 	{
@@ -176,23 +122,17 @@ namespace UnityEngine
 			if (d < 0f) d = 0f;
 			if (d > maxDistance) return false;
 			hit.point = origin + dir * d;
-			hit.normal = (hit.point - c).normalized;
 			hit.distance = d;
-			hit._collider = this;
 			return true;
 		}
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static int solverIterationCount { get; set; } = 6;
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
 
 		// Nearest enabled collider on an active object (triggers included, as Unity 4 does by default).
@@ -214,23 +154,6 @@ namespace UnityEngine
 			}
 			return found;
 		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit h;
-			return Raycast(origin, direction, out h, distance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit h;
-			return Raycast(ray.origin, ray.direction, out h, distance, layerMask);
-		}
 	}
 
 	public class Rigidbody : Component
@@ -240,8 +163,6 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public bool detectCollisions { get; set; } = true;
@@ -260,8 +181,6 @@ namespace UnityEngine
 			switch (mode)
 			{
 				case ForceMode.VelocityChange: velocity += force; break;
-				case ForceMode.Impulse: velocity += force / m; break;
-				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
 				default: velocity += force * Time.fixedDeltaTime / m; break;
 			}
 			sleeping = false;
