@@ -21,18 +21,11 @@ public class UIStretch : MonoBehaviour
 	}
 }
 
-/// <summary>A button is enabled while its collider (the thing touches hit) is; without a collider it keeps the flag itself.</summary>
+/// <summary>Setting isEnabled turns the button's collider (the thing touches hit) on or off.</summary>
 public class UIButton : MonoBehaviour
 {
-	private bool enabledWithoutCollider = true;
-
 	public bool isEnabled
 	{
-		get
-		{
-			Collider c = GetComponent<Collider>();
-			return c != null ? c.enabled : enabledWithoutCollider;
-		}
 		set
 		{
 			Collider c = GetComponent<Collider>();
@@ -40,7 +33,6 @@ public class UIButton : MonoBehaviour
 			{
 				c.enabled = value;
 			}
-			enabledWithoutCollider = value;
 		}
 	}
 }
@@ -138,58 +130,14 @@ public class UISlider : MonoBehaviour
 	}
 }
 
-/// <summary>
-/// Floating text: Add puts an entry (the object's text, a colour) up; it stays `stay` seconds and
-/// then floats away for one more second, after which it is gone. HideAll removes every entry.
-/// </summary>
+/// <summary>Would float text (Add) and clear it (HideAll); nothing is drawn, so nothing is kept.</summary>
 public class HUDText : MonoBehaviour
 {
-	public class Entry
-	{
-		public string text;
-		public Color color;
-		public float stay;
-		public float age;
-	}
-
-	private const float floatTime = 1f;
-
-	private readonly List<Entry> shown = new List<Entry>();
-
-	/// <summary>The entries on show, oldest first.</summary>
-	public IList<Entry> entries
-	{
-		get { return shown.AsReadOnly(); }
-	}
-
 	public void Add(object obj, Color c, float stayDuration)
 	{
-		if (obj == null)
-		{
-			return;
-		}
-		Entry e = new Entry();
-		e.text = obj.ToString();
-		e.color = c;
-		e.stay = stayDuration;
-		shown.Add(e);
 	}
 
 	public void HideAll()
 	{
-		shown.Clear();
-	}
-
-	protected virtual void Update()
-	{
-		float dt = Time.deltaTime;
-		for (int i = shown.Count - 1; i >= 0; --i)
-		{
-			shown[i].age += dt;
-			if (shown[i].age > shown[i].stay + floatTime)
-			{
-				shown.RemoveAt(i);
-			}
-		}
 	}
 }

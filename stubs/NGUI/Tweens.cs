@@ -4,14 +4,13 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the tweens. While enabled, each frame advances by Time.deltaTime; after `delay` it runs
-/// over `duration` seconds, and the eased factor (0 = from, 1 = to) goes to OnUpdate. A Once tween
-/// ends at 1, turns itself off and sends callWhenFinished (with itself) to eventReceiver. Loop starts
-/// over; PingPong runs back and forth.
+/// over `duration` seconds, and the eased factor (0 = from, 1 = to) goes to OnUpdate. It ends at 1,
+/// turns itself off and sends callWhenFinished (with itself) to eventReceiver.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseOut, EaseInOut }
+	public enum Style { Once }
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
@@ -21,19 +20,11 @@ public abstract class UITweener : MonoBehaviour
 	public string callWhenFinished;
 
 	private float elapsed;
-	private float factor;
-
-	/// <summary>How far along the tween is, 0..1, before easing.</summary>
-	public float tweenFactor
-	{
-		get { return factor; }
-	}
 
 	/// <summary>Back to the start: the delay and the duration count again from the next frame.</summary>
 	public void Reset()
 	{
 		elapsed = 0f;
-		factor = 0f;
 	}
 
 	protected virtual void Update()
@@ -46,28 +37,12 @@ public abstract class UITweener : MonoBehaviour
 
 		float t = duration > 0f ? (elapsed - delay) / duration : 1f;
 		bool finished = false;
-		switch (style)
+		if (t >= 1f)
 		{
-			case Style.Once:
-				if (t >= 1f)
-				{
-					t = 1f;
-					finished = true;
-				}
-				break;
-			case Style.Loop:
-				t -= (float)Math.Floor(t);
-				break;
-			case Style.PingPong:
-				t = t % 2f;
-				if (t > 1f)
-				{
-					t = 2f - t;
-				}
-				break;
+			t = 1f;
+			finished = true;
 		}
 
-		factor = t;
 		OnUpdate(Ease(t), finished);
 
 		if (finished)
@@ -87,41 +62,13 @@ public abstract class UITweener : MonoBehaviour
 	{
 		switch (method)
 		{
-			case Method.EaseIn:
-				return t * t;
 			case Method.EaseOut:
 				return 1f - (1f - t) * (1f - t);
 			case Method.EaseInOut:
 				return t * t * (3f - 2f * t);
-			case Method.BounceIn:
-				return 1f - BounceOut(1f - t);
-			case Method.BounceOut:
-				return BounceOut(t);
 			default:
 				return t;
 		}
-	}
-
-	/// <summary>A ball dropped onto the end value: it arrives at t = 1/2.75 and bounces three times, lower each time.</summary>
-	private static float BounceOut(float t)
-	{
-		const float k = 7.5625f;
-		if (t < 1f / 2.75f)
-		{
-			return k * t * t;
-		}
-		if (t < 2f / 2.75f)
-		{
-			t -= 1.5f / 2.75f;
-			return k * t * t + 0.75f;
-		}
-		if (t < 2.5f / 2.75f)
-		{
-			t -= 2.25f / 2.75f;
-			return k * t * t + 0.9375f;
-		}
-		t -= 2.625f / 2.75f;
-		return k * t * t + 0.984375f;
 	}
 
 	/// <summary>Gets or adds the tween on the object, sets its duration, restarts it and turns it on.</summary>
@@ -143,7 +90,6 @@ public abstract class UITweener : MonoBehaviour
 	{
 		if (tween.duration <= 0f)
 		{
-			tween.factor = 1f;
 			tween.OnUpdate(1f, true);
 			tween.enabled = false;
 		}

@@ -16,16 +16,6 @@ public class UIWidget : MonoBehaviour
 		set { color.a = value; }
 	}
 
-	/// <summary>The alpha the widget would be shown with: its own alpha times its panel's alpha.</summary>
-	public float finalAlpha
-	{
-		get
-		{
-			UIPanel panel = NGUITools.FindInParents<UIPanel>(gameObject);
-			return panel != null ? alpha * panel.alpha : alpha;
-		}
-	}
-
 	/// <summary>Would size the widget to its art; there is no art, so nothing changes.</summary>
 	public virtual void MakePixelPerfect()
 	{
@@ -47,9 +37,8 @@ public class UITexture : UIWidget
 }
 
 /// <summary>
-/// Groups the widgets under it. Its alpha multiplies theirs (see UIWidget.finalAlpha). It clips
-/// while clipRange has a size: clipRange is (centre x, centre y, width, height) in the panel's
-/// local space, and an axis of size 0 is not clipped.
+/// Groups the widgets under it. It clips while clipRange has a size: clipRange is (centre x,
+/// centre y, width, height) in the panel's local space, and an axis of size 0 is not clipped.
 /// </summary>
 public class UIPanel : MonoBehaviour
 {
