@@ -1,4 +1,4 @@
-// Stand-in for the NGUI UI library: layout and input pieces (UIAnchor, UIStretch, UIButton, UIButtonMessage, UICamera, UIDraggablePanel, UIDragPanelContents, UIFollowTarget, UISlider) and HUDText; they hold their values. Nothing is drawn.
+// Stand-in for the NGUI UI library: layout and input pieces (UIAnchor, UIStretch, UIButton, UIButtonMessage, UICamera, UIDraggablePanel, UIDragPanelContents, UIFollowTarget, UISlider) and HUDText; they hold their values (HUDText keeps none). Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -126,7 +126,7 @@ namespace UnityEngine
 			_materials[0] = m;
 		}
 
-		// Reading material(s) gives this renderer its own copies once, as Unity does.
+		// Reading material gives this renderer its own copy once, as Unity does.
 		void Instance()
 		{
 			if (_instanced) return;
