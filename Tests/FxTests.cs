@@ -31,7 +31,7 @@ public class FxTests
 		Play.Frame();
 
 		Assert.IsTrue(Shown("ThrowSparks"));
-		Assert.IsTrue(Play.Until(() => marquee.enabled && marquee.text.EndsWith("ACTIVATED!"), 300));
+		Assert.IsTrue(Play.Until(() => marquee.enabled && marquee.text.EndsWith("ACTIVATED!")));
 	}
 
 	[Test]
