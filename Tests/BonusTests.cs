@@ -53,7 +53,7 @@ public class BonusTests
 		ThrowAllInto("hole_10");
 		int score = Play.Game.GetScore();
 
-		Assert.IsTrue(Play.Until(() => { Play.DismissThreeMore(); return Play.Game.IsBonusRound() && Play.Game.IsGameActive(); }));
+		Assert.IsTrue(Play.Until(() => { Device.DismissThreeMore(); return Play.Game.IsBonusRound() && Play.Game.IsGameActive(); }));
 		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
 		Assert.IsTrue(Play.Until(() => !GameManager.GetActiveMachine().InhibitThrowing()));
 		Play.ThrowInto(Play.Hole("hole_500"));
@@ -76,7 +76,7 @@ public class BonusTests
 		Assert.IsFalse(Play.Until(() => Play.Game.GetLastUI() == UI.GameSummary, 60));
 		Device.Reach(last, Play.Hole("hole_10"));
 
-		Assert.IsTrue(Play.Until(() => { Play.DismissThreeMore(); return Play.Game.GetLastUI() == UI.GameSummary; }));
+		Assert.IsTrue(Play.Until(() => { Device.DismissThreeMore(); return Play.Game.GetLastUI() == UI.GameSummary; }));
 	}
 
 	[TestCase(false)]
@@ -91,7 +91,7 @@ public class BonusTests
 		}
 		ThrowAllInto("hole_10");
 
-		Assert.IsTrue(Play.Until(Play.ThreeMoreShown));
+		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Assert.IsFalse(Play.Until(() => Play.Game.IsBonusRound() || Play.Game.GetLastUI() == UI.GameSummary, 60));
 		Device.Tap("BuyThreeMorePanel/DismissButton");
 

@@ -58,21 +58,6 @@ public class CameraTests
 		Object.Destroy(pose);
 	}
 
-	/// <summary>
-	/// A copy of one of the scene's objects, woken on a screen of this size as the scene's own would
-	/// be on such a device.
-	/// </summary>
-	public static GameObject WokenOn(int width, int height, string sceneObject)
-	{
-		int regularWidth = Host.screenWidth, regularHeight = Host.screenHeight;
-		Host.screenWidth = width;
-		Host.screenHeight = height;
-		GameObject copy = (GameObject)Object.Instantiate(GameObject.Find(sceneObject));
-		Host.screenWidth = regularWidth;
-		Host.screenHeight = regularHeight;
-		return copy;
-	}
-
 	[Test]
 	public void SceneQualityIsRegularOnTheDevicesScreenAndFastestOnASmallOneOrWhenForced()
 	{
@@ -80,18 +65,18 @@ public class CameraTests
 		Assert.IsFalse(QualityManager.isLowEndDevice);
 		Assert.AreEqual("Fast", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 
-		GameObject lowEnd = WokenOn(320, 480, "QualityManager");
+		GameObject lowEnd = Play.WokenOn(320, 480, "QualityManager");
 		Assert.IsTrue(QualityManager.isLowEndDevice);
 		Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 
 		QualityManager quality = GameObject.Find("QualityManager").GetComponent<QualityManager>();
 		quality.forceLowEndDevice = true;
-		GameObject forced = WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
+		GameObject forced = Play.WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
 		quality.forceLowEndDevice = false;
 		Assert.IsFalse(QualityManager.isLowEndDevice);
 		Assert.AreEqual("Fastest", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 
-		GameObject regular = WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
+		GameObject regular = Play.WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager");
 		Assert.AreEqual("Fast", QualitySettings.names[QualitySettings.GetQualityLevel()]);
 		Object.Destroy(lowEnd);
 		Object.Destroy(forced);

@@ -38,15 +38,15 @@ public class FxTests
 	public void LowEndDeviceShowsTheLowEndEffectOfASpawnerWithOnlyThat()
 	{
 		Play.StartTurn(CoreApp.NewTurn());
-		GameObject lowEndQuality = CameraTests.WokenOn(320, 480, "QualityManager");
-		GameObject effect = CameraTests.WokenOn(320, 480, "ClassicMachine/ThrowFX");
+		GameObject lowEndQuality = Play.WokenOn(320, 480, "QualityManager");
+		GameObject effect = Play.WokenOn(320, 480, "ClassicMachine/ThrowFX");
 		Play.Until(() => !Shown("LowEndSparks"));
 
 		Play.Throw();
 		Play.Frame();
 		Object.Destroy(lowEndQuality);
 		Object.Destroy(effect);
-		Object.Destroy(CameraTests.WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager"));
+		Object.Destroy(Play.WokenOn(Host.screenWidth, Host.screenHeight, "QualityManager"));
 
 		Assert.IsTrue(Shown("LowEndSparks"));
 	}

@@ -88,7 +88,7 @@ public static class Play
 			{
 				Device.Reach(rolling, Device.ScoringHoles()[0]);
 			}
-			else if (!DismissThreeMore() && Game.IsGameActive() && Game.GetBallsRemaining() > 0)
+			else if (!Device.DismissThreeMore() && Game.IsGameActive() && Game.GetBallsRemaining() > 0)
 			{
 				Device.Flick(Frame);
 			}
@@ -108,20 +108,18 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Whether the offer of three more balls is fully shown.
+	/// A copy of one of the scene's objects, woken on a screen of this size as the scene's own would
+	/// be on such a device.
 	/// </summary>
-	public static bool ThreeMoreShown()
+	public static GameObject WokenOn(int width, int height, string sceneObject)
 	{
-		return GameObject.Find("BuyThreeMorePanel").GetComponent<UIPanelAlpha>().alpha == 1f;
-	}
-
-	/// <summary>
-	/// The player turns down the offer of three more balls once it is fully shown; false while it
-	/// isn't.
-	/// </summary>
-	public static bool DismissThreeMore()
-	{
-		return ThreeMoreShown() && Device.Tap("BuyThreeMorePanel/DismissButton");
+		int regularWidth = Host.screenWidth, regularHeight = Host.screenHeight;
+		Host.screenWidth = width;
+		Host.screenHeight = height;
+		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(GameObject.Find(sceneObject));
+		Host.screenWidth = regularWidth;
+		Host.screenHeight = regularHeight;
+		return copy;
 	}
 
 	public static Hole Hole(string name)

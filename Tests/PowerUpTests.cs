@@ -191,7 +191,7 @@ public class PowerUpTests
 		{
 			Play.ThrowInto(Play.Hole("hole_10"));
 		}
-		Assert.IsTrue(Play.Until(Play.ThreeMoreShown));
+		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Core.Sent();
 
 		Device.Tap("BuyThreeMorePanel/BuyButton");

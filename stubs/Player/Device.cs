@@ -35,6 +35,23 @@ public static class Device
 	}
 
 	/// <summary>
+	/// Whether the offer of three more balls is fully shown.
+	/// </summary>
+	public static bool ThreeMoreShown()
+	{
+		return GameObject.Find("BuyThreeMorePanel").GetComponent<UIPanelAlpha>().alpha == 1f;
+	}
+
+	/// <summary>
+	/// The player turns down the offer of three more balls once it is fully shown; false while it
+	/// isn't.
+	/// </summary>
+	public static bool DismissThreeMore()
+	{
+		return ThreeMoreShown() && Tap("BuyThreeMorePanel/DismissButton");
+	}
+
+	/// <summary>
 	/// A thrown ball on its way up the lane, or null.
 	/// </summary>
 	public static Ball RollingBall()

@@ -145,14 +145,14 @@ public static class GameScene
 			"MachinePowerUps/PowerUp0/Count", "MachinePowerUps/PowerUp0/AddButton/Label",
 			"MachinePowerUps/PowerUp1/IconParent/Icon", "MachinePowerUps/PowerUp1/Name", "MachinePowerUps/PowerUp1/Description",
 			"MachinePowerUps/PowerUp1/Count", "MachinePowerUps/PowerUp1/AddButton/Label");
-		Make("ContinueButton", refill.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ReturnToGame;
+		CommandButton("ContinueButton", refill.transform, Command.ReturnToGame);
 		refill.AddComponent<UIPanelAlpha>();
 		refill.AddComponent<UIPowerUpRefillPanel>().enableGameCamera = true;
 
 		// The prompt offered when the balls are spent: buy three more, or go on.
 		GameObject threeMore = new GameObject("BuyThreeMorePanel");
-		Make("BuyButton", threeMore.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.BuyThreeMore;
-		Make("DismissButton", threeMore.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.DismissBuyThreeMore;
+		CommandButton("BuyButton", threeMore.transform, Command.BuyThreeMore);
+		CommandButton("DismissButton", threeMore.transform, Command.DismissBuyThreeMore);
 		threeMore.AddComponent<UIPanelAlpha>();
 		threeMore.AddComponent<UIBuyThreeMorePanel>().enableGameCamera = true;
 
@@ -171,7 +171,7 @@ public static class GameScene
 		Make("ScoreBoardText", null, typeof(UILabel), typeof(UITextScroller));
 
 		// The scoreboard's play button, which the player taps to play the turn.
-		Make("PlayButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ContinueGame;
+		CommandButton("PlayButton", null, Command.ContinueGame);
 
 		// GameManager, with the ball prefab and the effects it shows.
 		GameObject ball = Prefab("Ball", typeof(Rigidbody), typeof(SphereCollider), typeof(Renderer), typeof(Ball));
@@ -225,6 +225,16 @@ public static class GameScene
 		FXSpawner spawner = throwFX.AddComponent<FXSpawner>();
 		spawner.prefab = throwSparks;
 		spawner.lowEndPrefab = lowEndSparks;
+	}
+
+	/// <summary>
+	/// A button that sends its command to GameManager when the player taps it.
+	/// </summary>
+	private static GameObject CommandButton(string name, Transform parent, Command command, params Type[] components)
+	{
+		GameObject button = Make(name, parent, components);
+		button.AddComponent<UIButtonCommand>().commandId = command;
+		return button;
 	}
 
 	/// <summary>
@@ -317,18 +327,17 @@ public static class GameScene
 	/// </summary>
 	private static void PausePanel()
 	{
-		Make("PauseButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.PauseGame;
+		CommandButton("PauseButton", null, Command.PauseGame);
 		GameObject panel = new GameObject("PausePanel");
-		Make("ResumeButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.UnpauseGame;
-		Make("MenuButton", panel.transform, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ReturnToMenu;
-		GameObject chat = Make("ChatButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand));
-		chat.GetComponent<UIButtonCommand>().commandId = Command.ShowChat;
+		CommandButton("ResumeButton", panel.transform, Command.UnpauseGame);
+		CommandButton("MenuButton", panel.transform, Command.ReturnToMenu);
+		GameObject chat = CommandButton("ChatButton", panel.transform, Command.ShowChat, typeof(BoxCollider));
 		// The unread chat count's badge.
 		GameObject messageCount = Make("MessageCount", chat.transform);
 		Make("Count", messageCount.transform, typeof(UILabel));
 		Make("CountBackground", messageCount.transform, typeof(UISprite));
 		messageCount.AddComponent<UIMessageCount>();
-		Make("TournamentButton", panel.transform, typeof(BoxCollider), typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.ShowTournamentStats;
+		CommandButton("TournamentButton", panel.transform, Command.ShowTournamentStats, typeof(BoxCollider));
 		GameObject forfeit = Make("ForfeitButton", panel.transform);
 		Make("Icon", forfeit.transform, typeof(UISprite));
 		forfeit.AddComponent<UIButtonPressed>();
@@ -355,7 +364,7 @@ public static class GameScene
 		item.SetActive(true);
 
 		// The versus screen's button that goes on to the machine select.
-		Make("SelectMachineButton", null, typeof(UIButtonCommand)).GetComponent<UIButtonCommand>().commandId = Command.SelectMachine;
+		CommandButton("SelectMachineButton", null, Command.SelectMachine);
 		GameObject screenshots = Make("MachineScreenshots", null, typeof(Animation));
 		for (int i = 0; i < 2; i++)
 		{

@@ -37,7 +37,7 @@ public static class Program
 		SendToGame(CoreApp.CoreReady());
 		SendToGame(CoreApp.NewTurn());
 
-		bool tappedPlay = false, dismissedThreeMore = false;
+		bool tappedPlay = false;
 		int ballsThrown = 0, rollingFrames = 0;
 		for (int frame = 0; frame < MaxFrames; frame++)
 		{
@@ -74,10 +74,9 @@ public static class Program
 				continue;
 			}
 
-			// The player turns down the offer of three more balls, once a turn.
-			if (!dismissedThreeMore && Device.Tap("BuyThreeMorePanel/DismissButton"))
+			// The player turns down the offer of three more balls once it is shown.
+			if (Device.DismissThreeMore())
 			{
-				dismissedThreeMore = true;
 				Say("device: tap Dismiss on the three-more prompt");
 				continue;
 			}
