@@ -11,11 +11,15 @@ public class InventoryTests
 	[Test]
 	public void WhatTheCoreCreditsDecidesHowTheGameReacts()
 	{
-		Play.StartTurn(CoreApp.NewTurn());
+		Play.StartPlainTurn(Play.AheadTurn());
 		Core.Gdk.Config.Commodity.RemoveAll(c => c.CommodityKey == "ExtraBall");
 		Core.Gdk.Config.Commodity.Add(new Commodity { CommodityKey = "ExtraBall", Name = "ExtraBall", Quantity = 3, Price = 0.99m, DenominationCommodityKey = "USD", DenominationCommodityName = "US Dollar", IAPSku = "test.extraball" });
-		int balls = Play.Game.GetBallsRemaining();
-		Play.Game.ActivatePowerUp(PowerUpType.ThreeMoreBalls);
+		while (Play.Game.GetBallsRemaining() > 0)
+		{
+			Play.ThrowInto(Play.Hole("hole_10"));
+		}
+		Play.Until(Device.ThreeMoreShown);
+		Device.Tap("BuyThreeMorePanel/BuyButton");
 		Device.Tap("PowerUpRechargePanel/AddButton");
 		List<int> onBuy = Core.SentCodes();
 		List<string> unlocked = new List<string>();
@@ -36,7 +40,7 @@ public class InventoryTests
 		}
 
 		CollectionAssert.Contains(onBuy, 8);
-		Assert.AreEqual(balls + 3, Play.Game.GetBallsRemaining());
+		Assert.AreEqual(3, Play.Game.GetBallsRemaining());
 		Assert.IsFalse(Play.Game.IsPowerUpActive(PowerUpType.TripleBall));
 		CollectionAssert.AreEqual(new[] { "CarnivalMachine" }, unlocked);
 		Assert.AreEqual(PowerUpType.None, Core.Gdk.PowerUpPurchaseAttemptFlag);

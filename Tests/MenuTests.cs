@@ -66,7 +66,7 @@ public class MenuTests
 	}
 
 	[Test]
-	public void MenuButtonOnATabletAsksTheCoreForItsMenu()
+	public void MenuAndPopOverButtonsOnATabletAskTheCoreForItsMenu()
 	{
 		Play.StartTurn(CoreApp.NewTurn());
 		SBTurnConfig tablet = new SBTurnConfig();
@@ -78,6 +78,10 @@ public class MenuTests
 
 		Assert.AreEqual(32, (int)Core.Sent()[0]["Message"]);
 		Tap("ResumeButton");
+		Core.Send(Message(BridgeMessage.CommandUnityShowIdleScreen, null));
+		Core.Sent();
+		Assert.IsTrue(Device.Tap("LoadingPanel/OverlayPanel/PopOverButton"));
+		Assert.AreEqual(32, (int)Core.Sent()[0]["Message"]);
 	}
 
 	[Test]

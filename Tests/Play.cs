@@ -34,12 +34,20 @@ public static class Play
 	/// </summary>
 	public static void StartTurn(string newTurn)
 	{
+		TapPlay(newTurn);
+		Until(() => Game.IsGameActive() && Device.RollingBall() == null);
+		Core.Sent();
+	}
+
+	/// <summary>
+	/// The core sends the turn and the player taps Play on the scoreboard shown before it.
+	/// </summary>
+	public static void TapPlay(string newTurn)
+	{
 		Core.Send(CoreApp.CoreReady());
 		Core.Send(newTurn);
 		Until(() => Game != null && Game.GetLastUI() == UI.GameSummary);
-		Device.Tap("PlayButton");
-		Until(() => Game.IsGameActive() && Device.RollingBall() == null);
-		Core.Sent();
+		Device.TapPlay(Frame);
 	}
 
 	/// <summary>

@@ -26,13 +26,27 @@ public class PowerUpTests
 	}
 
 	/// <summary>
-	/// A plain turn where the player owns this many of the power-up.
+	/// A plain turn where the Classic machine's slots hold the power-up and the second one, and the
+	/// player owns this many of the first.
 	/// </summary>
-	private static void StartOwning(PowerUpType type, int owned)
+	private static void StartOwning(PowerUpType type, int owned, PowerUpType second = PowerUpType.LaneChargers)
 	{
-		Play.StartPlainTurn();
+		JObject turn = JObject.Parse(CoreApp.NewTurn());
+		JToken persisted = turn["Config"]["PersistedGameState"];
+		JObject settings = JObject.Parse((string)persisted["GameSettings"]);
+		settings["MachinePowerupMappingString"] = new JObject(new JProperty("Classic", new JArray(type.ToString(), second.ToString()))).ToString(Newtonsoft.Json.Formatting.None);
+		persisted["GameSettings"] = settings.ToString(Newtonsoft.Json.Formatting.None);
+		Play.StartPlainTurn(turn.ToString(Newtonsoft.Json.Formatting.None));
 		Core.Send(Inventory(type, owned));
 		Core.Sent();
+	}
+
+	/// <summary>
+	/// The player taps the in-game power-up slot.
+	/// </summary>
+	private static void Use(PowerUpIndex slot)
+	{
+		Device.Tap("InGamePanel/PowerUp" + (int)slot);
 	}
 
 	private static void Flick(Vector2 from, Vector2 to)
@@ -60,7 +74,7 @@ public class PowerUpTests
 	{
 		StartOwning(PowerUpType.StraightShot, 0);
 
-		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+		Use(PowerUpIndex.One);
 		Assert.AreEqual(UI.PowerUpIAP, Play.Game.GetLastUI());
 		Device.Tap("PowerUpRechargePanel/AddButton");
 		Play.Frame();
@@ -83,10 +97,32 @@ public class PowerUpTests
 	}
 
 	[Test]
+	public void PowerUpSlotShownOncePlayStartsUsesTheOneOwnedThenOffersMore()
+	{
+		StartOwning(PowerUpType.StraightShot, 1);
+		Assert.IsTrue(Play.Until(() => GameObject.Find("InGamePanel").GetComponent<UIPanelAlpha>().alpha == 1f, 60));
+		UISprite background = GameObject.Find("InGamePanel/PowerUp0/Background").GetComponent<UISprite>();
+		UILabel count = GameObject.Find("InGamePanel/PowerUp0/Count").GetComponent<UILabel>();
+		Assert.AreEqual("1", count.text);
+
+		Use(PowerUpIndex.One);
+
+		Assert.AreEqual(-1, (int)Debit(Core.Sent())["Quantity"]);
+		Assert.IsTrue(Play.Game.IsPowerUpActive(PowerUpType.StraightShot));
+		Assert.IsFalse(background.enabled);
+		Core.Send(Inventory(PowerUpType.StraightShot, 0));
+		Assert.AreEqual("0", count.text);
+		Play.Throw();
+		Assert.IsTrue(background.enabled);
+		Use(PowerUpIndex.One);
+		Assert.AreEqual(UI.PowerUpIAP, Play.Game.GetLastUI());
+	}
+
+	[Test]
 	public void PowerUpPromptClosedBuysNothingReportsTheCancelAndPlayGoesOn()
 	{
 		StartOwning(PowerUpType.StraightShot, 0);
-		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+		Use(PowerUpIndex.One);
 
 		Assert.IsTrue(Device.Tap("PowerUpRechargePanel/CloseButton"));
 
@@ -101,7 +137,7 @@ public class PowerUpTests
 	public void StraightShotThrowsStraightUpTheLaneWhateverTheFlicksAngle()
 	{
 		StartOwning(PowerUpType.StraightShot, 1);
-		Play.Game.ActivatePowerUp(PowerUpType.StraightShot);
+		Use(PowerUpIndex.One);
 
 		Flick(new Vector2(320f, 150f), new Vector2(450f, 430f));
 
@@ -114,7 +150,7 @@ public class PowerUpTests
 	public void ChargersMultiplyEveryCupOrLaneByFour(PowerUpType type)
 	{
 		StartOwning(type, 1);
-		Play.Game.ActivatePowerUp(type);
+		Use(PowerUpIndex.One);
 
 		Ball ball = Play.Throw();
 		GameObject.Find("lane_bonus").SendMessage("OnTriggerEnter", ball.collider);
@@ -128,7 +164,7 @@ public class PowerUpTests
 	public void SlowTimeSlowsTheGameForTheThrow()
 	{
 		StartOwning(PowerUpType.SlowMoBall, 1);
-		Play.Game.ActivatePowerUp(PowerUpType.SlowMoBall);
+		Use(PowerUpIndex.One);
 
 		Play.Throw();
 
@@ -140,7 +176,7 @@ public class PowerUpTests
 	{
 		StartOwning(PowerUpType.TripleBall, 1);
 		int balls = Play.Game.GetBallsRemaining();
-		Play.Game.ActivatePowerUp(PowerUpType.TripleBall);
+		Use(PowerUpIndex.One);
 
 		Play.Throw();
 		Play.Until(() => RollingBalls().Count == 3, 30);
@@ -154,7 +190,7 @@ public class PowerUpTests
 	public void BallSplitsWhenItHitsTheRamp(PowerUpType type, int rolling)
 	{
 		StartOwning(type, 1);
-		Play.Game.ActivatePowerUp(type);
+		Use(PowerUpIndex.One);
 
 		Ball ball = Play.Throw();
 		ball.SendMessage("OnCollisionStay", new Collision(null, ball.rigidbody.velocity, new ContactPoint(ball.transform.position, new Vector3(0f, 0.573f, -0.819f))));
@@ -163,16 +199,18 @@ public class PowerUpTests
 	}
 
 	[Test]
-	public void ThreeMoreBallsInTheLastBallWaitChargeThreeAndPlayGoesOn()
+	public void ThreeMoreBallsOwnedAndBoughtAtTheOfferChargeThreeAndPlayGoesOn()
 	{
-		StartOwning(PowerUpType.ThreeMoreBalls, 5);
+		Play.StartPlainTurn(Play.AheadTurn());
+		Core.Send(Inventory(PowerUpType.ThreeMoreBalls, 5));
 		while (Play.Game.GetBallsRemaining() > 0)
 		{
 			Play.ThrowInto(Play.Hole("hole_10"));
 		}
+		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Assert.IsFalse(Play.Game.IsGameActive());
 
-		Play.Game.OnCommand(Command.BuyThreeMore);
+		Device.Tap("BuyThreeMorePanel/BuyButton");
 
 		JObject debit = Debit(Core.Sent());
 		Assert.AreEqual("ExtraBall", (string)debit["CommodityKey"]);
@@ -232,14 +270,14 @@ public class PowerUpTests
 	[Test]
 	public void PowerUpIsRefusedWithoutChargeWhenItHasNoStoreKeyOrNoBallIsLeft()
 	{
-		StartOwning(PowerUpType.TripleBall, 1);
+		StartOwning(PowerUpType.TripleBall, 1, PowerUpType.MagnetHoles);
 
-		Play.Game.ActivatePowerUp(PowerUpType.MagnetHoles);
+		Use(PowerUpIndex.Two);
 		while (Play.Game.GetBallsRemaining() > 0)
 		{
 			Play.ThrowInto(Play.Hole("hole_10"));
 		}
-		Play.Game.ActivatePowerUp(PowerUpType.TripleBall);
+		Use(PowerUpIndex.One);
 
 		Assert.IsEmpty(Core.Sent().Where(m => (int)m["Message"] == 7 || (int)m["Message"] == 8));
 		Assert.AreEqual(1, Core.Gdk.GetPowerUpCount(PowerUpType.TripleBall));
@@ -249,11 +287,18 @@ public class PowerUpTests
 	[Test]
 	public void RefillPanelBuysTheMachinesPowerUpAndGrantsNothingUnpaid()
 	{
-		StartOwning(PowerUpType.LaneChargers, 0);
+		Play.TapPlay(CoreApp.NewTurn(6, new[] { 100, 100, 100 }, new[] { 1000, 1000 }));
+		Assert.IsTrue(Play.Until(() => Play.Game.GetLastUI() == UI.PowerUpRefill, 30));
+		Core.Send(Inventory(PowerUpType.LaneChargers, 0));
+		Core.Sent();
 
-		GameObject.Find("PowerUpRefillPanel").SendMessage("OnPurchasePowerUp", PowerUpIndex.Two);
+		Device.Tap("PowerUpRefillPanel/MachinePowerUps/PowerUp1/AddButton");
 
-		Assert.AreEqual("test.LaneCharger", (string)Core.Sent().Single(m => (int)m["Message"] == 8)["Results"]["PurchaseCommodity"]);
+		List<JObject> sent = Core.Sent();
+		Assert.AreEqual("test.LaneCharger", (string)sent.Single(m => (int)m["Message"] == 8)["Results"]["PurchaseCommodity"]);
+		JToken purchase = sent.Select(m => m.SelectToken("Results.Analytics.MixPanel.PowerupPurchase")).Single(p => p != null);
+		Assert.AreEqual(PurchaseFlow.PreTurn.ToString(), purchase["PurchaseFlow"].ToString());
 		Assert.AreEqual(0, PowerUps.GetPowerUpCount(PowerUpType.LaneChargers));
+		Device.Tap("PowerUpRefillPanel/ContinueButton");
 	}
 }

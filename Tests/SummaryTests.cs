@@ -20,10 +20,7 @@ public class SummaryTests
 		List<JObject> sent;
 		try
 		{
-			Core.Send(CoreApp.CoreReady());
-			Core.Send(CoreApp.NewTurn(8, new[] { 100, 100, 100, 100 }, new[] { 1000, 1000, 1000 }));
-			Play.Until(() => Play.Game != null && Play.Game.GetLastUI() == UI.GameSummary, 30);
-			Device.Tap("PlayButton");
+			Play.TapPlay(CoreApp.NewTurn(8, new[] { 100, 100, 100, 100 }, new[] { 1000, 1000, 1000 }));
 			Play.Until(() => Play.Game.GetLastUI() == UI.PowerUpRefill, 30);
 			Assert.IsTrue(Device.Tap("PowerUpRefillPanel/ContinueButton"));
 

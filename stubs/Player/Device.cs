@@ -21,6 +21,19 @@ public static class Device
 	}
 
 	/// <summary>
+	/// The player taps Play on the scoreboard shown before a turn, once it has been up for half a
+	/// second, as a player reads it first.
+	/// </summary>
+	public static void TapPlay(Action frame)
+	{
+		for (int i = 0; i < 15; i++)
+		{
+			frame();
+		}
+		Tap("PlayButton");
+	}
+
+	/// <summary>
 	/// The player taps a button that the screen shows, found by its name or path; false when none
 	/// is shown.
 	/// </summary>

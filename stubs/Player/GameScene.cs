@@ -133,7 +133,9 @@ public static class GameScene
 
 		// The panels whose events GameManager raises unguarded on the turn's way, with the children
 		// they look up and the buttons the player taps; the prompts show over the game.
-		Panel("LoadingPanel", "OverlayPanel/PopOverButton").AddComponent<UILoadingPanel>();
+		GameObject loading = Panel("LoadingPanel", "OverlayPanel/PopOverButton");
+		loading.transform.FindChild("OverlayPanel/PopOverButton").gameObject.AddComponent<UIButtonPopOver>();
+		loading.AddComponent<UILoadingPanel>();
 		GameObject recharge = Panel("PowerUpRechargePanel",
 			"Name", "Description", "IconParent/Icon", "IconParent/PurchaseCount", "AddButton/Label");
 		MessageButton(recharge.transform.FindChild("AddButton").gameObject, recharge, "OnPurchaseSelectedPowerUp");
@@ -145,6 +147,10 @@ public static class GameScene
 			"MachinePowerUps/PowerUp0/Count", "MachinePowerUps/PowerUp0/AddButton/Label",
 			"MachinePowerUps/PowerUp1/IconParent/Icon", "MachinePowerUps/PowerUp1/Name", "MachinePowerUps/PowerUp1/Description",
 			"MachinePowerUps/PowerUp1/Count", "MachinePowerUps/PowerUp1/AddButton/Label");
+		for (int i = 0; i < 2; i++)
+		{
+			refill.transform.FindChild("MachinePowerUps/PowerUp" + i + "/AddButton").gameObject.AddComponent<UIButtonPowerUp>().powerUpIndex = (PowerUpIndex)i;
+		}
 		CommandButton("ContinueButton", refill.transform, Command.ReturnToGame);
 		refill.AddComponent<UIPanelAlpha>();
 		refill.AddComponent<UIPowerUpRefillPanel>().enableGameCamera = true;
@@ -155,6 +161,20 @@ public static class GameScene
 		CommandButton("DismissButton", threeMore.transform, Command.DismissBuyThreeMore);
 		threeMore.AddComponent<UIPanelAlpha>();
 		threeMore.AddComponent<UIBuyThreeMorePanel>().enableGameCamera = true;
+
+		// The machine's power-ups the player taps in play, shown once play starts: each slot's icon,
+		// count and background follow the power-up's state.
+		GameObject inGame = Make("InGamePanel", null, typeof(UIPanelAlpha), typeof(Animation));
+		inGame.GetComponent<Animation>().clip = new AnimationClip { name = "UI_Powerups_Show" };
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject slot = PowerUpSlot(inGame.transform, i).gameObject;
+			Make("Background", slot.transform, typeof(UISprite), typeof(UIPowerUpBackground)).GetComponent<UIPowerUpBackground>().powerUpIndex = (PowerUpIndex)i;
+			UIButtonPowerUp button = slot.AddComponent<UIButtonPowerUp>();
+			button.powerUpIndex = (PowerUpIndex)i;
+			button.fromRefillPanel = false;
+		}
+		inGame.AddComponent<UIInGamePanel>();
 
 		// The panels shown through GameManager's unguarded events on the tutorial's, the pause's
 		// and the machine select's way.
@@ -379,13 +399,7 @@ public static class GameScene
 		UIMachinePowerUpItem[] slots = new UIMachinePowerUpItem[2];
 		for (int i = 0; i < slots.Length; i++)
 		{
-			GameObject slot = Make("PowerUp" + i, powerUps.transform);
-			Transform iconParent = Make("IconParent", slot.transform).transform;
-			Make("Icon", iconParent, typeof(UISprite));
-			Make("Shadow", iconParent, typeof(UISprite));
-			Make("Count", slot.transform, typeof(UILabel));
-			slots[i] = slot.AddComponent<UIMachinePowerUpItem>();
-			slots[i].powerUpIndex = (PowerUpIndex)i;
+			slots[i] = PowerUpSlot(powerUps.transform, i);
 		}
 		Make("TicketCount", panel.transform, typeof(UILabel));
 		Make("Locked", panel.transform, typeof(UIPanelAlpha), typeof(UILabel), typeof(UIMachineLockedItem));
@@ -402,6 +416,21 @@ public static class GameScene
 		{
 			slot.machineSelectPanel = select;
 		}
+	}
+
+	/// <summary>
+	/// A machine's power-up slot, "PowerUp0" or "PowerUp1": its icon, the icon's shadow and the count.
+	/// </summary>
+	private static UIMachinePowerUpItem PowerUpSlot(Transform parent, int index)
+	{
+		GameObject slot = Make("PowerUp" + index, parent);
+		Transform iconParent = Make("IconParent", slot.transform).transform;
+		Make("Icon", iconParent, typeof(UISprite));
+		Make("Shadow", iconParent, typeof(UISprite));
+		Make("Count", slot.transform, typeof(UILabel));
+		UIMachinePowerUpItem item = slot.AddComponent<UIMachinePowerUpItem>();
+		item.powerUpIndex = (PowerUpIndex)index;
+		return item;
 	}
 
 	/// <summary>

@@ -70,7 +70,7 @@ public static class Program
 			{
 				tappedPlay = true;
 				Say("device: tap Play");
-				Device.Tap("PlayButton");
+				Device.TapPlay(Frame);
 				continue;
 			}
 

@@ -55,7 +55,7 @@ namespace UnityEngine
 		// The assets of a bundle the core downloads, found by its file's name (shipped bundles hold their own).
 		public static void RegisterAssetBundle(string name, Dictionary<string, Object> assets) { AssetBundle.registered[name] = assets; }
 
-		// Extra (not in HOSTAPI.md): makes go and its children a prefab asset: not in the scene (no callbacks,
+		// Makes go and its children a prefab asset: not in the scene (no callbacks,
 		// not found by Find/FindObjectOfType, kept by LoadLevel); Instantiate(go) gives live scene objects.
 		public static GameObject MakePrefab(GameObject go)
 		{
