@@ -9,14 +9,6 @@ using UnityEngine;
 /// </summary>
 public class BonusTests
 {
-	private static void ThrowAllInto(string hole)
-	{
-		while (Play.Game.GetBallsRemaining() > 0)
-		{
-			Play.ThrowInto(Play.Hole(hole));
-		}
-	}
-
 	[Test]
 	public void TurnDealsAMultiplierCupAFreeBallCupAndABonusLane()
 	{
@@ -50,7 +42,7 @@ public class BonusTests
 			Play.Game.ActivateAllChargers(BonusFlags.Bonus2x);
 			Play.ThrowInto(Play.Hole("hole_10"));
 		}
-		ThrowAllInto("hole_10");
+		Play.ThrowAllInto("hole_10");
 		int score = Play.Game.GetScore();
 
 		Assert.IsTrue(Play.Until(() => { Device.DismissThreeMore(); return Play.Game.IsBonusRound() && Play.Game.IsGameActive(); }));
@@ -89,7 +81,7 @@ public class BonusTests
 			Play.Game.ActivateAllChargers(BonusFlags.Bonus2x);
 			Play.ThrowInto(Play.Hole("hole_10"));
 		}
-		ThrowAllInto("hole_10");
+		Play.ThrowAllInto("hole_10");
 
 		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Assert.IsFalse(Play.Until(() => Play.Game.IsBonusRound() || Play.Game.GetLastUI() == UI.GameSummary, 60));

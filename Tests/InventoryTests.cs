@@ -14,10 +14,7 @@ public class InventoryTests
 		Play.StartPlainTurn(Play.AheadTurn());
 		Core.Gdk.Config.Commodity.RemoveAll(c => c.CommodityKey == "ExtraBall");
 		Core.Gdk.Config.Commodity.Add(new Commodity { CommodityKey = "ExtraBall", Name = "ExtraBall", Quantity = 3, Price = 0.99m, DenominationCommodityKey = "USD", DenominationCommodityName = "US Dollar", IAPSku = "test.extraball" });
-		while (Play.Game.GetBallsRemaining() > 0)
-		{
-			Play.ThrowInto(Play.Hole("hole_10"));
-		}
+		Play.ThrowAllInto("hole_10");
 		Play.Until(Device.ThreeMoreShown);
 		Device.Tap("BuyThreeMorePanel/BuyButton");
 		Device.Tap("PowerUpRechargePanel/AddButton");

@@ -82,6 +82,17 @@ public static class Play
 	}
 
 	/// <summary>
+	/// Flicks each ball left, and the ones the throws earn, into the named hole until none is left.
+	/// </summary>
+	public static void ThrowAllInto(string hole)
+	{
+		while (Game.GetBallsRemaining() > 0)
+		{
+			ThrowInto(Hole(hole));
+		}
+	}
+
+	/// <summary>
 	/// Flicks every ball and drops it into the first scoring hole, turning down the offer of three
 	/// more, until the round is over (over reads the messages sent to the core meanwhile); those
 	/// messages.

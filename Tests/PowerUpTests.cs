@@ -203,10 +203,7 @@ public class PowerUpTests
 	{
 		Play.StartPlainTurn(Play.AheadTurn());
 		Core.Send(Inventory(PowerUpType.ThreeMoreBalls, 5));
-		while (Play.Game.GetBallsRemaining() > 0)
-		{
-			Play.ThrowInto(Play.Hole("hole_10"));
-		}
+		Play.ThrowAllInto("hole_10");
 		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Assert.IsFalse(Play.Game.IsGameActive());
 
@@ -225,10 +222,7 @@ public class PowerUpTests
 	{
 		Play.StartPlainTurn(Play.AheadTurn());
 		Core.Send(Inventory(PowerUpType.ThreeMoreBalls, 0));
-		while (Play.Game.GetBallsRemaining() > 0)
-		{
-			Play.ThrowInto(Play.Hole("hole_10"));
-		}
+		Play.ThrowAllInto("hole_10");
 		Assert.IsTrue(Play.Until(Device.ThreeMoreShown));
 		Core.Sent();
 
@@ -273,10 +267,7 @@ public class PowerUpTests
 		StartOwning(PowerUpType.TripleBall, 1, PowerUpType.MagnetHoles);
 
 		Use(PowerUpIndex.Two);
-		while (Play.Game.GetBallsRemaining() > 0)
-		{
-			Play.ThrowInto(Play.Hole("hole_10"));
-		}
+		Play.ThrowAllInto("hole_10");
 		Use(PowerUpIndex.One);
 
 		Assert.IsEmpty(Core.Sent().Where(m => (int)m["Message"] == 7 || (int)m["Message"] == 8));
