@@ -84,7 +84,7 @@ public class ContentLoader : MonoBehaviour {
 	private void HandleSuccess ()
 	{
 		if (_content == null) {
-			Logger.LogError("ContentLoader: HandleSuccess: null content", Logger.Channel.ASSET_LOADING);
+			HandleFailureAndDestroy("HandleSuccess: null content");
 			return;
 		}
 		
