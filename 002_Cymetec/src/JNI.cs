@@ -14,4 +14,5 @@ public class JNI
 	[DllImport ("jni", EntryPoint="GetMethodID")] public static extern int GetMethodID(IntPtr clazz, string name, string signature);
 	[DllImport ("jni", EntryPoint="NewStringUTF")] public static extern IntPtr NewStringUTF(string bytes);
 	[DllImport ("jni", EntryPoint="CallVoidMethod")] public static extern void CallVoidMethod(IntPtr obj, int methodID, IntPtr arg);
+	[DllImport ("jni", EntryPoint="DeleteLocalRef")] public static extern void DeleteLocalRef(IntPtr obj);
 }

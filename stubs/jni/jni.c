@@ -51,7 +51,7 @@ intptr_t CallStaticObjectMethod(intptr_t clazz, int methodID)
 
 intptr_t NewGlobalRef(intptr_t obj) { return obj; }
 
-/* A Java string is kept as a C string until the call that receives it has run. */
+/* A Java string is kept as a C string until its local reference is deleted. */
 intptr_t NewStringUTF(const char *bytes)
 {
 	return (intptr_t)strdup(bytes ? bytes : "");
@@ -64,5 +64,9 @@ void CallVoidMethod(intptr_t obj, int methodID, intptr_t arg)
 	if (methodID == SEND_SCRIPT_STRING) printf("sendScriptString: %s\n", text);
 	else if (methodID == SEND_ERROR_STRING) printf("sendErrorString: %s\n", text);
 	fflush(stdout);
-	free((void *)text);
+}
+
+void DeleteLocalRef(intptr_t obj)
+{
+	free((void *)obj);
 }

@@ -134,6 +134,7 @@ namespace Cymetec.GDK
 
             // Call method from com/tornevik/bridge/JavaBridge class
             JNI.CallVoidMethod(_sharedBridgeInstanceId, _sendErrorStringMethodId,  param0);
+            JNI.DeleteLocalRef(param0);
         }
 
         public void SendScriptString(string s)
@@ -147,6 +148,7 @@ namespace Cymetec.GDK
 
             // Call method from com/tornevik/bridge/JavaBridge class
             JNI.CallVoidMethod(_sharedBridgeInstanceId, _sendScriptStringMethodId, param0);
+            JNI.DeleteLocalRef(param0);
         }
 
         #endregion
