@@ -319,8 +319,18 @@ namespace Cymetec.GDK
             // never be sent, because the loop exits as soon as isDone is set.
             while (!www.isDone)
             {
-                OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                if (OnLoadProgressEvt != null)
+                {
+                    OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                }
                 yield return null;
+            }
+
+            if (www.assetBundle == null)
+            {
+                OnLoadErrorEvt.Invoke(new AssetLoaderError(AssetLoaderError.BundleError.WWW_LOAD_ERROR, bundleData, "Bundle not valid"));
+                Logger.LogError("Bundle not valid", Logger.Channel.ASSET_LOADING);
+                yield break;
             }
 
             Logger.Log("Bundle Loaded from www!!!", Logger.Channel.ASSET_LOADING);
@@ -424,12 +434,15 @@ namespace Cymetec.GDK
 
             while (!www.isDone)
             {
-                OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                if (OnLoadProgressEvt != null)
+                {
+                    OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                }
                 yield return null;
             }
 
             // A failed download or a corrupt bundle leaves assetBundle null. This is caught here,
-            // while the scene routine does not check for it.
+            // as it is in the scene routine.
             AssetBundle bundle = www.assetBundle;
             if (bundle == null)
             {
@@ -545,7 +558,10 @@ namespace Cymetec.GDK
 
             while (!www.isDone)
             {
-                OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                if (OnLoadProgressEvt != null)
+                {
+                    OnLoadProgressEvt.Invoke(bundleData, www.progress);
+                }
                 yield return null;
             }
 
