@@ -82,6 +82,8 @@ namespace Cymetec.GDK {
 			ItemType = commodity.ItemType;
             IAPSku = commodity.IAPSku;
             PriceCategoryId = commodity.PriceCategoryId;
+            ContentPath = commodity.ContentPath;
+            Metadata = commodity.Metadata;
             Credits = commodity.Credits;
 
             _ContentUrl = commodity._ContentUrl;
