@@ -142,7 +142,7 @@ public abstract class DataManager<DataType, IndexType> : MonoSingleton<DataManag
 		}
 		set {
 			// Gross edge case
-			if(_cache == null && value != null && value.data != null && value.data.Count > 0) {
+			if(_cache == null && value != null && value.data != null) {
 				_cache = value;
 				for (int i = 0; i < value.data.Count; i++) {
 					_internalDictionary[value.data [i].Id] = value.data [i];
@@ -155,8 +155,7 @@ public abstract class DataManager<DataType, IndexType> : MonoSingleton<DataManag
 			// Pass on and set the cache
 			else {
 				// Later loads keep existing objects. Known Ids have the incoming item's fields
-				// copied onto them, and new Ids are appended and indexed. If _cache is still null here,
-				// _cache.data throws.
+				// copied onto them, and new Ids are appended and indexed.
 				for(int i = 0; i < value.data.Count; i++) {
 					if(_internalDictionary.ContainsKey(value.data[i].Id))
 						Serialization.ShallowCopy(value.data[i], _internalDictionary[value.data[i].Id]);
@@ -194,7 +193,8 @@ public abstract class DataManager<DataType, IndexType> : MonoSingleton<DataManag
 	{
 		get
 		{
-			return cache.data;
+			DataCache current = cache;
+			return current != null ? current.data : new List<DataType>();
 		}
 	}
 
