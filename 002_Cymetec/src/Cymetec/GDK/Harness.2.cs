@@ -1120,10 +1120,15 @@ namespace Cymetec.GDK
 			}else if(GUILayout.Button("Close Harness")){
 				showHarness = false;
 			}
-			// When the panel is closed only the open button is drawn, but the outer vertical and a
-			// scaled GUI.matrix are left in place; everything after this point runs only while the
+			// When the panel is closed only the open button is drawn, and the outer vertical is
+			// closed and GUI.matrix reset; everything after this point runs only while the
 			// panel is shown.
-			if(!showHarness) return;
+			if(!showHarness)
+			{
+				GUILayout.EndVertical();
+				GUI.matrix = Matrix4x4.identity;
+				return;
+			}
             GUI.contentColor = Color.white; 
 			// Any exception from a section is logged rather than breaking the rest of the frame's
 			// GUI.
