@@ -125,6 +125,9 @@ namespace Cymetec.GDK
 		private static void TryToFindPersistentPlayerStateFields(Type customPlayerType)
 		{
 			PlayerCopyFields = new Dictionary< string, FieldInfo >();
+			if( customPlayerType == null ) {
+				return;
+			}
 			var fields = customPlayerType.GetFields();	
 			for( int i = 0; i < fields.Length; ++i )
 			{
@@ -141,6 +144,9 @@ namespace Cymetec.GDK
 		private static void TryToFindPersistentConfigFields(Type customConfigType)
 		{
 			ConfigCopyFields = new Dictionary< string, FieldInfo >();
+			if( customConfigType == null ) {
+				return;
+			}
 			var fields = customConfigType.GetFields();	
 			for( int i = 0; i < fields.Length; ++i )
 			{
