@@ -169,7 +169,7 @@ namespace Cymetec.GDK
 
         /// <summary>
         /// Rejects an empty key or memo before any change. An unknown key yields a null line item,
-        /// which the next call dereferences.
+        /// which is logged and rejected.
         /// </summary>
         public bool AdjustInventoryQuantity(string commodityKey, int adjustment, string memo, bool makeLocalAdjustment)
         {
@@ -185,6 +185,11 @@ namespace Cymetec.GDK
             }
             
             InventoryLineItem lineItem = inventory.GetLineItemForCommodityKey(commodityKey);
+            if (lineItem == null)
+            {
+                Logger.LogError("InventoryManager.AdjustInventoryQuantity: failed to find lineitem with commodityKey = " + commodityKey, Logger.Channel.INVENTORY_COMMODITIES_IAP);
+                return false;
+            }
             return RequestInventoryQuantityAdjustment(lineItem, adjustment, memo, makeLocalAdjustment);
         }
 
