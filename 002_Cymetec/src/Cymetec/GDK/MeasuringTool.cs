@@ -148,16 +148,16 @@ namespace Cymetec.GDK
             int numFramesUnderSixty = 0;
             int val = 0;
 
-            foreach(int key in fpsToNumFramesLookup.Keys)
+            foreach(int key in new SortedDictionary<int, int>(fpsToNumFramesLookup).Keys)
             {
                 val = fpsToNumFramesLookup[key];
 
-                // This picks the most frequent whole rate, the mode, not the median. On a tie the
-                // key met first in dictionary order wins.
-                if(val > maxNumFrames)
+                // Walks whole rates in ascending order, counting frames, and picks the rate at
+                // which half of all frames have been reached: the (lower) median.
+                maxNumFrames += val;
+                if((maxNumFrames - val) * 2 < _frameDelaysInSeconds.Count && maxNumFrames * 2 >= _frameDelaysInSeconds.Count)
                 {
                     medianFps = key;
-                    maxNumFrames = val;
                 }  
 
                 // Used for calculating buckets of frame quantity 
