@@ -131,14 +131,22 @@ public class RPC<DataType> : RPCBase
 		Result result = new Result();
 		
 		// A transport error keeps the default Result, so IsSuccess is false and Data is default.
-		// Otherwise the whole response body must deserialize as a Result.
+		// Otherwise the whole response body is read as a Result; a body that is not one keeps the
+		// default Result with the reader's error.
 		if(pair.request.error != null)
 		{
 			result.Error = pair.request.error;
 		}
 		else
 		{
-			result = JsonFx.Json.JsonReader.Deserialize<Result>(pair.request.text);
+			try
+			{
+				result = JsonFx.Json.JsonReader.Deserialize<Result>(pair.request.text);
+			}
+			catch(Exception e)
+			{
+				result.Error = e.Message;
+			}
 		}
 
 		if(pair.callback != null)
