@@ -82,7 +82,7 @@ public class FXGallery : MonoBehaviour
 	
 				// The objects are spaced at span/numVisible. With numVisible 3, object 3 sits on
 				// the end edge and anything after that falls outside and is deactivated.
-				Vector3 spot = Vector3.Lerp( from, to, ((float)j)/objectSets[i].numVisible );
+				Vector3 spot = from + (to - from) * (((float)j)/objectSets[i].numVisible);
 				
 				Transform t = objectSets[i].objects[j].transform;
 				
