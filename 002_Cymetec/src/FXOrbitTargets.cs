@@ -34,15 +34,19 @@ public class FXOrbitTargets : MonoBehaviour
     void Awake()
     {
         Init();
-        if (playOnAwake)
-        {
-            StartFX();
-        }
     }
 
     void OnEnable()
     {
         Reset();
+    }
+
+    void Start()
+    {
+        if (playOnAwake)
+        {
+            StartFX();
+        }
     }
 
     void Init()
@@ -84,7 +88,7 @@ public class FXOrbitTargets : MonoBehaviour
             float currentSpeed = GameUtils.SmoothStep(centerCurrentSpeed, targetSpeed, smoothStep);
 
             Vector3 axis = center.up;
-            center.Rotate(axis, currentSpeed);
+            center.Rotate(axis, currentSpeed, Space.World);
 
             centerCurrentSpeed = currentSpeed;
             deltaAngle = currentSpeed;
@@ -104,7 +108,7 @@ public class FXOrbitTargets : MonoBehaviour
         {
             for (int i = 0; i < targets.Length; ++i)
             {
-                targets[i].Rotate(center.up, -deltaAngle);
+                targets[i].Rotate(center.up, -deltaAngle, Space.World);
             }
         }
     }
