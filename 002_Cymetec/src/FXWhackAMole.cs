@@ -226,5 +226,19 @@ public class FXWhackAMole : MonoBehaviour
             StartCoroutine(MoveMole(activeMoles[i].obj, activeMoles[i].GetStartPos()));
         }
         activeMoles.Clear();
+        DropMoles(low);
+        DropMoles(medium);
+        DropMoles(high);
+    }
+
+    private void DropMoles(Mole[] moles)
+    {
+        for (int i = 0; i < moles.Length; ++i)
+        {
+            if (moles[i].obj.localPosition != moles[i].GetStartPos())
+            {
+                StartCoroutine(MoveMole(moles[i].obj, moles[i].GetStartPos()));
+            }
+        }
     }
 }
