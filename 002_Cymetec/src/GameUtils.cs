@@ -274,7 +274,7 @@ public class GameUtils
         {
             int nPos = szTempText.LastIndexOf(" ", i);
 
-            if (nPos >= 0)
+            if (nPos > 0 && szTempText[nPos - 1] != '\n')
             {
                 szTempText = szTempText.Substring(0, nPos) + "\n" + szTempText.Substring(nPos, szTempText.Length - nPos);
                 i = nPos;
