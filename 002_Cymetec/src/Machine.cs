@@ -91,6 +91,8 @@ public class Machine : MonoBehaviour
 		// or the reveal sound.
 		if (transitionSecs == 0f)
 		{
+			StopAllCoroutines();
+			inhibitThrowing = false;
 			bonusBoard.OnActivate();
 			defaultBoard.OnDeactivate();
 			SampleTransitionAnim(1f);
@@ -120,19 +122,23 @@ public class Machine : MonoBehaviour
 		// active, re-posing the animation at t = 0.
 		if (transitionSecs == 0f)
 		{
+			StopAllCoroutines();
+			inhibitThrowing = false;
 			defaultBoard.OnActivate();
 			bonusBoard.OnDeactivate();
 			SampleTransitionAnim(0f);
 
 			activeBoard = defaultBoard;
 		}
-		else if (activeBoard != defaultBoard)
+		else if (activeBoard != defaultBoard || inhibitThrowing)
 		{
 			if (transitionOverrideSecs > 0f)
 				transitionSecs = transitionOverrideSecs;
 
 			NGUITools.SetActiveSelf(gameObject, true);
 			StopAllCoroutines();
+			if (activeBoard == defaultBoard)
+				bonusBoard.OnDeactivate();
 			StartCoroutine(TransitionToBoard(defaultBoard, transitionSecs));
 		}
 	}
