@@ -1842,7 +1842,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 			scoreToBeat = Config.Tournament.Standings.HonorableMentionScore;
 			return SBTournamentStanding.HonorableMention;
 		}
-		else if(tourneyScore >= Config.Tournament.Standings.PlayerHighScore)
+		else if(playerScore > Config.Tournament.Standings.PlayerHighScore)
 		{
 			scoreToBeat = Config.Tournament.Standings.PlayerHighScore; 
 			return SBTournamentStanding.NewHighScore;
