@@ -23,17 +23,18 @@ public class ShellCmd
     public static string Run(string filename, string arguments)
     {
         Process proc = ShellProcess(filename, arguments);
-        // Waits before reading the streams, so a process that fills a redirected pipe buffer can
-        // block before it exits.
+        // Reads both streams before waiting, so a process that fills a redirected pipe buffer
+        // cannot block before it exits.
+        var errTask = proc.StandardError.ReadToEndAsync();
+        string outstr = proc.StandardOutput.ReadToEnd();
         proc.WaitForExit();
-        string errstr = proc.StandardError.ReadToEnd();
+        string errstr = errTask.Result;
         if (errstr != null && errstr != string.Empty)
         {
             UnityEngine.Debug.Log("ShellCommand " + filename + " error: " + errstr);
             UnityEngine.Debug.Log("ShellCommand arguments: " + arguments);
         }
         // Stdout is returned even when stderr had output; errors are only logged.
-        string outstr = proc.StandardOutput.ReadToEnd();
 
         return outstr;
     }
