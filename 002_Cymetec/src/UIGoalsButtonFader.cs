@@ -67,14 +67,9 @@ public class UIGoalsButtonFader : MonoBehaviour
 			}
 			else
 			{
-				float startingAlpha = alpha;
-				// When fading in, a widget that is part-way visible starts from its current alpha,
-				// so the tween does not jump back.
-				if (alpha == 1f && widgets[i].alpha < 1f && widgets[i].alpha > 0f)
-				{
-					startingAlpha = widgets[i].alpha;
-				}
-				TweenAlpha.Begin(widgets[i].gameObject, 0.25f, startingAlpha);
+				// The tween starts from the widget's current alpha, so a widget that is part-way
+				// visible does not jump back.
+				TweenAlpha.Begin(widgets[i].gameObject, 0.25f, alpha);
 			}
 		}
 	}
