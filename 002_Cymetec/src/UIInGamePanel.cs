@@ -7,6 +7,7 @@ public class UIInGamePanel : UIAutoEnablePanel
 	private UIPanelAlpha panelAlpha;
 	private Animation animator;
     private bool visible;
+    private bool fadingOut;
 
 	private void Start()
 	{
@@ -33,8 +34,10 @@ public class UIInGamePanel : UIAutoEnablePanel
         if (enable)
         {
             // The visible flag keeps repeated enable events from restarting the show animation.
-            if (!visible)
+            if (!visible || fadingOut)
             {
+                StopCoroutine("FadePanel");
+                fadingOut = false;
                 StartCoroutine(DelayedEnable());
             }
         }
@@ -50,6 +53,7 @@ public class UIInGamePanel : UIAutoEnablePanel
             {
                 // The string overload is used so StopAllCoroutines can stop this coroutine along
                 // with the others.
+                fadingOut = true;
                 StartCoroutine("FadePanel", 0f);
             }
         }
@@ -90,6 +94,7 @@ public class UIInGamePanel : UIAutoEnablePanel
 		if (toAlpha == 0f)
         {
             visible = false;
+            fadingOut = false;
         }
 	}
 }
