@@ -251,6 +251,50 @@ public class ContentTests
 		Assert.AreEqual(new Texture[] { null }, textures);
 	}
 
+	/// <summary>
+	/// A listener of the loaded and error events only; the scene bundle is missing on the server.
+	/// </summary>
+	[Test]
+	public void RemoteBundleLoadsWithoutAProgressListenerAndAMissingSceneBundleIsAnError()
+	{
+		using (LoopbackHttp server = new LoopbackHttp())
+		{
+			foreach (string file in new[] { "fooGame_manifest_Android.json", "test_prefab_bundle.unity3d" })
+			{
+				server.Files[file] = File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, file));
+			}
+			AssetBundle bundle = null;
+			bool sceneLoaded = false;
+			List<AssetLoaderError.BundleError> errors = new List<AssetLoaderError.BundleError>();
+			AssetBundleLoader.OnPrefabAssetBundleLoaded onBundle = (model, loaded) => bundle = loaded;
+			AssetBundleLoader.OnSceneAssetBundleLoaded onScene = model => sceneLoaded = true;
+			AssetBundleLoader.OnLoadError onError = error => errors.Add(error.ErrorType);
+			AssetBundleLoader.OnPrefabAssetBundleLoadedEvt += onBundle;
+			AssetBundleLoader.OnSceneAssetBundleLoadedEvt += onScene;
+			AssetBundleLoader.OnLoadErrorEvt += onError;
+			AssetBundleLoader loader = new GameObject("RemoteLoader").AddComponent<AssetBundleLoader>();
+
+			loader.InitLoader("fooGame", server.Url(""));
+			// Until the manifest has come, a load is refused at once.
+			Assert.IsTrue(Loopback.Until(() =>
+			{
+				errors.Clear();
+				loader.LoadAssetBundleViaWWW("test_prefab_bundle", false);
+				return errors.Count == 0;
+			}));
+			loader.LoadSceneAssetBundleViaWWW("test_scene_bundle", false);
+			Loopback.Until(() => bundle != null && (sceneLoaded || errors.Count > 0));
+			AssetBundleLoader.OnPrefabAssetBundleLoadedEvt -= onBundle;
+			AssetBundleLoader.OnSceneAssetBundleLoadedEvt -= onScene;
+			AssetBundleLoader.OnLoadErrorEvt -= onError;
+			Object.Destroy(loader.gameObject);
+
+			Assert.IsNotNull(bundle.Load("Hole"));
+			Assert.IsFalse(sceneLoaded);
+			Assert.AreEqual(new[] { AssetLoaderError.BundleError.WWW_LOAD_ERROR }, errors);
+		}
+	}
+
 	[Test]
 	public void BadManifestIsReportedAndLoadsNothing()
 	{

@@ -216,6 +216,10 @@ public class ToolsTests
 			server.Status = 500;
 			rpc.Call(results.Add, false, false, null);
 			Assert.IsTrue(Loopback.Until(() => results.Count == 4));
+			server.Status = 200;
+			server.Files["scores"] = Encoding.UTF8.GetBytes("<html>busy</html>");
+			rpc.Call(results.Add, false, false, null);
+			Assert.IsTrue(Loopback.Until(() => results.Count == 5));
 			Object.Destroy(rpc.gameObject);
 
 			Assert.AreEqual(new[]
@@ -223,12 +227,15 @@ public class ToolsTests
 				"GET /scores?SessionToken=TOKEN&game=7&name=a+b ",
 				"POST /scores?SessionToken=TOKEN game=7&list=%5b1%2c2%5d",
 				"POST /scores?SessionToken=TOKEN {\"Game\":3,\"UserId\":4}",
+				"GET /scores?SessionToken=TOKEN ",
 				"GET /scores?SessionToken=TOKEN "
 			}, server.Requests);
 			Assert.IsTrue(results[0].IsSuccess);
 			Assert.AreEqual("two", results[0].Data[1].Name);
 			Assert.IsFalse(results[3].IsSuccess);
 			StringAssert.StartsWith("500", (string)results[3].Error);
+			Assert.IsFalse(results[4].IsSuccess);
+			Assert.IsNotNull(results[4].Error);
 		}
 	}
 }
