@@ -467,17 +467,10 @@ public class UITutorialPanel : UIBasePanel
 			}
 			else
 			{
-				float from = alpha;
-				// Fading in from a part-visible alpha starts at the current value, so a widget
-				// halfway through a fade does not jump.
-				if (alpha == 1f && widgets[i].alpha < 1f && widgets[i].alpha > 0f)
-				{
-					from = widgets[i].alpha;
-				}
-				
 				// TweenAlpha.Begin is called with the alpha the widget should end at, and it fades
-				// there over 0.25 seconds.
-				TweenAlpha.Begin(widgets[i].gameObject, 0.25f, from);
+				// there over 0.25 seconds from the current value, so a widget halfway through a fade
+				// does not jump.
+				TweenAlpha.Begin(widgets[i].gameObject, 0.25f, alpha);
 			}
 		}
 	}
