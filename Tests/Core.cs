@@ -25,8 +25,7 @@ public class Core
 	{
 		CoreLink.Open();
 		GameScene.Register();
-		GameObject gdk = new GameObject("GDK");
-		Gdk = gdk.AddComponent<SBGameController>();
+		Gdk = new GameObject("GDK").AddComponent<SBGameController>();
 	}
 
 	[OneTimeTearDown]

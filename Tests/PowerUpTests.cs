@@ -141,8 +141,7 @@ public class PowerUpTests
 
 		Flick(new Vector2(320f, 150f), new Vector2(450f, 430f));
 
-		Vector3 velocity = RollingBalls().Single().rigidbody.velocity;
-		Assert.AreEqual(0f, velocity.x, 1e-4f);
+		Assert.AreEqual(0f, RollingBalls().Single().rigidbody.velocity.x, 1e-4f);
 	}
 
 	[TestCase(PowerUpType.SweetShot)]

@@ -138,19 +138,19 @@ namespace UnityEngine
 			{
 				if (!methodCache.TryGetValue(type, out byName))
 				{
-					Dictionary<string, List<MethodInfo>> tmp = new Dictionary<string, List<MethodInfo>>();
+					Dictionary<string, List<MethodInfo>> listsByName = new Dictionary<string, List<MethodInfo>>();
 					for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 					{
 						foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						{
 							if (mi.IsGenericMethodDefinition || mi.GetParameters().Length > 1) continue;
 							List<MethodInfo> l;
-							if (!tmp.TryGetValue(mi.Name, out l)) tmp[mi.Name] = l = new List<MethodInfo>();
+							if (!listsByName.TryGetValue(mi.Name, out l)) listsByName[mi.Name] = l = new List<MethodInfo>();
 							l.Add(mi);
 						}
 					}
 					byName = new Dictionary<string, MethodInfo[]>();
-					foreach (KeyValuePair<string, List<MethodInfo>> kv in tmp) byName[kv.Key] = kv.Value.ToArray();
+					foreach (KeyValuePair<string, List<MethodInfo>> kv in listsByName) byName[kv.Key] = kv.Value.ToArray();
 					methodCache[type] = byName;
 				}
 			}

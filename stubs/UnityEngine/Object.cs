@@ -77,8 +77,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			List<Object> list = new List<Object>(EngineCore.FindObjects(type));
-			return list.ToArray();
+			return new List<Object>(EngineCore.FindObjects(type)).ToArray();
 		}
 
 		internal virtual Object CloneAsset()

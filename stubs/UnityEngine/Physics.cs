@@ -82,8 +82,7 @@ namespace UnityEngine
 			}
 			float tHit = tmin;
 			if (tHit < 0f) return false;
-			Vector3 localHit = lo + ld * tHit;
-			Vector3 world = t.TransformPoint(localHit);
+			Vector3 world = t.TransformPoint(lo + ld * tHit);
 			float dist = Vector3.Distance(origin, world);
 			if (dist > maxDistance) return false;
 			hit.point = world;

@@ -119,8 +119,7 @@ namespace UnityEngine
 				return AngleAxis(180f, axis);
 			}
 			Vector3 c = Vector3.Cross(a, b);
-			Quaternion q = new Quaternion(c.x, c.y, c.z, 1f + d);
-			return Normalized(q);
+			return Normalized(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
 
 		// Rotation whose matrix has columns (right, up, forward).
