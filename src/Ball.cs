@@ -416,8 +416,7 @@ public class Ball : MonoBehaviour
             // A spawned ball's first listed power-up becomes primary, so powerUps must not be
             // empty here.
             primaryPowerUp = PowerUps.GetActivePowerUp(activePowerUpTypes[0]);
-            GameObject ballTrailPrefab = primaryPowerUp.GetBallTrailPrefab(trailPrefab);
-            StartTrail(ballTrailPrefab);
+            StartTrail(primaryPowerUp.GetBallTrailPrefab(trailPrefab));
         }
 
         if (type == BallType.Ball)

@@ -128,9 +128,7 @@ public class CoinPickup : MonoBehaviour
 				elapsedTime = Time.realtimeSinceStartup - startTime;
                 
                 float t = elapsedTime / fadeTime;
-                Quaternion rot = Quaternion.Euler(0.0f, t * 180.0f, 0.0f);
-
-                thisTransform.rotation = rot;
+                thisTransform.rotation = Quaternion.Euler(0.0f, t * 180.0f, 0.0f);
                 
 				yield return 0;
 			}

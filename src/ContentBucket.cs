@@ -83,8 +83,7 @@ public class ContentBucket {
 		}
 			
 		try {
-			var manifest = JsonFx.Json.JsonReader.Deserialize<T>(_manifestJson);
-			return manifest;
+			return JsonFx.Json.JsonReader.Deserialize<T>(_manifestJson);
 		}
 		catch(Exception e) {
 			Logger.LogException(e);

@@ -69,9 +69,8 @@ public class FXAnimLightShow : MonoBehaviour {
         AnimationClip anim = GetAnimForBonusFlags(flags);
         
         if (anim != null) {
-            AnimationState animState = animator[anim.name];
             // Rewinding first makes a repeat score restart the clip instead of continuing it.
-            animState.normalizedTime = 0;
+            animator[anim.name].normalizedTime = 0;
             animator.CrossFade(anim.name, 0.2f);
         }
     }
@@ -104,8 +103,7 @@ public class FXAnimLightShow : MonoBehaviour {
     void OnNewHighScore(int hole, BonusFlags flags = BonusFlags.None)
     {
         if (newHighScoreAnim != null) {
-            AnimationState animState = animator[newHighScoreAnim.name];
-            animState.normalizedTime = 0;
+            animator[newHighScoreAnim.name].normalizedTime = 0;
             animator.CrossFade(newHighScoreAnim.name, 0.2f);
 
             loopingSpecialAnim = true;

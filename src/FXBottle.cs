@@ -89,9 +89,6 @@ public class FXBottle : MonoBehaviour
 		
 		GameManager.Instance.PlaySound( respawnSound, 0.6f, EmitterChannel.Any, 0.0f, 1.0f, false );
 		
-		// temp local passed to SmoothStep
-		Vector3 startPos = localSpawn;
-		
 		float elapsedTime = 0.0f;
 		// t can pass 1 on the last frame, so SmoothStep has to accept values above 1.
 		while( elapsedTime < respawnMoveTimeSecs )
@@ -100,7 +97,7 @@ public class FXBottle : MonoBehaviour
 			
 			float t = elapsedTime / respawnMoveTimeSecs;
 			
-			thisTransform.localPosition = GameUtils.SmoothStep( startPos, localOrigin, t );
+			thisTransform.localPosition = GameUtils.SmoothStep( localSpawn, localOrigin, t );
 				
 			yield return 0;
 		}

@@ -32,7 +32,7 @@ public class FXGallery : MonoBehaviour
 		ResetPositions();
 	}
 	
-	bool InBounds( float val, float start, float end )
+	bool OutOfBounds( float val, float start, float end )
 	{
 		// This returns true when the value is outside the range, not inside it.
 		if( val > start || val < end ) // outside

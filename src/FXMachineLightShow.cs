@@ -43,8 +43,7 @@ public class FXMachineLightShow : MonoBehaviour {
     void OnScore(int hole, BonusFlags flags = BonusFlags.None)
     {
         if (defaultScoreAnim != null) {
-            AnimationState animState = animator[defaultScoreAnim.name];
-            animState.normalizedTime = 0;
+            animator[defaultScoreAnim.name].normalizedTime = 0;
             animator.CrossFade(defaultScoreAnim.name, 0.2f);
         }
     }

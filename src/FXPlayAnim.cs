@@ -52,7 +52,7 @@ public class FXPlayAnim : FXEventHandler
 	{
 		if(base.IsFiltered(flags) == false) {
 			if(overrideAnim != null) {
-				PlayOverrideSound();
+				PlayOverride();
 			}
 			else {
 				// Range with int bounds excludes the maximum; an empty list makes anims[index]
@@ -72,15 +72,14 @@ public class FXPlayAnim : FXEventHandler
 
     protected override void OnNotify(GameObject caller)
 	{
-		PlayOverrideSound();
+		PlayOverride();
 	}
 	
-	void PlayOverrideSound()
+	void PlayOverride()
 	{
 		if(overrideAnim != null)
 		{
-			AnimationState animState = animator[overrideAnim.name];
-			animState.normalizedTime = 0;
+			animator[overrideAnim.name].normalizedTime = 0;
 			animator.CrossFade(overrideAnim.name, 0.2f);
 
 			if(overridePlayTime > 0.0f) {

@@ -941,7 +941,7 @@ public class GameManager : MonoBehaviour {
 			
 			// slope is the amount of acceleration (or deceleration) the gutter will apply when pushing the ball to the default gutter position
 			float slope = Mathf.Approximately (ballA.queueSpeed, 0.0f) ? dynamicSlopeCoeff : slopeCoeff;
-			float friction = 0.0f;
+			float moveDelta = 0.0f;
 			
 			// distAwayFromNeighbor is distance from edge to edge
 			float distAwayFromNeighbor = ballA.queuePos - ballRadius;
@@ -978,21 +978,21 @@ public class GameManager : MonoBehaviour {
 					ballA.queueSpeed = 0;
 				}
 				
-				friction = ballA.queueSpeed * Time.deltaTime;
+				moveDelta = ballA.queueSpeed * Time.deltaTime;
 			}
 			
 			// If there is movement
-			if ( !Mathf.Approximately( friction, 0.0f ) )	
+			if ( !Mathf.Approximately( moveDelta, 0.0f ) )	
 			{	
-				float newPos = ballA.queuePos + friction;	
+				float newPos = ballA.queuePos + moveDelta;	
 				
 				// dir is the direction we are moving in the gutter
-				float dir = Mathf.Sign(friction);
+				float dir = Mathf.Sign(moveDelta);
 			
-				Ball blockingNeighbor = friction > 0 ? ballB : neighborA;
+				Ball blockingNeighbor = moveDelta > 0 ? ballB : neighborA;
 				// The far wall is set at 20 when no neighbor blocks in that direction. The near
 				// end is 0.
-				float blockEnd = blockingNeighbor != null ? blockingNeighbor.queuePos - (dir * blockingNeighbor.GetBallWidth() * 0.5f) : (friction < 0) ? 0 : 20.0f;	// fudge for the end of the gutter
+				float blockEnd = blockingNeighbor != null ? blockingNeighbor.queuePos - (dir * blockingNeighbor.GetBallWidth() * 0.5f) : (moveDelta < 0) ? 0 : 20.0f;	// fudge for the end of the gutter
 				
 				float d = (newPos + (dir * ballRadius)) - blockEnd;
 				
@@ -1210,8 +1210,7 @@ public class GameManager : MonoBehaviour {
 					List<Vector3> spawns = new List<Vector3>();
 					for (int i=0; i < numCoinSpawns; ++i)
 					{
-						Transform spawnTransform = all[j].transform.GetChild(i);
-						spawns.Add(spawnTransform.position);							
+						spawns.Add(all[j].transform.GetChild(i).position);							
 					}
 					coinSpawns.Add(spawns.ToArray());
 				}
@@ -1236,7 +1235,7 @@ public class GameManager : MonoBehaviour {
 	/// Closes the screen shown by lastUI and then opens the requested one. Several events are
 	/// invoked without a null check, so their UI listeners must be attached before this is called.
 	/// </summary>
-	public void ShowUI (UI ui, bool parm=false, bool parm2=false, int parm3=0) 
+	public void ShowUI (UI ui, bool immediate=false, bool allowPlay=false, int powerUp=0) 
 	{	
 		if (lastUI == UI.Loading)
 		{
@@ -1265,7 +1264,7 @@ public class GameManager : MonoBehaviour {
 		}
 		
 		if (lastUI == UI.GameSummary && ui != UI.GameSummary) {
-			OnEnableGameSummary( false, parm, parm2 );
+			OnEnableGameSummary( false, immediate, allowPlay );
 		}	
 		
 		if (lastUI == UI.Replay) {
@@ -1326,7 +1325,7 @@ public class GameManager : MonoBehaviour {
 			{
 				DisableGameInput();
 				CancelGameOverRewardsOverlay();
-				OnEnableGameSummary( true, parm, parm2 );
+				OnEnableGameSummary( true, immediate, allowPlay );
 				break;	
 			}
 			
@@ -1345,7 +1344,7 @@ public class GameManager : MonoBehaviour {
 			case UI.PowerUpIAP: 
 			{			
 				DisableGameInput();
-				OnShowPowerUpIAP( true, (PowerUpType)parm3 );
+				OnShowPowerUpIAP( true, (PowerUpType)powerUp );
 				break;
 			}
 			
@@ -1583,8 +1582,7 @@ public class GameManager : MonoBehaviour {
 		SBTurnConfig localConfig = new SBTurnConfig();
 		localConfig.IsLocalGame = true;
 		
-		string localConfigString = ( Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, localConfig, null, null) );
-		GDK.ReceiveHarnessJSON(localConfigString);
+		GDK.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, localConfig, null, null));
 	}
 	
 	// Loading callback when machine prefab disk->memory load process completes for OnShowScoreBoard pathway
@@ -3043,8 +3041,7 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	public float InverseGutterPos(Vector3 vec){
-		float result =  Vector3.Distance(gutterEndPos,vec) + 0.052f;		
-		return result;
+		return Vector3.Distance(gutterEndPos,vec) + 0.052f;
 	}
 	
 	/// <summary>
@@ -4252,15 +4249,15 @@ public class GameManager : MonoBehaviour {
 	// debugging code. Helps to see these on/off screen flicks
 	void DebugScreenspaceFlick ( Vector2 startPos, Vector2 endPos )
 	{
-		LineRenderer screenSpaceTemp = GameObject.Find("DEBUG_ScreenSpaceLine").GetComponent<LineRenderer>();
-		if ( screenSpaceTemp )
+		LineRenderer screenSpaceLine = GameObject.Find("DEBUG_ScreenSpaceLine").GetComponent<LineRenderer>();
+		if ( screenSpaceLine )
 		{		
 			Vector3 v3FromWorld = gameCamera.ScreenToWorldPoint(new Vector3( startPos.x, startPos.y, gameCamera.nearClipPlane ));
 			Vector3 v3ToWorld = gameCamera.ScreenToWorldPoint(new Vector3( endPos.x, endPos.y, gameCamera.nearClipPlane  ));
 			
-			screenSpaceTemp.SetPosition(0, v3FromWorld);
-			screenSpaceTemp.SetPosition(1, v3ToWorld);
-			screenSpaceTemp.SetWidth(.001f, .001f);
+			screenSpaceLine.SetPosition(0, v3FromWorld);
+			screenSpaceLine.SetPosition(1, v3ToWorld);
+			screenSpaceLine.SetWidth(.001f, .001f);
 		}
 	}
 	
@@ -5141,12 +5138,12 @@ public class GameManager : MonoBehaviour {
 		return false;
 	}
 	
-	public static void PlayUISound(UISound parm, float _volume = 0, float _pitchVar = 0) {
+	public static void PlayUISound(UISound sound, float _volume = 0, float _pitchVar = 0) {
 		
 		if (!IsSoundEnabled()) { return; }
 	
 		AudioClip _audioClip = null;
-		switch (parm) {
+		switch (sound) {
 			case UISound.DefaultClick: 
 			{
 				_audioClip = gameManager.uiSoundDefaultClip;

@@ -190,8 +190,7 @@ public class GameUtils
     {
         if (sounds.Length > 0)
         {
-            int index = Random.Range(0, sounds.Length);
-            return sounds[index];
+            return sounds[Random.Range(0, sounds.Length)];
         }
         return null;
     }

@@ -26,11 +26,11 @@ public class LoaderManager {
   /// Matches loaders by their GameObject's name, which is "&lt;contentPath&gt;-HolderObject", so
   /// every loader under that content path is unloaded. The keys are still kept in the dictionary.
   /// </summary>
-  public void Unload(string loaderKey, bool removeSceneReferences = false){
+  public void Unload(string contentPath, bool removeSceneReferences = false){
 		
 	    foreach( string key in _loaderDict.Keys)
 	    {
-	      if( _loaderDict[ key].name.Equals(loaderKey + "-HolderObject")){
+	      if( _loaderDict[ key].name.Equals(contentPath + "-HolderObject")){
 	         _loaderDict[ key].UnloadContentAndRequest( removeSceneReferences);
 			 UnityEngine.Object.DestroyImmediate( _loaderDict[ key], true);
 	      }
@@ -54,8 +54,7 @@ public class LoaderManager {
       return;
     }
     
-    Action<object> successCallback = this.Convert(success);
-    loader.LoadWithURL(url, successCallback, failure, this);
+    loader.LoadWithURL(url, this.Convert(success), failure, this);
   }
 
   public void LoadAssetBundleWithUrl(string url, Action<AssetBundle> success, Action failure) {
@@ -71,8 +70,7 @@ public class LoaderManager {
       return;
     }
   
-    Action<object> successCallback = this.Convert(success);
-    loader.LoadWithURL(url, successCallback, failure, this);
+    loader.LoadWithURL(url, this.Convert(success), failure, this);
   }
 
 	public void DestoryLoaderForUrl(string url) {
@@ -95,12 +93,11 @@ public class LoaderManager {
   /// </summary>
   private Action<object> Convert<T>(Action<T> typedAction) {
     if (typedAction != null) {
-      Action<object> converter = delegate(object o)
+      return delegate(object o)
       {
         typedAction((T)o);
         return;
       };
-      return converter;
     }
     return null;
   }
