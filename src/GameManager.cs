@@ -1448,18 +1448,18 @@ public class GameManager : MonoBehaviour {
 		}
 		else
 		{
-			globalMaxBalls = 9;
-			Ball.globalMinVelocity = 4.5f;
-			Ball.globalMaxVelocity = 13.0f;
-			Ball.globalTiltForce = 18.0f;
+			globalMaxBalls = (int)SBSchema.DefaultValues.NumberOfBallsPerRound;
+			Ball.globalMinVelocity = (float)SBSchema.DefaultValues.MinBallVelocity;
+			Ball.globalMaxVelocity = (float)SBSchema.DefaultValues.MaxBallVelocity;
+			Ball.globalTiltForce = (float)SBSchema.DefaultValues.TiltForceCoefficient;
 			
-			ZoomCamera.globalZoomTimeScale = 0.5f;
-			ClusterBall.globalNumClusterBalls = 3;
-			maxFreeBallsPerRound = 3;
-			missesBeforeFreeBall = 2;
-			globalMaxBonusBalls = 3;
+			ZoomCamera.globalZoomTimeScale = (float)SBSchema.DefaultValues.PowerupSlowTimeScale;
+			ClusterBall.globalNumClusterBalls = (int)SBSchema.DefaultValues.PowerupClusterBallCount;
+			maxFreeBallsPerRound = (int)SBSchema.DefaultValues.MaxFreeBallsPerRound;
+			missesBeforeFreeBall = (int)SBSchema.DefaultValues.MissesBeforeFreeBall;
+			globalMaxBonusBalls = (int)SBSchema.DefaultValues.MaxBonusRoundBalls;
 			
-			goalsRedisplayDelayMins = 120;
+			goalsRedisplayDelayMins = (int)SBSchema.DefaultValues.GoalSurfacingTimeDelay;
 		}
 	}
 	
@@ -3398,7 +3398,7 @@ public class GameManager : MonoBehaviour {
 			{
 				for (int i=0; i < achievements.Count; ++i)
 				{	
-					if (achievements[i].TrackedAchievementObj.Status == 2)
+					if (achievements[i].TrackedAchievementObj.Status == (int)AchievementStatus.Complete)
 					{
 						inGameCompleted = true;
 						break;
@@ -4126,8 +4126,8 @@ public class GameManager : MonoBehaviour {
 	{
 		get
 		{
-			if ( Config.DeviceGameStatus == 8 || Config.DeviceGameStatus == 9 ||
-		    	Config.DeviceGameStatus == 3 || Config.DeviceGameStatus == 4 ) 
+			if ( Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceResigned || Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusOpponentResigned ||
+		    	Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceRejected || Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusOpponentRejected ) 
 			{
 				return true;
 			}
@@ -5268,7 +5268,7 @@ public class GameManager : MonoBehaviour {
 		
 		for (int i=0; i < soundEmitters.Length; ++i) 
 		{	
-			if ( i == 1 || i == 2 || i == 3 ) 
+			if ( i == (int)EmitterChannel.Music || i == (int)EmitterChannel.SpecialMusic || i == (int)EmitterChannel.MenuMusic ) 
 			{			
 				if( !enableMusic )
 				{					
@@ -5293,12 +5293,12 @@ public class GameManager : MonoBehaviour {
 	{
 		for (int i=0; i < soundEmitters.Length; ++i) 
 		{			
-			if (!stopReserved && i == 0) 
+			if (!stopReserved && i == (int)EmitterChannel.Reserved) 
 			{
 				continue;
 			} 
 
-			if (!stopMusic && (i == 1 || i == 2 || i == 3)) 
+			if (!stopMusic && (i == (int)EmitterChannel.Music || i == (int)EmitterChannel.SpecialMusic || i == (int)EmitterChannel.MenuMusic)) 
 			{
 				continue;
 			}
@@ -5318,12 +5318,12 @@ public class GameManager : MonoBehaviour {
 	{
 		for (int i=0; i < soundEmitters.Length; ++i) 
 		{			
-			if (!muteReserved && i == 0) 
+			if (!muteReserved && i == (int)EmitterChannel.Reserved) 
 			{
 				continue;
 			}
 			
-			if (!muteMusic && (i == 1 || i == 2 || i == 3)) 
+			if (!muteMusic && (i == (int)EmitterChannel.Music || i == (int)EmitterChannel.SpecialMusic || i == (int)EmitterChannel.MenuMusic)) 
 			{
 				continue;
 			}
@@ -5345,12 +5345,12 @@ public class GameManager : MonoBehaviour {
 	{
 		for (int i=0; i < soundEmitters.Length; ++i) 
 		{			
-			if (!unmuteReserved && i == 0) 
+			if (!unmuteReserved && i == (int)EmitterChannel.Reserved) 
 			{
 				continue;
 			}
 			
-			if (!unmuteMusic && (i == 1 || i == 2 || i == 3)) 
+			if (!unmuteMusic && (i == (int)EmitterChannel.Music || i == (int)EmitterChannel.SpecialMusic || i == (int)EmitterChannel.MenuMusic)) 
 			{
 				continue;
 			}
@@ -5395,7 +5395,7 @@ public class GameManager : MonoBehaviour {
 	
 		// Channels other than Any all fall to emitter 0, the reserved channel. Music channels were
 		// rejected above.
-		int emitter = 0;	// start at our reserved one...			 
+		int emitter = (int)EmitterChannel.Reserved;	// start at our reserved one...			 
 		
 		// Searches round-robin from the last index for an idle pooled emitter. After
 		// maxSoundEmitters tries it gives up and reuses whatever emitter it has reached, cutting
