@@ -156,16 +156,16 @@ public class UIMachineGrid : MonoBehaviour
 
         // indexLast ends up as the last available item, so wrapping between the ends counts as a
         // single step.
-        int index1 = -1, index2 = -1, indexLast = items.size - 1;
+        int fromIndex = -1, toIndex = -1, indexLast = items.size - 1;
         for (int i = 0; i < items.Count; i++)
         {
             if (items[i].GetMachineId() == last)
             {
-                index1 = i;
+                fromIndex = i;
             }
             else if (items[i].GetMachineId() == next)
             {
-                index2 = i;
+                toIndex = i;
             }
 
             if (items[i].IsAvailable())
@@ -175,16 +175,16 @@ public class UIMachineGrid : MonoBehaviour
         }
 
 		// handle the case where the arrangement is reversed (coming soon items are placed first)
-        if (index2 == 0 && index1 == indexLast)
+        if (toIndex == 0 && fromIndex == indexLast)
         {
             return ScrollDir.Forward;
         }
-        else if (index2 == indexLast && index1 == 0)
+        else if (toIndex == indexLast && fromIndex == 0)
         {
             return ScrollDir.Backwards;
         }
 
-        if (index2 > index1)
+        if (toIndex > fromIndex)
         {
             return ScrollDir.Forward;
         }
@@ -293,9 +293,9 @@ public class UIMachineGrid : MonoBehaviour
             // This uses the raw child index, so a hidden child changes the row parity of the ones
             // after it.
             float row1_offset = ((i & 1) == 0) ? cellHeight : 0;
-            float row2_offset = (cellWidth * 0.5f);
+            float xStep = (cellWidth * 0.5f);
 
-            trans.localPosition = new Vector3(row2_offset * x, -cellHeight + row1_offset, depth);
+            trans.localPosition = new Vector3(xStep * x, -cellHeight + row1_offset, depth);
 
             ++x;
         }
@@ -322,9 +322,9 @@ public class UIMachineGrid : MonoBehaviour
 
         if (machineItem != null)
         {
-            Vector3 cv = trans.InverseTransformPoint(machineItem.position);
-            Vector3 pv = trans.InverseTransformPoint(center);
-            Vector3 offset = cv - pv;
+            Vector3 itemPos = trans.InverseTransformPoint(machineItem.position);
+            Vector3 centerPos = trans.InverseTransformPoint(center);
+            Vector3 offset = itemPos - centerPos;
 
             // Axes the panel cannot scroll on are zeroed, so the spring never moves along them.
             if (draggablePanel.scale.x == 0f)

@@ -67,21 +67,21 @@ public class UIMachinePowerUpItem : MonoBehaviour {
     {
         Refresh();
 
-		UITweener anchor = TweenAnchor.Begin(gameObject, 0.1f, this.visibleOffset);
-		if (anchor != null)
+		UITweener tweener = TweenAnchor.Begin(gameObject, 0.1f, this.visibleOffset);
+		if (tweener != null)
 		{
-			anchor.method = UITweener.Method.EaseInOut;
-			anchor.style = UITweener.Style.Once;
+			tweener.method = UITweener.Method.EaseInOut;
+			tweener.style = UITweener.Style.Once;
 		}
     }
 
     public void Hide()
     {
-		UITweener anchor = TweenAnchor.Begin(gameObject, 0.1f, this.hiddenOffset);
-		if (anchor != null)
+		UITweener tweener = TweenAnchor.Begin(gameObject, 0.1f, this.hiddenOffset);
+		if (tweener != null)
 		{
-			anchor.method = UITweener.Method.EaseInOut;
-			anchor.style = UITweener.Style.Once;
+			tweener.method = UITweener.Method.EaseInOut;
+			tweener.style = UITweener.Style.Once;
 		}
     }
 

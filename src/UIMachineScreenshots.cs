@@ -120,12 +120,12 @@ public class UIMachineScreenshots : MonoBehaviour {
 
 		// The resource path comes from the lower-cased machine id; secret machines share one
 		// screenshot so their real art is never loaded.
-		string folder                       = "Screenshots/machine_" + def.machineId.ToString().ToLower() + "_shot" + "0";
+		string resourcePath                 = "Screenshots/machine_" + def.machineId.ToString().ToLower() + "_shot" + "0";
 		if (def.IsSecret())
 		{
-			folder							= "Screenshots/machine_secret_shot0";
+			resourcePath							= "Screenshots/machine_secret_shot0";
 		}
-        this.materials[curIdx].mainTexture      = Resources.Load(folder) as Texture;
+        this.materials[curIdx].mainTexture      = Resources.Load(resourcePath) as Texture;
 
         // Unload the displaying resource
         if (prevTexture != null && materials[curIdx].mainTexture != prevTexture && prevTexture != oppositeTexture)

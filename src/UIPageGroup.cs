@@ -42,11 +42,11 @@ public class UIPageGroup : MonoBehaviour
 				// is hidden.
 				GameUtils.SetActiveSelf(indicator.gameObject, GameUtils.IsActive(this.gameObject));
 
-				UIPageIndicator uiPInd = indicator.GetComponent<UIPageIndicator>();
-				if (uiPInd != null)
+				UIPageIndicator pageIndicator = indicator.GetComponent<UIPageIndicator>();
+				if (pageIndicator != null)
 				{
-					uiPInd.SetIndex(i);
-					pageIcons.Add(uiPInd);
+					pageIndicator.SetIndex(i);
+					pageIcons.Add(pageIndicator);
 				}
 			}
 		}
@@ -63,9 +63,9 @@ public class UIPageGroup : MonoBehaviour
 
 		for (int i = 0; i < count; ++i)
 		{
-			Vector3 ePos = centerPos;
-			ePos.x = pos;
-			pageIcons[i].transform.localPosition = ePos;
+			Vector3 iconPos = centerPos;
+			iconPos.x = pos;
+			pageIcons[i].transform.localPosition = iconPos;
 			pos += horzSpacing;
 		}
 	}

@@ -8,7 +8,7 @@ public class UIPowerUpRechargePanel : UIBasePanel
 	PowerUpType selectedPowerUp = PowerUpType.None;
 
 	UISprite icon;
-	UILabel pname;
+	UILabel nameLabel;
 	UILabel cost;
 	UILabel description;
 	UILabel purchaseCount;
@@ -21,15 +21,14 @@ public class UIPowerUpRechargePanel : UIBasePanel
 		// UnregisterGameEvents.
 		GameManager.OnShowPowerUpIAP += OnShowPowerUpIAP;
 
-		pname = transform.Find("Name").GetComponent<UILabel>();
+		nameLabel = transform.Find("Name").GetComponent<UILabel>();
 		description = transform.Find("Description").GetComponent<UILabel>();
 
-		Transform iParent = transform.FindChild("IconParent");
-		icon = iParent.FindChild("Icon").GetComponent<UISprite>();
-		purchaseCount = iParent.FindChild("PurchaseCount").GetComponent<UILabel>();
+		Transform iconParent = transform.FindChild("IconParent");
+		icon = iconParent.FindChild("Icon").GetComponent<UISprite>();
+		purchaseCount = iconParent.FindChild("PurchaseCount").GetComponent<UILabel>();
 
-		Transform buttonTrans = transform.FindChild("AddButton");
-		cost = buttonTrans.FindChild("Label").GetComponent<UILabel>();
+		cost = transform.FindChild("AddButton").FindChild("Label").GetComponent<UILabel>();
 	}
 
 	protected override void UnregisterGameEvents()
@@ -54,7 +53,7 @@ public class UIPowerUpRechargePanel : UIBasePanel
 		{
 			icon.spriteName = PowerUps.GetPowerUpIcon(selectedPowerUp);
 			icon.MakePixelPerfect();
-			pname.text = PowerUps.GetPowerUpName(selectedPowerUp).ToUpper();
+			nameLabel.text = PowerUps.GetPowerUpName(selectedPowerUp).ToUpper();
 			description.text = PowerUps.GetPowerUpDescription(selectedPowerUp).ToString();
 			// Price is shown with a "$" prefix and the purchase quantity is looked up in "USD".
 			cost.text = string.Format("${0}", PowerUps.GetPowerUpCostString(selectedPowerUp));
@@ -73,8 +72,7 @@ public class UIPowerUpRechargePanel : UIBasePanel
 		// The cancel is reported to the store flow only when a power-up was selected.
 		if (selectedPowerUp != PowerUpType.None)
 		{
-			SBGameController gdk = GameManager.GetGDK();
-			gdk.HandlePowerupPurchaseFlow(PurchaseAction.Cancel, PurchaseFlow.InGame, selectedPowerUp);
+			GameManager.GetGDK().HandlePowerupPurchaseFlow(PurchaseAction.Cancel, PurchaseFlow.InGame, selectedPowerUp);
 		}		
 		
 		GameManager.Instance.ReturnToGame();

@@ -6,7 +6,7 @@ using UnityEngine;
 public class UIPowerUpRefillPanel : UIBasePanel
 {
 	UISprite[] icon = new UISprite[2];
-	UILabel[] pname = new UILabel[2];
+	UILabel[] nameLabels = new UILabel[2];
 	UILabel[] description = new UILabel[2];
 	UILabel[] count = new UILabel[2];
 	UILabel[] purchaseCount = new UILabel[2];
@@ -21,7 +21,7 @@ public class UIPowerUpRefillPanel : UIBasePanel
 		{
 			Transform t = transform.FindChild("MachinePowerUps/PowerUp" + i);
 			icon[i] = t.FindChild("IconParent/Icon").GetComponent<UISprite>();
-			pname[i] = t.FindChild("Name").GetComponent<UILabel>();
+			nameLabels[i] = t.FindChild("Name").GetComponent<UILabel>();
 			description[i] = t.FindChild("Description").GetComponent<UILabel>();
 			count[i] = t.FindChild("Count").GetComponent<UILabel>();
 			purchaseCount[i] = t.FindChild("AddButton/Label").GetComponent<UILabel>();
@@ -63,7 +63,7 @@ public class UIPowerUpRefillPanel : UIBasePanel
 				PowerUpType powerUp = machine.GetPowerUp((PowerUpIndex)i);
 				icon[i].spriteName = PowerUps.GetPowerUpIcon(powerUp);
 				icon[i].MakePixelPerfect();
-				pname[i].text = PowerUps.GetPowerUpName(powerUp).ToUpper();
+				nameLabels[i].text = PowerUps.GetPowerUpName(powerUp).ToUpper();
 				description[i].text = PowerUps.GetPowerUpDescription(powerUp);
 				count[i].text = PowerUps.GetPowerUpCount(powerUp).ToString("n0");
 
@@ -83,12 +83,12 @@ public class UIPowerUpRefillPanel : UIBasePanel
 		Refresh();
 	}
 
-	void OnPurchasePowerUp(PowerUpIndex pupIdx)
+	void OnPurchasePowerUp(PowerUpIndex powerUpIndex)
 	{
 		MachineDef machine = GameManager.GetActiveMachineDef();
 		if (machine != null)
 		{
-			PowerUpType powerUp = machine.GetPowerUp(pupIdx);
+			PowerUpType powerUp = machine.GetPowerUp(powerUpIndex);
 			if (powerUp != PowerUpType.None)
 			{
 				SBGameController gdk = GameManager.GetGDK();

@@ -45,8 +45,8 @@ public class UITweakableValue : MonoBehaviour
 				varName = label.text;
 			}
 			
-			var t = GetComponent<UISlider>();
-			if (t != null)
+			var slider = GetComponent<UISlider>();
+			if (slider != null)
 			{
 				// Maps the current value to a slider position. For example, with the range 0.7 to
 				// 1.1, a value of 0.9 gives 0.5. Values outside the range are clamped to 0 or 1.
@@ -93,8 +93,8 @@ public class UITweakableValue : MonoBehaviour
 					break;
 				}
 				
-				t.sliderValue = ratio;
-				t.ForceUpdate();
+				slider.sliderValue = ratio;
+				slider.ForceUpdate();
 				
 				Cymetec.GDK.Logger.Log(string.Format(" --- GAMEPLAY VALUES: Field: {0} Value:{1} ---",tweakVar,ratio), Cymetec.GDK.Logger.Channel.DEBUG);
 			}
