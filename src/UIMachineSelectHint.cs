@@ -23,11 +23,11 @@ public class UIMachineSelectHint : MonoBehaviour {
     {
         hintManager = this;
 
-        hints[0]                = this.transform.FindChild("EnoughTickets").GetComponent<UIPanelAlpha>();
-        hints[1]                = this.transform.FindChild("NotEnoughTickets").GetComponent<UIPanelAlpha>();
-        hints[2]                = this.transform.FindChild("PowerUp0").GetComponent<UIPanelAlpha>();
-        hints[3]                = this.transform.FindChild("PowerUp1").GetComponent<UIPanelAlpha>();
-        hints[4]                = this.transform.FindChild("SecretMachine").GetComponent<UIPanelAlpha>();
+        hints[(int)MachineHint.EnoughTickets] = this.transform.FindChild("EnoughTickets").GetComponent<UIPanelAlpha>();
+        hints[(int)MachineHint.NotEnoughTickets] = this.transform.FindChild("NotEnoughTickets").GetComponent<UIPanelAlpha>();
+        hints[(int)MachineHint.PowerUp1] = this.transform.FindChild("PowerUp0").GetComponent<UIPanelAlpha>();
+        hints[(int)MachineHint.PowerUp2] = this.transform.FindChild("PowerUp1").GetComponent<UIPanelAlpha>();
+        hints[(int)MachineHint.SecretMachine] = this.transform.FindChild("SecretMachine").GetComponent<UIPanelAlpha>();
     }
 
     void OnEnable()

@@ -79,7 +79,7 @@ public class UIRewardItem : MonoBehaviour
 		TweenScale.Begin(gameObject, tweenTime, Vector3.one);
 
 		// The 0.5 s delay matches tweenTime so effects start as the item reaches full size.
-		Invoke("ShowFinished", 0.5f);
+		Invoke("ShowFinished", tweenTime);
 	}
 
 	void ShowFinished()

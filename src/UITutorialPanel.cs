@@ -58,7 +58,7 @@ public class UITutorialPanel : UIBasePanel
 		
 		// Pages are found by child name, so each child must be named exactly like a TutorialState
 		// value. Only the first nine states are looked up, and missing children are skipped.
-		for (int i = 0; i < 9; ++i)
+		for (int i = 0; i < (int)TutorialState.Last; ++i)
 		{
 			var page = base.transform.FindChild(((TutorialState)i).ToString());
 			if (page != null)
@@ -649,7 +649,7 @@ public class UITutorialPanel : UIBasePanel
 		// The counter fades out first; its widgets are switched off once the 0.25 second fade has
 		// finished.
 		Invoke("DelayedHideTicketCounter", 0.25f);
-		GameManager.Instance.SetBonusItems(0);
+		GameManager.Instance.SetBonusItems(BonusItems.None);
 		GameManager.Instance.ClearTheBonuses();
 		Invoke("NextPage", 2f);
 	}
