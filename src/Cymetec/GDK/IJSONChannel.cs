@@ -3,7 +3,7 @@ namespace Cymetec.GDK
 	/// <summary>
 	/// OnOnApplicationPause below uses this signature.
 	/// </summary>
-	public delegate void BoolCallback (bool foo);
+	public delegate void BoolCallback (bool pauseStatus);
 	
 public interface IJSONChannel
 {

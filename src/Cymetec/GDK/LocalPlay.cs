@@ -34,9 +34,8 @@ namespace Cymetec.GDK
 			Serialization.ShallowCopy( oldConfig, newConfig );
 			newConfig.TurnEnded = false;
 
-			var player = (TurnConfig<PlayerType>)newConfig;
 			// Falls back to the old config's status when the results carry none.
-			player.DeviceGameStatus = previousTurnResults.DeviceGameStatus ?? oldConfig.DeviceGameStatus;
+			newConfig.DeviceGameStatus = previousTurnResults.DeviceGameStatus ?? oldConfig.DeviceGameStatus;
 			newConfig.WinningPlayerId = previousTurnResults.WinningPlayerId;
 			// For example, turn index 4 becomes 5.
 			newConfig.CurrentTurnIndex = oldConfig.CurrentTurnIndex + 1;
@@ -99,11 +98,11 @@ namespace Cymetec.GDK
 
 				if ( newConfig.WinningPlayerId == newConfig.Players[i].PlayerId && newConfig.Players[i].IsPlayersTurn )
 				{
-					newConfig.DeviceGameStatus = 5;
+					newConfig.DeviceGameStatus = (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceWon;
 				}
 				else if ( newConfig.WinningPlayerId == newConfig.Players[i].PlayerId && !newConfig.Players[i].IsPlayersTurn )
 				{
-					newConfig.DeviceGameStatus = 6;
+					newConfig.DeviceGameStatus = (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceLost;
 				}
 			}
 

@@ -138,10 +138,9 @@ namespace Cymetec.GDK
             // Divides by the count, giving the population deviation: squared distances summing to
             // 40 over 10 frames give sqrt(4) = 2.
             double inverseOfNumDelays = 1.0 / _frameDelaysInSeconds.Count;
-            double data = (double)(inverseOfNumDelays)  * sumOfDistances;
-            results.StdDeviation = (float)Math.Sqrt(data);
+            results.StdDeviation = (float)Math.Sqrt(inverseOfNumDelays * sumOfDistances);
 
-            int maxNumFrames = 0;
+            int cumulativeFrames = 0;
             int medianFps = 0;
             int numFramesUnderThirty = 0;
             int numFramesUnderFortyFive = 0;
@@ -154,8 +153,8 @@ namespace Cymetec.GDK
 
                 // Walks whole rates in ascending order, counting frames, and picks the rate at
                 // which half of all frames have been reached: the (lower) median.
-                maxNumFrames += val;
-                if((maxNumFrames - val) * 2 < _frameDelaysInSeconds.Count && maxNumFrames * 2 >= _frameDelaysInSeconds.Count)
+                cumulativeFrames += val;
+                if((cumulativeFrames - val) * 2 < _frameDelaysInSeconds.Count && cumulativeFrames * 2 >= _frameDelaysInSeconds.Count)
                 {
                     medianFps = key;
                 }  
@@ -271,14 +270,14 @@ namespace Cymetec.GDK
 
         private static WebDataEnvelope GetAveragedDataForTrials()
         {
-            WebDataEnvelope trials  = new WebDataEnvelope();
-            trials.Bundle           = GetBundle();
-            trials.Device           = GetDeviceDescription();
-            trials.Environment      = GetEnvironment();
-            trials.Results          = GetAveragedResults();
-            trials.NumTrials        = _trials.Count;
+            WebDataEnvelope envelope  = new WebDataEnvelope();
+            envelope.Bundle         = GetBundle();
+            envelope.Device         = GetDeviceDescription();
+            envelope.Environment    = GetEnvironment();
+            envelope.Results        = GetAveragedResults();
+            envelope.NumTrials      = _trials.Count;
 
-            return trials;
+            return envelope;
         }
 
         private static void QueueResults(MeasurementResults results)
@@ -394,8 +393,7 @@ namespace Cymetec.GDK
                 return false;
             }
 
-            MeasurementResults results = _trials[_trials.Count-1];
-            return results.Tag == tag;
+            return _trials[_trials.Count-1].Tag == tag;
         }
 
         public static void Update()

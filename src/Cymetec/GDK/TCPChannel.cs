@@ -155,8 +155,7 @@ namespace  Cymetec.GDK
                 return;
             }
             
-            NetworkStream stream = client.GetStream();
-            SendMessage(stream ,message);
+            SendMessage(client.GetStream(), message);
 
             try {
                 client.Close();
@@ -173,8 +172,7 @@ namespace  Cymetec.GDK
         private void SendMessage(NetworkStream stream, string message)
         {
             try {
-                ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-                byte[] messageBytes = asciiEncoding.GetBytes(message);
+                byte[] messageBytes = new ASCIIEncoding().GetBytes(message);
                 
                 stream.Write(messageBytes, 0, messageBytes.Length);
                 Introspection.SimulatorConnected = true;
