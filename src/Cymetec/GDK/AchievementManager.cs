@@ -205,14 +205,14 @@ namespace Cymetec.GDK
 			
 			// Accepts 0 through Sum (2) only; an enum cast from an out-of-range int is caught
 			// here.
-			if(customStat.AggregationMethod <= -1 || customStat.AggregationMethod >= (int)AggregationMethodEnum.MAX_AGGREGATION_METHOD)
+			if(customStat.AggregationMethod <= (int)AggregationMethodEnum.MIN_AGGREGATION_METHOD || customStat.AggregationMethod >= (int)AggregationMethodEnum.MAX_AGGREGATION_METHOD)
 			{
 				Logger.LogError("AchievementManager.ValidateCustomStatistic: Unknown Aggregation Method", Logger.Channel.ACHIEVEMENTS);
 				valid = false;
 			}
 			
 			// Accepts 0 through Always (3) only.
-			if(customStat.Condition <= -1 || customStat.Condition >= (int)ConditionEnum.MAX_CONDITION)
+			if(customStat.Condition <= (int)ConditionEnum.MIN_CONDITION || customStat.Condition >= (int)ConditionEnum.MAX_CONDITION)
 			{
 				Logger.LogError("AchievementManager.ValidateCustomStatistic: Unknown Condition", Logger.Channel.ACHIEVEMENTS);
 				valid = false;
@@ -294,8 +294,7 @@ namespace Cymetec.GDK
         /// </summary>
 		private void HandleAchievementCompleteMessage(BridgeMessage bridgeMessage, Hashtable eventDict)
         {
-			AchievementCompleteEventArgs achievementComplete = eventDict.Coerce<AchievementCompleteEventArgs>();
-			Achievement achievement = achievementComplete.Config.Achievement;
+			Achievement achievement = eventDict.Coerce<AchievementCompleteEventArgs>().Config.Achievement;
 			
 			// The result of validation is ignored, so an invalid achievement is still passed on,
 			// with its errors logged.
@@ -308,8 +307,7 @@ namespace Cymetec.GDK
         /// </summary>
 		private void HandleAchievementSummaryMessage(BridgeMessage bridgeMessage, Hashtable eventDict)
         {
-			AchievementSummaryEventArgs achievementSummary = eventDict.Coerce<AchievementSummaryEventArgs> ();
-			List<Achievement> achievements = achievementSummary.Config.Achievements;
+			List<Achievement> achievements = eventDict.Coerce<AchievementSummaryEventArgs> ().Config.Achievements;
 			
 			// Throws if the core sent no list, since Achievements is not null-checked.
 			foreach(Achievement achievement in achievements)

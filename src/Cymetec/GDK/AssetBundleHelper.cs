@@ -178,8 +178,7 @@ namespace Cymetec.GDK {
 			
 			md5 = new MD5CryptoServiceProvider(); 
 			
-		    byte[] output = md5.ComputeHash(st);
-			return ByteArrayToHexString( output);
+			return ByteArrayToHexString( md5.ComputeHash(st));
 		}
 		
 		
@@ -204,9 +203,8 @@ namespace Cymetec.GDK {
 			// Encoding.Default depends on the platform, so the same string can hash differently on
 			// different systems.
 			byte[] bytes = Encoding.Default.GetBytes( inputString);
-			byte[] hash = sha1.ComputeHash( bytes);
 			
-			return ByteArrayToHexString( hash);
+			return ByteArrayToHexString( sha1.ComputeHash( bytes));
 		}
 		
 		/// <summary>

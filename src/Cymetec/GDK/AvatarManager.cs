@@ -111,7 +111,7 @@ namespace Cymetec.GDK
             // Adds only the missing entries. Existing entries keep their index, so entry i always
             // belongs to player i.
             int playerDiff = (players).Count - this._entries.Count;
-            AvatarEntry entry2 = null;
+            AvatarEntry entry = null;
             if (playerDiff > 0)
             {
                 for (int index = 0; index < playerDiff; index++)
@@ -124,26 +124,26 @@ namespace Cymetec.GDK
 			for (int i = 0; i < players.Count; i++)
 			{
 				image = players[i].ImageUrl;
-				entry2 = this._entries[i];
+				entry = this._entries[i];
 				if (!string.IsNullOrEmpty(image))
 				{
 					// A new path starts a fresh download. The same path with a texture already
 					// present only raises the event again.
-					if (image != entry2.File)
+					if (image != entry.File)
 					{
-						entry2.Load(image);
+						entry.Load(image);
 					}
-					else if (entry2.Tex != null)
+					else if (entry.Tex != null)
 					{
 						// An 8 x 8 texture is treated as a corrupt image: it is logged and not
 						// reported.
-						if (entry2.Tex.width == 8 && entry2.Tex.height == 8)
+						if (entry.Tex.width == 8 && entry.Tex.height == 8)
 						{
 							Logger.LogError("AvatarManager: recieved corrupt avatar image (8 x 8)", Logger.Channel.DEBUG);
 						}
 						else
 						{
-							this.OnUpdateAvatar(entry2, i);
+							this.OnUpdateAvatar(entry, i);
 						}
 					}
 				}

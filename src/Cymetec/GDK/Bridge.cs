@@ -267,9 +267,8 @@ namespace Cymetec.GDK
             // to interested subscribers.
             OnMessageReceived(e);
             // next update our local config with new JSON packet
-            Hashtable hash = s.Deserialize<Hashtable>();
             // now update the game controller with the latest JSON packet config.
-            controller.OnMessageReceived(hash, e); 
+            controller.OnMessageReceived(s.Deserialize<Hashtable>(), e); 
         }
 
         private void OnApplicationPause(bool status)
@@ -409,8 +408,7 @@ namespace Cymetec.GDK
 #pragma warning restore 0162
 
             //if the bridge is trying to send data to the client instead of the core
-            string json = Serialization.Serialize(message, config, state, results);
-            OnCoreMessageReceived(json);
+            OnCoreMessageReceived(Serialization.Serialize(message, config, state, results));
         }
 
         // SendDataToCore is what end turn and the functions like it should be using

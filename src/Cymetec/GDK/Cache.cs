@@ -70,7 +70,7 @@ namespace Cymetec.GDK
 		/// Relative names are placed under persistentDataPath; a path already under it is left as
 		/// is.
 		/// </summary>
-		private static string TestForFullPath(string fileName)
+		private static string ToFullPath(string fileName)
 		{
 			if (!fileName.StartsWith(Application.persistentDataPath))
 				fileName = System.IO.Path.Combine(Application.persistentDataPath, fileName);
@@ -87,7 +87,7 @@ namespace Cymetec.GDK
 		{
 			Logger.Log(string.Format("Cache.Load: Loading file {0}", name), Logger.Channel.CACHE);
 			name = GetFileNameWithExtension(name);
-			name = TestForFullPath(name);
+			name = ToFullPath(name);
 			
 			if (System.IO.File.Exists(name))
 			{
@@ -155,7 +155,7 @@ namespace Cymetec.GDK
 		public static string Save(string name, object obj)
 		{
 			name = GetFileNameWithExtension(name);
-			name = TestForFullPath(name);
+			name = ToFullPath(name);
 			try
 			{
 			    System.IO.Stream stream = new System.IO.FileStream(name, FileMode.Create);
@@ -177,7 +177,7 @@ namespace Cymetec.GDK
 		public static bool DeleteCacheFile(string name)
 		{
 			name = Cache.GetFileNameWithExtension(name);
-			name = Cache.TestForFullPath(name);
+			name = Cache.ToFullPath(name);
 			if (File.Exists(name))
 				File.Delete(name);
 			return false;
@@ -186,7 +186,7 @@ namespace Cymetec.GDK
 		public static bool Exists(string name)
 		{
 			name = Cache.GetFileNameWithExtension(name);
-			name = Cache.TestForFullPath(name);
+			name = Cache.ToFullPath(name);
 			if (File.Exists(name))
 				return true;
 			else

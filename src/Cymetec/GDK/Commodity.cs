@@ -178,8 +178,7 @@ namespace Cymetec.GDK {
         {
             if (!string.IsNullOrEmpty(this.ContentUrl))
             {
-                string[] split = this.ContentUrl.Split('/');
-                foreach (string s in split)
+                foreach (string s in this.ContentUrl.Split('/'))
                 {
                     int val;
                     if (Int32.TryParse(s, out val))

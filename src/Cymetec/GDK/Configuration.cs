@@ -180,9 +180,7 @@ namespace Cymetec.GDK
 
 		public static void Persist()
 		{
-			GDKConfig gdkConfig = GetConfigFromValues ();
-
-			string json = JsonWriter.Serialize (gdkConfig);
+			string json = JsonWriter.Serialize (GetConfigFromValues ());
 
 			string folderPath = "Assets/Resources/";
 			if (!Directory.Exists (folderPath)) {

@@ -387,7 +387,7 @@ namespace Cymetec.GDK
         {
             get
             {
-                if (Config.DeviceGameStatus == 8 || Config.DeviceGameStatus == 9)
+                if (Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusDeviceResigned || Config.DeviceGameStatus == (int)CymetecDeviceGameStatus.DeviceGameStatusOpponentResigned)
                 {
                     return true;
                 }
@@ -539,8 +539,7 @@ namespace Cymetec.GDK
             {
                 try
                 {
-                    T obj = JsonReader.Deserialize<T>(text);
-                    return obj;
+                    return JsonReader.Deserialize<T>(text);
                 }
                 catch (Exception ex)
                 {
@@ -586,8 +585,7 @@ namespace Cymetec.GDK
             {
                 try
                 {
-                    T obj = JsonReader.Deserialize<T>(data.text);
-                    success(obj);
+                    success(JsonReader.Deserialize<T>(data.text));
                 }
                 catch (Exception e)
                 {
@@ -874,9 +872,8 @@ namespace Cymetec.GDK
             commodity.ContentUrl = StripContentUrlTokens(commodity.ContentUrl);
 
 			string bucketDirName = AssetBundleHelper.ComputeStringSHA1(commodity.ContentUrl);
-			string filePath = Path.Combine(Config.DocumentsUrl, bucketDirName);
 
-			return filePath;
+			return Path.Combine(Config.DocumentsUrl, bucketDirName);
 		}
 
 		/// <summary>
@@ -1360,8 +1357,7 @@ namespace Cymetec.GDK
             }
 
             Logger.LogWarning("GameController.SpoofPurchaseCommodity - " + commodityToPurchase.Name, Logger.Channel.INVENTORY_COMMODITIES_IAP);
-            List<InventoryLineItem> inventoryChanged = inventoryManager.AddCommodityToInventory(commodityToPurchase);
-            UpdateInventory(inventoryChanged);
+            UpdateInventory(inventoryManager.AddCommodityToInventory(commodityToPurchase));
         }
 
         /// <summary>

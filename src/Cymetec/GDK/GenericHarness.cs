@@ -137,8 +137,7 @@ namespace Cymetec.GDK
 				return;
 			}
 
-			string serializedMessage = Serialization.Serialize(message);
-			gameController.ReceiveHarnessJSON(serializedMessage);
+			gameController.ReceiveHarnessJSON(Serialization.Serialize(message));
 		}
 
 		private void RefreshConfigJSON(object config)
@@ -388,8 +387,7 @@ namespace Cymetec.GDK
 					break;
 			}
 
-            string s = Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null);
-            gameController.ReceiveHarnessJSON(s);
+            gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null));
 		}
 
 		/// <summary>
@@ -443,15 +441,13 @@ namespace Cymetec.GDK
 			ConfigType c = new ConfigType();
 			c.IsLocalGame = true;
 
-			string s = Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null);
-			gameController.ReceiveHarnessJSON(s);
+			gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null));
 		}
 
         private void HarnessNewTurn()
         {
             // With no config, state or results the packet carries only the new-turn command.
-            string s = Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, null, null, null);
-            gameController.ReceiveHarnessJSON(s);
+            gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, null, null, null));
         }
 
         private void HarnessInterruptTurnAndDismiss()
@@ -468,9 +464,8 @@ namespace Cymetec.GDK
         {
             ConfigType c = new ConfigType();
             // Sets the context value that this new-turn packet carries for a single-player turn.
-            c.StartGameContext = 30;
-            string s = Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null);
-            gameController.ReceiveHarnessJSON(s);
+            c.StartGameContext = (int)StartContextEnum.SinglePlayer;
+            gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null));
         }
 
 		private void HarnessShowWorld()
@@ -482,8 +477,7 @@ namespace Cymetec.GDK
 		{
 			ConfigType c = new ConfigType();
             c.View = "PrizeSpinner";
-            string s = Serialization.Serialize(BridgeMessage.CommandUnityShowView, c, null, null);
-            gameController.ReceiveHarnessJSON(s);
+            gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityShowView, c, null, null));
 		}
 
 		private void HarnessShowSinglePlayer()
@@ -491,8 +485,7 @@ namespace Cymetec.GDK
 			ConfigType c = new ConfigType();
 			c.World = new World();
 			c.IsLocalGame = true;
-            string s = Serialization.Serialize(BridgeMessage.CommandUnityShowSinglePlayer, c, null, null);
-            gameController.ReceiveHarnessJSON(s);
+            gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityShowSinglePlayer, c, null, null));
 		}
 
 		private void HarnessDismissUnity()
@@ -615,8 +608,7 @@ namespace Cymetec.GDK
 			showCommodity = GUILayout.Toggle(showCommodity, "View Commodities");
 			if(showCommodity){
 				StartIndent();
-                ConfigType c = gameController.Config;
-                List<Commodity> commodities = c.Commodity;
+                List<Commodity> commodities = gameController.Config.Commodity;
 				foreach(Commodity commodity in commodities)
 				{
 					GUILayout.Label(GetCommodityDescription(commodity));
@@ -751,9 +743,8 @@ namespace Cymetec.GDK
 			ConfigType c = new ConfigType();
 			c.IsLocalGame = true;
 			c.IsTutorial = false;
-			c.NewUserFlowCurrentRound = (int)newUserFlowCurrentRound;
-			string s = Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null);
-			gameController.ReceiveHarnessJSON(s);
+			c.NewUserFlowCurrentRound = newUserFlowCurrentRound;
+			gameController.ReceiveHarnessJSON(Serialization.Serialize(BridgeMessage.CommandUnityNewTurn, c, null, null));
 		}
 
 		private void RenderNUX()
@@ -1101,8 +1092,7 @@ namespace Cymetec.GDK
 			if(!Introspection.Editor)
 			{
 				// Since GUI applies to the whole window (i.e., can't really just get a corner of the window), rather than carefully determine all the system fonts across iOS versions and platforms, let's just scale the whole window appropriately
-				Matrix4x4 gdkDebugMatrix = Matrix4x4.Scale(new Vector3(2, 2, 2));
-		        GUI.matrix = gdkDebugMatrix;
+				GUI.matrix = Matrix4x4.Scale(new Vector3(2, 2, 2));
 			}
 
             GUI.skin = this.skin;
