@@ -18,8 +18,7 @@ public class MultiBall : PowerUp {
 	/// original is pushed to one side and a free ball is thrown to the other at the same speed.
 	/// </summary>
 	public override bool OnCollision(Ball ball, ContactPoint contact) {
-		float dot = Vector3.Dot(rampNormal, contact.normal);
-		if(dot > 0.9f) {
+		if(Vector3.Dot(rampNormal, contact.normal) > 0.9f) {
 			if(multiExplosionPrefab != null) {
 				GameManager.Instance.StartFX(multiExplosionPrefab, ball.transform.position, Quaternion.identity, null, 2.0f);
 			}

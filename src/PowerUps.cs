@@ -384,12 +384,10 @@ public class PowerUps : MonoBehaviour
                 continue;
             }
 
-            int count = GameManager.GetGDK().GetPowerUpCount(powerupStats.powerUpType);
-            powerupStats.count = count;
+            powerupStats.count = GameManager.GetGDK().GetPowerUpCount(powerupStats.powerUpType);
 
             // Always fetched in USD, whatever the player's region.
-            decimal USDSalePrice = GameManager.GetGDK().GetPowerUpCost(powerupStats.powerUpType, "USD");
-            powerupStats.cost = USDSalePrice;
+            powerupStats.cost = GameManager.GetGDK().GetPowerUpCost(powerupStats.powerUpType, "USD");
         }
 
         GameManager.RefreshPowerUpCounts();

@@ -85,10 +85,8 @@ public class SBAchievementsTracker
         testAch2.Scope = (int)AchievementScope.Default;
         testAch2.InternalMetric = "stats.ScoreHundredBuckets";
 
-        TrackedAchievement dailyAch1 = new TrackedAchievement(testAch1, 0);
-        TrackedAchievement dailyAch2 = new TrackedAchievement(testAch2, 0);
-        displayAchs.Add(dailyAch1);
-        displayAchs.Add(dailyAch2);
+        displayAchs.Add(new TrackedAchievement(testAch1, 0));
+        displayAchs.Add(new TrackedAchievement(testAch2, 0));
     }
 
     /// <summary>

@@ -781,35 +781,35 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
             return;
         }
 
-        string tempProgress = string.Empty;
+        string metricKey = string.Empty;
         if (score >= 4800)
         {
-            tempProgress = "Score4800PointsOneThrow";
+            metricKey = "Score4800PointsOneThrow";
         }
         else if (score >= 3200)
         {
-            tempProgress = "Score3200PointsOneThrow";
+            metricKey = "Score3200PointsOneThrow";
 
         }
         else if (score >= 2400)
         {
-            tempProgress = "Score2400PointsOneThrow";
+            metricKey = "Score2400PointsOneThrow";
 
         }
         else if (score >= 1600)
         {
-            tempProgress = "Score1600PointsOneThrow";
+            metricKey = "Score1600PointsOneThrow";
 
         }
         else if (score >= 800)
         {
-            tempProgress = "Score800PointsOneThrow";
+            metricKey = "Score800PointsOneThrow";
 
         }
-        if (!tempProgress.Equals(string.Empty) && achievementsTracker.CheckIfAchIsIncomplete(tempProgress))
+        if (!metricKey.Equals(string.Empty) && achievementsTracker.CheckIfAchIsIncomplete(metricKey))
         {
-            TrackProgress(Config.GameId, tempProgress, 1);
-            LogTracking(tempProgress, 1);
+            TrackProgress(Config.GameId, metricKey, 1);
+            LogTracking(metricKey, 1);
         }
         
     }
@@ -822,24 +822,24 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
             return;
         }
         
-        string tempProgress = string.Empty;
+        string metricKey = string.Empty;
 
         switch (machineScored)
         {
             case "ScoreMachine4":
                 if(score == 100)
                 {
-                    tempProgress = "ScoreMachine4_100Bucket";
+                    metricKey = "ScoreMachine4_100Bucket";
                 }
                 else if (score == 200)
                 {
-                    tempProgress = "ScoreMachine4_200Bucket";
+                    metricKey = "ScoreMachine4_200Bucket";
                 }
                 break;
             case "ScoreMachine5":
                 if (score == 200)
                 {
-                    tempProgress = "ScoreMachine5_200Bucket";
+                    metricKey = "ScoreMachine5_200Bucket";
                 }
                 break;
 
@@ -847,10 +847,10 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
                 break;
         }
 
-        if (!string.IsNullOrEmpty(tempProgress) && achievementsTracker.CheckIfAchIsIncomplete(tempProgress))
+        if (!string.IsNullOrEmpty(metricKey) && achievementsTracker.CheckIfAchIsIncomplete(metricKey))
         {
-            TrackProgress(Config.GameId, tempProgress, score);
-            LogTracking(tempProgress, score);
+            TrackProgress(Config.GameId, metricKey, score);
+            LogTracking(metricKey, score);
         }
     }
 
@@ -1007,8 +1007,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     private int GetCommodityQuantity(string key)
     {
-        var commodityId = Config.GetCommodityIdForKey(key);
-        var commodity = Config.GetCommodityForCommodityId(commodityId);
+        var commodity = Config.GetCommodityForCommodityId(Config.GetCommodityIdForKey(key));
         if (commodity != null && commodity.CommodityId >= 0)
         {
             return commodity.Quantity;
@@ -1022,7 +1021,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
     private List<int> GetPowerupInventoryArray()
     {
         var powerUps = new List<int>();
-        for (int i = 0; i < 10; ++i)
+        for (int i = 0; i < (int)PowerUpType.MaxTypes; ++i)
         {
             powerUps.Add(GetPowerUpCount((PowerUpType)i));
         }
@@ -1038,10 +1037,10 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
             gameContext.GameId = this.Config.GameId;
             gameContext.PlayerId = this.ThisPlayer.PlayerId.ToString();
             gameContext.OpponentId = this.OtherPlayer.PlayerId.ToString();
-            gameContext.BotGame = this.ThisPlayer.PlayerType == 1; 
+            gameContext.BotGame = this.ThisPlayer.PlayerType == (int)Cymetec.GDK.PlayerType.Robot; 
             gameContext.Tournament = this.IsTournament;
             gameContext.NUXgame = this.Config.IsNewUser;
-            gameContext.Phantom = this.Config.StartGameContext == 40;          
+            gameContext.Phantom = this.Config.StartGameContext == (int)StartContextEnum.PhantomFacebookFriend;          
             gameContext.StartContext = ((StartContextEnum)this.Config.StartGameContext).ToString();
             gameContext.MyScore = GetMyScore();
             gameContext.TheirScore = GetTheirScore();
@@ -1084,8 +1083,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
             {
                 wonItemsStr += "|";
             }
-            string wonKey = GetKeyForId(ThisPlayer.Awards[i].CommodityId);
-            wonItemsStr += wonKey + " ; " + ThisPlayer.Awards[i].Quantity;
+            wonItemsStr += GetKeyForId(ThisPlayer.Awards[i].CommodityId) + " ; " + ThisPlayer.Awards[i].Quantity;
         }
 
         Logger.Log("SBGameController_Analytics.GetWonItems Using wonItemsStr: " + wonItemsStr, Logger.Channel.ANALYTICS);
@@ -1118,8 +1116,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public void Analytics_MachineSelect_VersionMismatch(int applicationVersion, int contentVersion)
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.VersionMismatches.Add(string.Format("Application Version: {0} Content Version {1}", applicationVersion, contentVersion));
+        SBAnalytics.GetMachineSelectionEvent().VersionMismatches.Add(string.Format("Application Version: {0} Content Version {1}", applicationVersion, contentVersion));
     }
 
     public void Analytics_MachineSelect_DownloadFailure(string reasonDescription)
@@ -1141,14 +1138,12 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public void Analytics_MachineSelect_AttemptPurchaseWithTickets()
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.PurchaseClicksTickets++;
+        SBAnalytics.GetMachineSelectionEvent().PurchaseClicksTickets++;
     }
 
     public void Analytics_MachineSelect_AttemptPurchaseWithDollars()
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.PurchaseClicksDollars++;
+        SBAnalytics.GetMachineSelectionEvent().PurchaseClicksDollars++;
     }
 
     public void Analytics_MachineSelect_DownloadSuccess(float downloadTimeInSeconds)
@@ -1160,20 +1155,17 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public void Analytics_MachineSelect_DownloadRequested()
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.NumDownloadRequests++;
+        SBAnalytics.GetMachineSelectionEvent().NumDownloadRequests++;
     }
 
     public void Analytics_MachineSelect_UnlockedMachine(string machineName)
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.MachinesUnlockedByPlayer.Add(machineName);
+        SBAnalytics.GetMachineSelectionEvent().MachinesUnlockedByPlayer.Add(machineName);
     }
 
     public void Analytics_MachineSelect_MadeSelection()
     {
-        var analyticsModel = SBAnalytics.GetMachineSelectionEvent();
-        analyticsModel.NumMachineSelections++;
+        SBAnalytics.GetMachineSelectionEvent().NumMachineSelections++;
     }
 
     public void Analytics_MachineSelect_Swipe(bool left)
@@ -1194,8 +1186,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
         var machineSelectionEvent = SBAnalytics.GetMachineSelectionEvent();
 
         // only deal with cents 
-        int cents = (int)(dollarsSpent * 100.0f);
-        machineSelectionEvent.MoneySpentInCents += cents;
+        machineSelectionEvent.MoneySpentInCents += (int)(dollarsSpent * 100.0f);
     }
 
     public void HandleEnterMachineSelect()
@@ -1331,8 +1322,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
         try
         {
             SBAnalytics.ResetTurnEndEvent();
-            var analyticsModel = SBAnalytics.GetTurnEndEvent();
-            analyticsModel.Machine = GameManager.GetMachineManager().GetActiveMachineName();
+            SBAnalytics.GetTurnEndEvent().Machine = GameManager.GetMachineManager().GetActiveMachineName();
 
             this.turnStartTime = Time.time;
         }
@@ -1404,52 +1394,44 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public void Analytics_SetBonusBoardScore(int score)
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.BonusBoardScore = score;
+        SBAnalytics.GetTurnEndEvent().BonusBoardScore = score;
     }
 
     public void Analytics_OnPowerUpUsed(PowerUpType powerUp)
     {
         string key = PowerUps.GetPowerUpCommodityKey(powerUp);
 
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.UsedPowerupCommodityKeys.Add(key);
+        SBAnalytics.GetTurnEndEvent().UsedPowerupCommodityKeys.Add(key);
     }
 
     public void Analytics_OnChat()
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.Chat = true;
+        SBAnalytics.GetTurnEndEvent().Chat = true;
     }
 
     public void Analytics_OnExtraBallShown()
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.FreeBallCupShown++;
+        SBAnalytics.GetTurnEndEvent().FreeBallCupShown++;
     }
 
     public void Analytics_SweetShotCupSuccess()
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.SweetShotCupSuccess++;
+        SBAnalytics.GetTurnEndEvent().SweetShotCupSuccess++;
     }
 
     public void Analytics_OnAchievementEarned(string achievementMetric)
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.AchievementStatEarned.Add(achievementMetric);
+        SBAnalytics.GetTurnEndEvent().AchievementStatEarned.Add(achievementMetric);
     }
 
     public void Analytics_OnDailyAchievementEarned(string achievementMetric)
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.DailyAchievements.Add(achievementMetric);
+        SBAnalytics.GetTurnEndEvent().DailyAchievements.Add(achievementMetric);
     }
 
     public void Analytics_OnThrowComplete(int score)
     {
-        var analyticsModel = SBAnalytics.GetTurnEndEvent();
-        analyticsModel.ThrowByThrowScore.Add(score);
+        SBAnalytics.GetTurnEndEvent().ThrowByThrowScore.Add(score);
     }
     #endregion
 
@@ -1719,8 +1701,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public bool IsMachinePrefabOnDisk(MachineId machineId)
     {
-        var commodity = GetMachineCommodity(machineId);
-        return IsContentOnDiskForCommodity(commodity);
+        return IsContentOnDiskForCommodity(GetMachineCommodity(machineId));
     }
 
 	private IEnumerator DiscardMachineAssetBundleDelayedRoutine(Commodity commodity, bool removeSceneReferences, float delay)
@@ -1756,7 +1737,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
     public void AwardPowerupsForEndOfNUF()
     {
         // powerupper award is to be given for NUF end
-        int quantityPowerUps = 5;
+        int quantityPowerUps = SBSchema.SBConstants.NUFPowerupAwardQuantity;
         string randomPowerUpKey = GetRandomPowerupCommodityKey();
 
         AdjustInventoryQuantity(randomPowerUpKey, quantityPowerUps, "End of NUF powerup award", true);
@@ -2087,8 +2068,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 				return true;
 			}
 
-            string commodityKey = GameManager.GetMachineCommodityKey(machineId);
-            if (IsCommodityOwned(commodityKey))
+            if (IsCommodityOwned(GameManager.GetMachineCommodityKey(machineId)))
 			{
 				return true;
 			}
@@ -2296,8 +2276,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 
     public int GetPowerUpPurchaseQuantity(PowerUpType powerUpType, string denomination = "USD")
     {
-        string commodityKey = PowerUps.GetPowerUpCommodityKey(powerUpType);
-        return GetPowerUpPurchaseQuantity(commodityKey, denomination);
+        return GetPowerUpPurchaseQuantity(PowerUps.GetPowerUpCommodityKey(powerUpType), denomination);
     }
 
     public int GetPowerUpPurchaseQuantity(string commodityKey, string denomination="USD")
@@ -2374,8 +2353,8 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
 			return true;
         }
 
-        var powerUp = PowerUps.GetPowerUpCommodityKey(powerUpType);
-        if (string.IsNullOrEmpty(powerUp))
+        var commodityKey = PowerUps.GetPowerUpCommodityKey(powerUpType);
+        if (string.IsNullOrEmpty(commodityKey))
         {
             Logger.LogError("SBGameController: AttemptToUsePowerUp: powerUpType has no corresponding commodityKey", Logger.Channel.INVENTORY_COMMODITIES_IAP);
             return false;
@@ -2384,10 +2363,10 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
         int quantityToUse = -1;
 
         // If ball prompting is activated, we need to overwrite behavior
-		if (powerUp == "ExtraBall")
+		if (commodityKey == "ExtraBall")
 		{
 			// check to make sure we have an extra ball on our person
-            int count = FindLargestQuantityForInventoryWithCommodityKey(powerUp);
+            int count = FindLargestQuantityForInventoryWithCommodityKey(commodityKey);
 			if (count < 1)
 			{
 				return false;
@@ -2406,7 +2385,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
             GameManager.Instance.DismissBuyThreeMore();
 		}
 
-		return AdjustInventoryQuantity(powerUp, quantityToUse, string.Format("Using {0} PowerUp", powerUp), true);
+		return AdjustInventoryQuantity(commodityKey, quantityToUse, string.Format("Using {0} PowerUp", commodityKey), true);
     }
     #endregion
 
@@ -2414,8 +2393,7 @@ public class SBGameController : GameController<SBTurnConfig, SBTurnState, SBTurn
     public void AwardTicketsForPoints(int cupPoints)
 	{
 		int maxTickets = (int)Config.GameSettings.MaxTicketsPerCup;
-		int awardTickets = Config.GameSettings.GetTicketsForCup(cupPoints);
-		int ticketQty = Math.Max(0, awardTickets);
+		int ticketQty = Math.Max(0, Config.GameSettings.GetTicketsForCup(cupPoints));
 		ticketQty = Math.Min(ticketQty, maxTickets);
 
 		AwardTickets(ticketQty, string.Format("ticket award for {0} cup", cupPoints));

@@ -22,11 +22,9 @@ public class SBPlayer : Cymetec.GDK.Player
 		
 		// Only these seven commodity keys count as powerups; any other key is left out of the
 		// list.
-		var response = this.Awards.FindAll(a => a.CommodityKey == "TripleBall" || a.CommodityKey == "LaneCharger" || a.CommodityKey == "StraightShot"
+		return this.Awards.FindAll(a => a.CommodityKey == "TripleBall" || a.CommodityKey == "LaneCharger" || a.CommodityKey == "StraightShot"
 			|| a.CommodityKey == "SweetShot" || a.CommodityKey == "ClusterBall" || a.CommodityKey == "SlowTime" || a.CommodityKey == "MultiBall"
 		);
-		
-		return response;
 	}
 
 	[SuppressMessage("Microsoft.Design", "CA1024:UsePropertiesWhereAppropriate")]
@@ -39,8 +37,6 @@ public class SBPlayer : Cymetec.GDK.Player
 		}
 		
 		// Returns the first "Stars" award only, or null when there is none.
-		var response = this.Awards.Find(a => a.CommodityKey == "Stars");
-		
-		return response;
+		return this.Awards.Find(a => a.CommodityKey == "Stars");
 	}
 }

@@ -203,8 +203,7 @@ public class SBTurnValidator
 
         for (var i = 0; i < bonusData.BonusBalls.Count; ++i)
         {
-            var ball = bonusData.BonusBalls[i];
-            cumulativeScore += ball.TotalPoints;
+            cumulativeScore += bonusData.BonusBalls[i].TotalPoints;
         }
 
         // The total must match exactly; the two checks differ only in the direction they log.

@@ -59,10 +59,10 @@ public class ScoreBoard : MonoBehaviour
 
 		showAnim = scoreBoardAnimator["Scoreboard_Show"];
 
-		ScoreBoardAnimEvents ass = GetComponentInChildren<ScoreBoardAnimEvents>();
-		if (ass != null)
+		ScoreBoardAnimEvents animEvents = GetComponentInChildren<ScoreBoardAnimEvents>();
+		if (animEvents != null)
 		{
-			ass.SetScoreboard(this);
+			animEvents.SetScoreboard(this);
 		}
 
 		NGUITools.SetActiveChildren(gameObject, false);

@@ -10,31 +10,31 @@ using System.Collections.Generic;
 public class SkeeballGameSettings : GameSettingsBase
 {
 	// base balls earned per round
-	public long NumberOfBallsPerRound = 9;	// global (ball prompts above this number)
+	public long NumberOfBallsPerRound = DefaultValues.NumberOfBallsPerRound;	// global (ball prompts above this number)
 
 	// throw speed for ball launching
-	public double MinBallVelocity = 4.5;		// global
-	public double MaxBallVelocity = 13;		// global
+	public double MinBallVelocity = DefaultValues.MinBallVelocity;		// global
+	public double MaxBallVelocity = DefaultValues.MaxBallVelocity;		// global
 
 	// tilt force applied to the ball
-	public double TiltForceCoefficient = 18;
+	public double TiltForceCoefficient = DefaultValues.TiltForceCoefficient;
 
 	// powerup constants for server context
-	public double PowerupSlowTimeScale = 0.5;
-	public double PowerupClusterBallCount = 3;
+	public double PowerupSlowTimeScale = DefaultValues.PowerupSlowTimeScale;
+	public double PowerupClusterBallCount = DefaultValues.PowerupClusterBallCount;
 	
 	// cap on the free balls granted per round
-	public long MaxFreeBallsPerRound = 3;
+	public long MaxFreeBallsPerRound = DefaultValues.MaxFreeBallsPerRound;
 
 	// every N "regular balls" missed, grant a free ball
-	public long MissesBeforeFreeBall = 2;
+	public long MissesBeforeFreeBall = DefaultValues.MissesBeforeFreeBall;
 
 	// how many balls can you earn total in the bonus round
-	public long MaxBonusRoundBalls = 3;
+	public long MaxBonusRoundBalls = DefaultValues.MaxBonusRoundBalls;
 	
 	// should we delay 'Bonus Round Goal' so it animates in?
 	// this is in milliseconds
-	public long GoalSurfacingTimeDelay = 120;
+	public long GoalSurfacingTimeDelay = DefaultValues.GoalSurfacingTimeDelay;
 	/////////////////// Special User Prompts /////////////////////////////////
 	// first turn is index 0, each round is 2 turns
 	public string AheadBallPromptChanceByRound = "[1.0, 1.0, 1.0, 1.0]";
@@ -58,7 +58,7 @@ public class SkeeballGameSettings : GameSettingsBase
 	
 	// max ticket earn limit per cup
 	// NOTE: if we ever did a special case where this was not global we would require a new cup ticket mapping
-	public long MaxTicketsPerCup = 100; // global
+	public long MaxTicketsPerCup = DefaultValues.MaxTicketsPerCup; // global
 
 	// Powerup Types By Machine mapping cache
 	private Dictionary<string, PowerUpType[]> _cachedPowerupMapping;
@@ -163,8 +163,7 @@ public class SkeeballGameSettings : GameSettingsBase
 		try
 		{
 			// Parsed again on every call; the cached field only holds the last result.
-			MachineSelectConfig selectConfig = MachineSelectionConfigString.Deserialize<MachineSelectConfig>();
-			_cachedSelectionConfig = selectConfig;
+			_cachedSelectionConfig = MachineSelectionConfigString.Deserialize<MachineSelectConfig>();
 		}
 		catch (Exception e)
 		{

@@ -16,7 +16,7 @@ using Slinky;
 public class SkeeballTournamentMeta
 {
 	// turn balls
-	public int BallsPerRound = 9;
+	public int BallsPerRound = SBSchema.DefaultTournamentMeta.BallsPerRound;
 
 	// machine id by turn index
 	public MachineId[] MachineToPlayByRound = SBSchema.DefaultTournamentMeta.MachineToPlayByRound;
