@@ -52,6 +52,16 @@ public class GdkTests
 	}
 
 	[Test]
+	public void ShowSinglePlayerWithoutAConfigMarksAnEmptyConfigAsSinglePlayer()
+	{
+		SBTurnConfig turnConfig = Core.Gdk.Config;
+		Core.Send("{\"Message\":1027}");
+
+		Assert.IsTrue(Core.Gdk.Config.IsShowingSinglePlayer);
+		Core.Gdk.Config = turnConfig;
+	}
+
+	[Test]
 	public void AchievementProgressIsDeferredThenSentOnePerQuarterSecond()
 	{
 		Core.Send(CoreReady);

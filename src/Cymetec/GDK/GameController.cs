@@ -1777,7 +1777,7 @@ namespace Cymetec.GDK
 
         private void HandleShowSinglePlayerMessage(Bridge<ConfigType, StateType, ResultsType, PlayerType>.CoreEventArgs e)
         {
-            Config = e.Packet.DeserializeConfig();
+            Config = e.Packet.DeserializeConfig() ?? new ConfigType();
             Config.IsShowingSinglePlayer = true;
             ShowSinglePlayer();
         }
