@@ -59,6 +59,23 @@ public class CameraTests
 	}
 
 	[Test]
+	public void PauseDuringAZoomGivesBackTiltAndTheGameTimeScale()
+	{
+		Play.StartTurn(CoreApp.NewTurn());
+		GameObject pose = new GameObject("ZoomPose");
+		Camera.SendMessage("OnCameraZoom", pose.transform);
+		Play.Until(() => false, 10);
+
+		Assert.IsTrue(Device.Tap("PauseButton"));
+		Play.Frame();
+
+		Assert.IsFalse(Zoom.IsZooming());
+		Assert.AreEqual(GameManager.globalTimeScale, Time.timeScale);
+		Assert.IsTrue(Device.Tap("ResumeButton"));
+		Object.Destroy(pose);
+	}
+
+	[Test]
 	public void SceneQualityIsRegularOnTheDevicesScreenAndFastestOnASmallOneOrWhenForced()
 	{
 		Play.StartTurn(CoreApp.NewTurn());

@@ -151,8 +151,11 @@ public class ZoomCamera : MonoBehaviour {
 
 	// Timer summary pass-through
 	void OnShowGameSummary(bool _enabled, bool immediate, bool allowPlay) {
-		// Stops any running move or zoom so two coroutines never write the transform at once.
+		// Stops any running move or zoom so two coroutines never write the transform at once; a
+		// zoom cut short gives back tilt, FOV and the game's time scale.
 		this.StopAllCoroutines();
+		zoomEnabled = false;
+		Time.timeScale = GameManager.globalTimeScale;
 
 		if(_enabled) {
 			viewingScoreBoard 	= true;
