@@ -20,7 +20,20 @@ public class MachineTests
 	private static string MachineContent(MachineId id)
 	{
 		string name = id + "Machine";
-		GameObject machine = new GameObject(name);
+		Host.RegisterAssetBundle(name, new Dictionary<string, Object> { { name, MachinePrefab(id) } });
+
+		string folder = Path.Combine(Application.persistentDataPath, "content", name);
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, name + ".assetbundle"), name);
+		return folder;
+	}
+
+	/// <summary>
+	/// The machine's prefab, with its default and bonus boards, as its asset bundle holds it.
+	/// </summary>
+	private static GameObject MachinePrefab(MachineId id)
+	{
+		GameObject machine = new GameObject(id + "Machine");
 		machine.SetActive(false);
 		machine.AddComponent<Machine>().machineId = id;
 		foreach (bool isDefault in new[] { true, false })
@@ -29,13 +42,7 @@ public class MachineTests
 			board.transform.parent = machine.transform;
 			board.AddComponent<BucketBoard>().isDefaultBoard = isDefault;
 		}
-		Host.MakePrefab(machine);
-		Host.RegisterAssetBundle(name, new Dictionary<string, Object> { { name, machine } });
-
-		string folder = Path.Combine(Application.persistentDataPath, "content", name);
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, name + ".assetbundle"), name);
-		return folder;
+		return Host.MakePrefab(machine);
 	}
 
 	private static Commodity MachineCommodity(MachineId id, string key, int version)
@@ -113,6 +120,25 @@ public class MachineTests
 		Assert.AreEqual(MachineId.Pinball, GameManager.GetActiveMachine().GetMachineId());
 		CollectionAssert.DoesNotContain(Core.SentCodes(), 33);
 		GameManager.GetMachineManager().SetActiveMachine(MachineId.Classic, null);
+	}
+
+	[Test]
+	public void FullCacheUnloadsTheLeastRecentlyUsedMachineButNeverTheActiveOne()
+	{
+		ShowScoreboard();
+		Machine classic = GameManager.GetActiveMachine();
+		MachineManager manager = GameManager.GetMachineManager();
+		foreach (MachineId id in new[] { MachineId.Farm, MachineId.Winter, MachineId.Carnival, MachineId.Casino })
+		{
+			Play.Frame();
+			Assert.IsTrue(manager.AddCachedMachine(MachinePrefab(id), false));
+		}
+		Play.Frame();
+
+		Assert.IsFalse(classic == null);
+		Assert.AreSame(classic, GameManager.GetActiveMachine());
+		Assert.AreEqual(manager.maxCachedMachines, manager.GetNumMachines());
+		Assert.IsNull(manager.GetCachedMachine(MachineId.Farm, false));
 	}
 
 	[Test]

@@ -76,8 +76,8 @@ public class MachineManager : MonoBehaviour
 		int idx = -1;
 		for (int m = 0; m < cachedMachines.size; m++)
 		{
-			// Never unload a machine without a selected id
-			if (cachedMachines[m].machine.GetMachineId() == MachineId.Unselected)
+			// Never unload a machine without a selected id, nor the active one
+			if (cachedMachines[m].machine.GetMachineId() == MachineId.Unselected || cachedMachines[m].machine == activeMachine)
 				continue;
 
 			if (cachedMachines[m].lastUsedTime < minTime)
@@ -87,8 +87,8 @@ public class MachineManager : MonoBehaviour
 			}
 		}
 
-		// If every cached machine is Unselected nothing is removed and the cache can grow past the
-		// limit.
+		// If every cached machine is Unselected or active nothing is removed and the cache can grow
+		// past the limit.
 		if (idx > -1)
 		{
 			// Found one that's been inactive long enough... time to unload!
