@@ -170,7 +170,7 @@ public class ContentTests
 	}
 
 	[Test]
-	public void UnloadingABucketReleasesItsOwnFilesOnly()
+	public void UnloadingABucketReleasesItsOwnFilesOnlyAndTheyLoadAgain()
 	{
 		Commodity first = Downloadable();
 		ContentBucket firstBucket = Download(first, DownloadedBucket("face.png"));
@@ -185,6 +185,11 @@ public class ContentTests
 
 		Assert.IsTrue(firstTexture == null);
 		Assert.IsFalse(secondTexture == null);
+
+		firstBucket.Unload();
+		firstBucket.GetTextureWithFilename(t => firstTexture = t, null, "face.png");
+		Core.Frames(1);
+		Assert.IsFalse(firstTexture == null);
 	}
 
 	/// <summary>

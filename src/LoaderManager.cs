@@ -24,15 +24,16 @@ public class LoaderManager {
 
   /// <summary>
   /// Matches loaders by their GameObject's name, which is "&lt;contentPath&gt;-HolderObject", so
-  /// every loader under that content path is unloaded. The keys are still kept in the dictionary.
+  /// every loader under that content path is unloaded and its key removed from the dictionary.
   /// </summary>
   public void Unload(string contentPath, bool removeSceneReferences = false){
 		
-	    foreach( string key in _loaderDict.Keys)
+	    foreach( string key in new List<string>( _loaderDict.Keys))
 	    {
 	      if( _loaderDict[ key].name.Equals(contentPath + "-HolderObject")){
 	         _loaderDict[ key].UnloadContentAndRequest( removeSceneReferences);
 			 UnityEngine.Object.DestroyImmediate( _loaderDict[ key], true);
+			 _loaderDict.Remove( key);
 	      }
 	    }
 	  
