@@ -20,7 +20,7 @@ namespace  Cymetec.GDK
         private bool        _running;
 
         /// <summary>
-        /// Written by the listener thread and read by Update on the main thread without a lock.
+        /// Written by the listener thread and read by Update on the main thread, both under its lock.
         /// </summary>
         private Queue<string> _cachedMessages = new Queue<string>();
         
@@ -75,7 +75,7 @@ namespace  Cymetec.GDK
                         // The message is queued before the empty check, so a null from a closed
                         // connection is queued too; GetCachedMessage then returns it like an empty
                         // queue would.
-                        _cachedMessages.Enqueue(message);
+                        lock (_cachedMessages) _cachedMessages.Enqueue(message);
 
                         // A null or empty line ends the connection; restart then makes the finally
                         // block tear down and rebuild the listener so a new client can connect.
@@ -124,8 +124,10 @@ namespace  Cymetec.GDK
         
         public string GetCachedMessage()
         {
-            if (_cachedMessages.Count > 0) {
-                return _cachedMessages.Dequeue();
+            lock (_cachedMessages) {
+                if (_cachedMessages.Count > 0) {
+                    return _cachedMessages.Dequeue();
+                }
             }
             
             return null;
